@@ -199,7 +199,7 @@ public partial class AssetConnectorService(
 					context.AssetConnectorId
 				);
 
-				return new AssetSynchronizationResultDto(CreateFailedSynchronizationResults(failMessage), false);
+				return new AssetSynchronizationResultDto(CreateFailedSynchronizationResults(failMessage), false) { TransactionId = Guid.Empty };
 			}
 
 			// A new transaction id ties this preview to its later confirmation or cancellation and
@@ -234,7 +234,7 @@ public partial class AssetConnectorService(
 
 			// CanSynchronize comes from the provider and is passed through as given; the preview
 			// is cached whatever its value.
-			return new AssetSynchronizationResultDto(assetResult, assets.CanSynchronize);
+			return new AssetSynchronizationResultDto(assetResult, assets.CanSynchronize) { TransactionId = transactionId };
 		}
 		#pragma warning disable CA1031
 		catch(Exception ex)
@@ -250,7 +250,7 @@ public partial class AssetConnectorService(
             return new AssetSynchronizationResultDto(
                 new AssetSynchronizationLogDto[] { new(Severity.Error,
                     ex.Message, null)
-                });
+                }) { TransactionId = Guid.Empty };
         }
 		#pragma warning restore CA1031
 		finally

@@ -17,6 +17,6 @@ internal class CoreMassEditFormMetadataBuilder : IMassEditTableMetadataBuilder
     {
         // The column converter and the source filter are registered for the same source type.
         service.AddObjectColumnConverter<NoneDataConnectorSource>();
-        service.AddSourceFilter<NoneDataConnectorSource>();
+        service.Addfilter<NoneDataConnectorSource>(MassEditViewFilterType.Source);
     }
 }

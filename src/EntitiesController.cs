@@ -15,7 +15,6 @@ using Lordetro.Em2s.Application.BuildingBlocks;
 using Lordetro.Em2s.Application.BuildingBlocks.Modularity;
 using Lordetro.Em2s.Application.Configurator;
 using Lordetro.Em2s.Configuration.Common;
-using Lordetro.Em2s.Contracts;
 
 [ApiController]
 [Route("api/em2s.configuration/entities")]
@@ -86,8 +85,8 @@ public class EntitiesController : ControllerBase
         return ExecuteOrNotUnderWorkspaceContext(() =>
         {
             // fromWorkspace is passed on as well as used for the context switch, and the
-            // repository is notified of the save.
-            var result = entitiesControllerService.SaveEntities(jsonBody, fromWorkspace, notifyRepository: true);
+            // saved entities are validated.
+            var result = entitiesControllerService.SaveEntities(jsonBody, fromWorkspace, validateEntities: true);
             return Content(result, "application/json");
         }, fromWorkspace);
     }

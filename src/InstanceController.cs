@@ -47,9 +47,9 @@ public class InstanceController : ControllerBase
             return null;
         }
 
-        int? version = await executionVersionManager.GetRunningVersionAsync();
+        var version = await executionVersionManager.GetRunningVersionAsync();
 
-        return new ConfigurationVersionDto(version);
+        return version is null ? null : new ConfigurationVersionDto(version);
     }
 
     [HttpPost("applyVersion")]

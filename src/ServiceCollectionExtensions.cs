@@ -41,6 +41,7 @@ public static class ServiceCollectionExtensions
         services.AddTransient<IMassImportControllerService, MassImportControllerService>();
         services.AddTransient<IMetadataControllerService, MetadataControllerService>();
         services.AddTransient<IConfigurationVersionService, ConfigurationVersionService>();
+        services.AddTransient<IExecutionVersionManager, ExecutionVersionManager>();
         services.AddTransient<IEntityNodeConverterBehavior, DefaultEntityNodeConverterBehavior>();
         services.AddTransient<IMapEntitiesControllerService, MapEntitiesControllerService>();
         services.AddTransient<IMapViewConfigurationAdditionalMapLayersProvider, MapViewConfigurationVirtualMapLayersProvider>();

@@ -1,7 +1,6 @@
 using System.Collections.Immutable;
 using NetTopologySuite.Geometries;
 using FendaVia.Em2s;
-using Lordetro.Application.Configuration.BuildingBlocks.VirtualMapEntities;
 
 namespace Lordetro.Em2s.Configuration.Services;
 

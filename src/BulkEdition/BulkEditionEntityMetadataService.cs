@@ -148,7 +148,7 @@ public class BulkEditionEntityMetadataService
     if (!this.configuration.Value.Views["TimeSeries".ToLowerInvariant()]
           .GroupBy<MassEditViewMetadata, string>((Func<MassEditViewMetadata, string>)(cc => cc.TypeName))
           .ToDictionary<IGrouping<string, MassEditViewMetadata>, string, PropertyMetadata[]>((Func<IGrouping<string, MassEditViewMetadata>, string>)(group => group.Key),
-            (Func<IGrouping<string, MassEditViewMetadata>, PropertyMetadata[]>)(group => group.First<MassEditViewMetadata>().ReferenceEntityAdditionalProperties.Select<string, PropertyMetadata>((Func<string, PropertyMetadata>)(propertyPath => typeMetadata.Properties.FirstOrDefault<PropertyMetadata>((Func<PropertyMetadata, bool>)(i => i.Name.Equals(propertyPath, StringComparison.InvariantCultureIgnoreCase)))).ToArray<PropertyMetadata>())))
+            (Func<IGrouping<string, MassEditViewMetadata>, PropertyMetadata[]>)(group => group.First<MassEditViewMetadata>().ReferenceEntityAdditionalProperties.Select<string, PropertyMetadata>((Func<string, PropertyMetadata>)(propertyPath => typeMetadata.Properties.FirstOrDefault<PropertyMetadata>((Func<PropertyMetadata, bool>)(i => i.Name.Equals(propertyPath, StringComparison.InvariantCultureIgnoreCase))))).ToArray<PropertyMetadata>()))
           .TryGetValue(typeMetadata.DataContractFullName, out PropertyMetadata[] propertyMetadataArray))
       return (IReadOnlyCollection<PropertyMetadata>)Array.Empty<PropertyMetadata>();
     this.additionalPropertiesByType[typeMetadata.DataContractFullName] = (IReadOnlyCollection<PropertyMetadata>)propertyMetadataArray;
@@ -291,7 +291,7 @@ public class BulkEditionEntityMetadataService
       // type information for that hierarchy applies. A missing reference becomes id null and name
       // null.
       EntityReference entityReference = instance != null ? dataMemberName.GetValue(instance) as EntityReference : (EntityReference)null;
-      return JsonSerializer.SerializeToElement<BulkEditionObjectValue>((BulkEditionObjectValue)new BulkEditionEntityReferenceValue(entityReference != null ? entityReference.Id : (long?)null, entityReference != null ? entityReference.Name : (string)null), JsonSerializerOptionsDefault);
+      return JsonSerializer.SerializeToElement<BulkEditionObjectValue>((BulkEditionObjectValue)new BulkEditionEntityReferenceValue(entityReference != null ? entityReference.Id : (Guid?)null, entityReference != null ? entityReference.Name : (string)null), JsonSerializerOptionsDefault);
     }), (Action<object, JsonElement>) ((instance, json) =>
     {
       if (member.ReadOnly)

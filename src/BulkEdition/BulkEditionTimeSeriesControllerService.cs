@@ -1,10 +1,8 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.Configuration.ModelDesigner;
 using FendaVia.Em2s.Core;
 using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.TimeSeries;
-using FendaVia.Em2s.Web.Models;
 using Lordetro.Em2s.Configuration.Common;
 using Lordetro.Em2s.Configuration.Services.BulkEdition.Models;
 using System.Collections.Concurrent;

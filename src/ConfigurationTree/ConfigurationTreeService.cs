@@ -1,4 +1,3 @@
-using Lordetro.Em2s.Configuration.Common.Dto;
 using Lordetro.Em2s.Configuration.Services.ConfigurationTree.Abstraction;
 using Lordetro.Em2s.Configuration.Services.ConfigurationTree.Serialization;
 using Microsoft.Extensions.DependencyInjection;
@@ -180,7 +179,7 @@ public class ConfigurationTreeService : IConfigurationTreeService
                 // Embedded parts of a found entity become read-only leaf children that cannot be
                 // deleted. They take their draggability from the found node.
                 var subNodes = this.GetEmbeddedEntityNodes(entity)
-                .Select(ee => entityNodeConverter.ToEntityNode(ee, isReadonly: true)
+                .Select(ee => entityNodeConverter.ToEntityNode(ee, isReadOnly: true)
                         .WithOwnerId(entity.Id)
                         .WithLoadOnDemandChildren(false)
                         .WithCanBeDeleted(false)

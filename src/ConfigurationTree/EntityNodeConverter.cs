@@ -5,7 +5,6 @@ namespace Lordetro.Em2s.Configuration.Services.ConfigurationTree;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Metadata;
 using System.Collections.Generic;
-using Lordetro.Em2s.Configuration.Common.Diagnostics;
 using Lordetro.Em2s.Application.Configurator;
 
 #endregion

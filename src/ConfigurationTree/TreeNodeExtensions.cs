@@ -3,7 +3,6 @@ namespace Lordetro.Em2s.Configuration.Services.ConfigurationTree;
 using System;
 using System.Linq;
 using FendaVia.Em2s;
-using FendaVia.Em2s.Core.Serialization;
 using Lordetro.Em2s.Configuration.Services.ConfigurationTree.Abstraction;
 
 /// <summary>

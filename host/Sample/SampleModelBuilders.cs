@@ -1,0 +1,24 @@
+// Stand-in for the platform's other modules: registers the sample model's form, hierarchy rules, icons and tree root.
+using Lordetro.Em2s.Configuration.Services;
+using Lordetro.Em2s.Configuration.Services.ConfigurationTree;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace FendaVia.Em2s.Sample;
+
+/// <summary>
+/// Registers the sample model's builders into the module's builder interfaces.
+/// </summary>
+public static class SampleModelBuilders
+{
+    /// <summary>
+    /// Adds the sample form builder and the sample configuration tree builder (hierarchy rules, icon classes, root node).
+    /// </summary>
+    public static IServiceCollection AddSampleModelBuilders(this IServiceCollection services)
+    {
+        ArgumentNullException.ThrowIfNull(services);
+
+        services.AddSingleton<IFormMetadataBuilder, SampleFormMetadataBuilder>();
+        services.AddSingleton<IConfigurationTreeServiceBuilder, SampleConfigurationTreeServiceBuilder>();
+        return services;
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for the platform: copies the persisted member values of one object onto another.
+namespace FendaVia.Em2s;
+
+/// <summary>
+/// Configuration copy helpers.
+/// </summary>
+public static class ConfigurationHelper
+{
+    /// <summary>
+    /// Copies every member carrying [DataMember] or [ConfigurationPersistable], the identifier
+    /// excepted, from the source onto the target (the target's type or a base of it).
+    /// </summary>
+    public static void ApplyDataMemberOrConfigurationPersistableValues(object target, object source)
+    {
+        ArgumentNullException.ThrowIfNull(target);
+        ArgumentNullException.ThrowIfNull(source);
+        var sourceType = source.GetType();
+        foreach (var property in ReflectionHelper.GetProperties(target.GetType()).Where(ConfigurationPersistableObjectVisitorContext.Instance.ShouldVisit))
+        {
+            if (property.Name == nameof(IObjectBase.Id) || property.DeclaringType is null || !property.DeclaringType.IsAssignableFrom(sourceType))
+            {
+                continue;
+            }
+
+            ReflectionHelper.CopyPropertyValue(property, source, target);
+        }
+
+        (target as EntityBase)?.LinkEmbeddedEntities();
+    }
+}

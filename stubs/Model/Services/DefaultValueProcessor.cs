@@ -1,0 +1,78 @@
+// Stand-in for the platform: applies [DefaultValue] attributes through reflection.
+using System.ComponentModel;
+using System.Globalization;
+using System.Reflection;
+using System.Runtime.Serialization;
+
+namespace FendaVia.Em2s.Configuration;
+
+/// <summary>
+/// Sets members carrying <see cref="DefaultValueAttribute"/>, converting the declared value to the
+/// member type; nested data contract objects already present are processed too.
+/// </summary>
+public sealed class DefaultValueProcessor : IDefaultValueProcessor
+{
+    /// <inheritdoc />
+    public void ApplyDefaultValues(object instance)
+    {
+        ArgumentNullException.ThrowIfNull(instance);
+        this.Apply(instance, new HashSet<object>(ReferenceEqualityComparer.Instance));
+    }
+
+    private static object? Convert(object? value, Type targetType)
+    {
+        var type = Nullable.GetUnderlyingType(targetType) ?? targetType;
+        if (value is null || type.IsInstanceOfType(value))
+        {
+            return value;
+        }
+
+        if (type.IsEnum)
+        {
+            return value is string text ? Enum.Parse(type, text) : Enum.ToObject(type, value);
+        }
+
+        if (type == typeof(TimeSpan) && value is string span)
+        {
+            return TimeSpan.Parse(span, CultureInfo.InvariantCulture);
+        }
+
+        if (type == typeof(Guid) && value is string guid)
+        {
+            return Guid.Parse(guid);
+        }
+
+        return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+    }
+
+    private void Apply(object instance, HashSet<object> visited)
+    {
+        if (!visited.Add(instance))
+        {
+            return;
+        }
+
+        foreach (var property in ReflectionHelper.GetProperties(instance.GetType()))
+        {
+            var attribute = property.GetCustomAttribute<DefaultValueAttribute>(true);
+            if (attribute is not null && property.SetMethod is not null)
+            {
+                property.SetValue(instance, Convert(attribute.Value, property.PropertyType));
+                continue;
+            }
+
+            if (property.GetMethod is null || property.PropertyType.IsValueType || property.PropertyType == typeof(string)
+                || property.GetCustomAttribute<DataMemberAttribute>(true) is null)
+            {
+                continue;
+            }
+
+            var value = property.GetValue(instance);
+            if (value is not null && value is not IEntityReference && value is not IEntityBase && value is not System.Collections.IEnumerable
+                && value.GetType().GetCustomAttribute<DataContractAttribute>(true) is not null)
+            {
+                this.Apply(value, visited);
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the platform: the kinds of validation messages.
+namespace FendaVia.Em2s;
+
+/// <summary>
+/// Kind of a validation message.
+/// </summary>
+public enum ObjectValidationErrorType
+{
+    /// <summary>The object is invalid.</summary>
+    Failure,
+
+    /// <summary>The object is valid but something deserves attention.</summary>
+    Warning,
+
+    /// <summary>Information only.</summary>
+    Information,
+}

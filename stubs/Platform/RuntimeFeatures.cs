@@ -1,0 +1,30 @@
+// Stand-in for the platform: the entry point of the platform features that modules register into.
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Lordetro.Em2s.Application.BuildingBlocks.Modularity;
+
+/// <summary>
+/// The platform features; each feature adds an extension method (Map, Configurator, Observability).
+/// </summary>
+public sealed class RuntimeFeatures
+{
+    /// <summary>
+    /// Creates the features over the host's services and configuration.
+    /// </summary>
+    public RuntimeFeatures(IServiceCollection services, IConfiguration configuration)
+    {
+        this.Services = services;
+        this.Configuration = configuration;
+    }
+
+    /// <summary>
+    /// The service collection the features register into.
+    /// </summary>
+    public IServiceCollection Services { get; }
+
+    /// <summary>
+    /// The host's configuration.
+    /// </summary>
+    public IConfiguration Configuration { get; }
+}

@@ -1,0 +1,317 @@
+// Stand-in for the platform's other modules: an asset connector data provider reading CSV rows.
+using System.Globalization;
+using System.Runtime.Serialization;
+using FendaVia.Em2s.Configuration;
+using FendaVia.Em2s.Metadata;
+using FendaVia.Em2s.TimeSeries;
+using Lordetro.Em2s;
+using Lordetro.Em2s.Application.AssetConnector;
+using Lordetro.Em2s.Asset.Abstractions.Services;
+using Lordetro.Em2s.Configuration.Services;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace FendaVia.Em2s.Sample;
+
+/// <summary>
+/// Reads asset rows from the uploaded file, or from <see cref="Rows"/> when no file is uploaded, and proposes
+/// the entities to add, update and delete.
+/// <para>
+/// Format: UTF-8 text, ';' separated, first line = column names (any order, case-insensitive), blank lines
+/// and lines starting with '#' skipped. Columns:
+/// <c>Action</c> (Add, Update or Delete), <c>Type</c> (Site or Station), <c>Id</c> (GUID; optional for Add),
+/// <c>Name</c>, <c>ParentId</c> (GUID, optional), <c>Code</c> (sites), <c>Latitude</c> and <c>Longitude</c>
+/// (stations, invariant culture). Example:
+/// <code>
+/// Action;Type;Id;Name;ParentId;Code;Latitude;Longitude
+/// Add;Site;;North site;;N1;;
+/// Add;Station;;Pump 1;;;45.76;4.83
+/// Update;Station;3f2b...;Pump 2;;;45.70;4.80
+/// Delete;;9c1e...;;;;;
+/// </code>
+/// </para>
+/// <para>
+/// An added site comes with its flow series (a <see cref="ScalarTimeSeries"/> child, also proposed for addition).
+/// Update rows start from the stored entity (current version) and change only the cells given. Unknown
+/// actions, types, unreadable GUIDs or coordinates are errors (the row is skipped and the result cannot be
+/// confirmed); ids unknown to the configuration are warnings (the row is skipped); every accepted row is
+/// logged as information.
+/// </para>
+/// </summary>
+[DataContract(Name = "SampleCsvAssetProvider", Namespace = SampleModelResources.DataContractNamespace)]
+[LocalizableDisplayName(typeof(SampleModelResources), nameof(SampleModelResources.SampleCsvAssetProvider))]
+public class SampleCsvAssetProvider : AssetConnectorProviderBase
+{
+    private const string ActionColumn = "Action";
+    private const string TypeColumn = "Type";
+    private const string IdColumn = "Id";
+    private const string NameColumn = "Name";
+    private const string ParentIdColumn = "ParentId";
+    private const string CodeColumn = "Code";
+    private const string LatitudeColumn = "Latitude";
+    private const string LongitudeColumn = "Longitude";
+
+    /// <summary>
+    /// Rows in the file format (header line first), read when the synchronization has no uploaded file.
+    /// </summary>
+    [DataMember]
+    [LocalizableDisplayName(typeof(SampleModelResources), nameof(SampleModelResources.Rows))]
+    public string? Rows { get; set; }
+
+    /// <inheritdoc />
+    public override Task<AssetProviderSynchronizationResult> SynchronizeAsync(AssetConnectorProviderContext context)
+    {
+        ArgumentNullException.ThrowIfNull(context);
+
+        var fields = new SampleAssetAdditionalFieldsProvider();
+        var result = new AssetProviderSynchronizationResult(fields);
+        var rows = context.AssetConnectorFileContent is { Length: > 0 } file
+            ? DelimitedAssetFile.Read(file)
+            : DelimitedAssetFile.Read(this.Rows ?? string.Empty);
+
+        if (rows.Count == 0)
+        {
+            result.Warnings.Add(new AssetSynchronizationLog(Severity.Warning, "There is no asset row to synchronize.", null));
+        }
+
+        var repositoriesFactory = context.ServiceProvider?.GetService<IConfigurationRepositoriesFactory>();
+        using var repository = repositoriesFactory?.CreateConfigurationRepositoryFromCurrentVersion();
+        if (repository is null && rows.Count > 0)
+        {
+            result.Warnings.Add(new AssetSynchronizationLog(Severity.Warning, "The configuration cannot be read: ids are not checked and updates are built from the rows only.", null));
+        }
+
+        foreach (var row in rows)
+        {
+            switch (row[ActionColumn]?.ToUpperInvariant())
+            {
+                case "ADD":
+                    Add(row, repository, result, fields);
+                    break;
+                case "UPDATE":
+                    Update(row, repository, result, fields);
+                    break;
+                case "DELETE":
+                    Delete(row, repository, result, fields);
+                    break;
+                default:
+                    Log(result.Errors, Severity.Error, row, $"Unknown action '{row[ActionColumn]}' (expected Add, Update or Delete).");
+                    break;
+            }
+        }
+
+        result.CanSynchronize = result.Errors.Count == 0
+            && result.AddedEntities.Count + result.UpdatedEntities.Count + result.DeletedEntities.Count > 0;
+        return Task.FromResult(result);
+    }
+
+    private static void Add(DelimitedAssetFileRow row, IConfigurationRepository? repository, AssetProviderSynchronizationResult result, SampleAssetAdditionalFieldsProvider fields)
+    {
+        var entity = CreateEntity(row[TypeColumn]);
+        if (entity is null)
+        {
+            Log(result.Errors, Severity.Error, row, $"Unknown type '{row[TypeColumn]}' (expected Site or Station).");
+            return;
+        }
+
+        if (!TryReadGuid(row, IdColumn, result, out var id) || !TryReadGuid(row, ParentIdColumn, result, out var parentId))
+        {
+            return;
+        }
+
+        var name = row[NameColumn];
+        if (name is null)
+        {
+            Log(result.Errors, Severity.Error, row, "An added entity needs a name.", id);
+            return;
+        }
+
+        if (id is not null && repository?.Get(id.Value) is { } existing)
+        {
+            Log(result.Errors, Severity.Error, row, $"An entity with id {id} exists already ('{existing.Name}'); use Update.", id, existing.Name);
+            return;
+        }
+
+        entity.Id = id ?? Guid.NewGuid();
+        entity.Name = name;
+        entity.ParentId = parentId;
+        if (!TryApplyValues(entity, row, result))
+        {
+            return;
+        }
+
+        result.AddedEntities.Add(entity);
+        fields.Register(entity.Id, row.LineNumber);
+        Log(result.Informations, Severity.Information, row, $"Add {entity.GetType().Name} '{entity.Name}'.", entity.Id, entity.Name);
+
+        if (entity is SampleSite site)
+        {
+            // A site's flow is a required reference: the series is proposed with the site, as its child.
+            var flow = new ScalarTimeSeries { Id = Guid.NewGuid(), Name = $"{site.Name} flow", ParentId = site.Id };
+            site.Flow = flow;
+            result.AddedEntities.Add(flow);
+            fields.Register(flow.Id, row.LineNumber);
+            Log(result.Informations, Severity.Information, row, $"Add the flow series of '{site.Name}'.", flow.Id, flow.Name);
+        }
+    }
+
+    private static void Update(DelimitedAssetFileRow row, IConfigurationRepository? repository, AssetProviderSynchronizationResult result, SampleAssetAdditionalFieldsProvider fields)
+    {
+        if (!TryReadGuid(row, IdColumn, result, out var id) || !TryReadGuid(row, ParentIdColumn, result, out var parentId))
+        {
+            return;
+        }
+
+        if (id is null)
+        {
+            Log(result.Errors, Severity.Error, row, "An update needs the id of the entity.");
+            return;
+        }
+
+        EntityBase? entity;
+        if (repository is not null)
+        {
+            // The repository hands out its own copy, so changing it proposes values without touching the store.
+            entity = repository.Get(id.Value) as EntityBase;
+            if (entity is null)
+            {
+                Log(result.Warnings, Severity.Warning, row, $"There is no entity with id {id}; the row is skipped.", id);
+                return;
+            }
+
+            if (row[TypeColumn] is { } typeName && CreateEntity(typeName)?.GetType() != entity.GetType())
+            {
+                Log(result.Errors, Severity.Error, row, $"The entity {id} is a {entity.GetType().Name}, not a '{typeName}'.", id, entity.Name);
+                return;
+            }
+        }
+        else
+        {
+            entity = CreateEntity(row[TypeColumn]);
+            if (entity is null)
+            {
+                Log(result.Errors, Severity.Error, row, $"Unknown type '{row[TypeColumn]}' (expected Site or Station).", id);
+                return;
+            }
+
+            entity.Id = id.Value;
+        }
+
+        entity.Name = row[NameColumn] ?? entity.Name;
+        entity.ParentId = parentId ?? entity.ParentId;
+        if (!TryApplyValues(entity, row, result))
+        {
+            return;
+        }
+
+        result.UpdatedEntities.Add(entity);
+        fields.Register(entity.Id, row.LineNumber);
+        Log(result.Informations, Severity.Information, row, $"Update {entity.GetType().Name} '{entity.Name}'.", entity.Id, entity.Name);
+    }
+
+    private static void Delete(DelimitedAssetFileRow row, IConfigurationRepository? repository, AssetProviderSynchronizationResult result, SampleAssetAdditionalFieldsProvider fields)
+    {
+        if (!TryReadGuid(row, IdColumn, result, out var id))
+        {
+            return;
+        }
+
+        if (id is null)
+        {
+            Log(result.Errors, Severity.Error, row, "A deletion needs the id of the entity.");
+            return;
+        }
+
+        var entity = repository?.Get(id.Value);
+        if (repository is not null && entity is null)
+        {
+            Log(result.Warnings, Severity.Warning, row, $"There is no entity with id {id}; the row is skipped.", id);
+            return;
+        }
+
+        result.DeletedEntities.Add(id.Value);
+        fields.Register(id.Value, row.LineNumber);
+        Log(result.Informations, Severity.Information, row, $"Delete '{entity?.Name ?? id.ToString()}'.", id, entity?.Name);
+    }
+
+    private static EntityBase? CreateEntity(string? typeName) => typeName?.ToUpperInvariant() switch
+    {
+        "SITE" => new SampleSite(),
+        "STATION" => new SampleStation(),
+        _ => null,
+    };
+
+    /// <summary>
+    /// Applies the type's own cells (site code, station coordinates); logs and returns false on an unreadable cell.
+    /// </summary>
+    private static bool TryApplyValues(EntityBase entity, DelimitedAssetFileRow row, AssetProviderSynchronizationResult result)
+    {
+        switch (entity)
+        {
+            case SampleSite site:
+                site.Code = row[CodeColumn] ?? site.Code;
+                if (site.Code is null)
+                {
+                    Log(result.Warnings, Severity.Warning, row, $"The site '{site.Name}' has no code: it will not validate until one is set.", site.Id, site.Name);
+                }
+
+                return true;
+
+            case SampleStation station:
+                var latitude = row[LatitudeColumn];
+                var longitude = row[LongitudeColumn];
+                if (latitude is null && longitude is null)
+                {
+                    if (station.Location is null)
+                    {
+                        Log(result.Warnings, Severity.Warning, row, $"The station '{station.Name}' has no coordinates: it is not shown on the map.", station.Id, station.Name);
+                    }
+
+                    return true;
+                }
+
+                if (!double.TryParse(latitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
+                    || !double.TryParse(longitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var lon)
+                    || lat is < -90 or > 90
+                    || lon is < -180 or > 180)
+                {
+                    Log(result.Errors, Severity.Error, row, $"Unreadable coordinates '{latitude}', '{longitude}' (latitude -90..90, longitude -180..180, '.' decimals).", station.Id, station.Name);
+                    return false;
+                }
+
+                station.Location = new Location(lat, lon);
+                return true;
+
+            default:
+                return true;
+        }
+    }
+
+    private static bool TryReadGuid(DelimitedAssetFileRow row, string column, AssetProviderSynchronizationResult result, out Guid? value)
+    {
+        value = null;
+        var text = row[column];
+        if (text is null)
+        {
+            return true;
+        }
+
+        if (Guid.TryParse(text, out var guid))
+        {
+            value = guid;
+            return true;
+        }
+
+        Log(result.Errors, Severity.Error, row, $"The {column} '{text}' is not a GUID.");
+        return false;
+    }
+
+    private static void Log(List<AssetSynchronizationLog> logs, Severity severity, DelimitedAssetFileRow row, string message, Guid? entityId = null, string? entityName = null)
+    {
+        logs.Add(new AssetSynchronizationLog(
+            severity,
+            FormattableString.Invariant($"Line {row.LineNumber}: {message}"),
+            entityId,
+            entityName,
+            SampleAssetAdditionalFieldsProvider.ForLine(row.LineNumber)));
+    }
+}
