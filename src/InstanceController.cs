@@ -87,10 +87,17 @@ public class InstanceController : ControllerBase
     /// </summary>
     [HttpPost("applyVersion/Wait")]
     [ServiceFilter(typeof(LicenseCheckerFilter))]
-    public LongRunningJobResults<ConfigurationVersionValidationResultsDto> WaitApplyVersion(LongRunningJob operation)
+    public ActionResult<LongRunningJobResults<ConfigurationVersionValidationResultsDto>> WaitApplyVersion(LongRunningJob operation)
     {
         ValidationHelper.IsNotNull(operation, nameof(operation));
 
-        return longRunningQueue.Wait<ConfigurationVersionValidationResultsDto>(operation.Id);
+        try
+        {
+            return longRunningQueue.Wait<ConfigurationVersionValidationResultsDto>(operation.Id);
+        }
+        catch (LongRunningOperationNotFoundException)
+        {
+            return NotFound(ConfigurationResources.OperationNotFound);
+        }
     }
 }

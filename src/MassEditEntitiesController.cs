@@ -155,6 +155,6 @@ public class MassEditEntitiesController : ControllerBase
     public ActionResult<ICollection<EntityDifferential>> GetCurrentUserConflicts()
     {
         // This uses the edition grant in addition to the read-only grant on the class.
-        return Ok(entitiesControllerService.GetCurrentUserConflicts());
+        return Content(entitiesControllerService.GetCurrentUserConflicts(), "application/json");
     }
 }

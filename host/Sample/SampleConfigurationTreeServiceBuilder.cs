@@ -7,7 +7,8 @@ namespace FendaVia.Em2s.Sample;
 
 /// <summary>
 /// Sites hold sites, stations, pipes (in a "Pipes" folder) and their time series. Each sample type gets an
-/// icon class, and the tree gets a "Sites" root listing the sites.
+/// icon class, and the tree gets a "Sites" root listing the sites, open to the
+/// <see cref="ConfiguratorRole"/> role.
 /// </summary>
 public sealed class SampleConfigurationTreeServiceBuilder : IConfigurationTreeServiceBuilder
 {
@@ -15,6 +16,11 @@ public sealed class SampleConfigurationTreeServiceBuilder : IConfigurationTreeSe
     /// The id of the "Sites" root node (fixed, so clients can address it across restarts).
     /// </summary>
     public static readonly Guid SitesRootNodeId = new("5a3c1f0e-6d2b-4c8e-9f71-2b0d7e4a9c11");
+
+    /// <summary>
+    /// The role the "Sites" root requires (the local user's role in host/appsettings.json, Em2s:LocalUser:Roles).
+    /// </summary>
+    public const string ConfiguratorRole = "Configurator";
 
     /// <inheritdoc />
     public void Configure(IConfigurationTreeService configurationTreeService)
@@ -37,6 +43,7 @@ public sealed class SampleConfigurationTreeServiceBuilder : IConfigurationTreeSe
             .WithEntityType(typeof(SampleSite))
             .WithIconCssClass("fa fa-industry")
             .WithLoadOnDemandChildren(true)
+            .WithAccessRequiredRoles(ConfiguratorRole)
             .Build());
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the platform's other modules: registers the sample model's form, hierarchy rules, icons and tree root.
+// Stand-in for the platform's other modules: registers the sample model's form, hierarchy rules, icons, tree root and mass-edit view.
 using Lordetro.Em2s.Configuration.Services;
 using Lordetro.Em2s.Configuration.Services.ConfigurationTree;
 using Microsoft.Extensions.DependencyInjection;
@@ -11,7 +11,8 @@ namespace FendaVia.Em2s.Sample;
 public static class SampleModelBuilders
 {
     /// <summary>
-    /// Adds the sample form builder and the sample configuration tree builder (hierarchy rules, icon classes, root node).
+    /// Adds the sample form builder, the sample configuration tree builder (hierarchy rules, icon classes, root node)
+    /// and the sample mass-edit builder (time-series view of the sites).
     /// </summary>
     public static IServiceCollection AddSampleModelBuilders(this IServiceCollection services)
     {
@@ -19,6 +20,7 @@ public static class SampleModelBuilders
 
         services.AddSingleton<IFormMetadataBuilder, SampleFormMetadataBuilder>();
         services.AddSingleton<IConfigurationTreeServiceBuilder, SampleConfigurationTreeServiceBuilder>();
+        services.AddTransient<IMassEditTableMetadataBuilder, SampleMassEditTableMetadataBuilder>();
         return services;
     }
 }

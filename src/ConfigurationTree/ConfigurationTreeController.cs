@@ -45,7 +45,7 @@ namespace Lordetro.Em2s.Configuration.Services.ConfigurationTree
         [HttpGet("roots")]
         public ActionResult<IEnumerable<TreeNodeDto>> GetRootNodes()
         {
-            var dto = TreeNodeTranslator.ToDto(configurationTreeService.GetRootNodes());
+            var dto = TreeNodeTranslator.ToDto(configurationTreeService.GetRootNodes(this.User.FindAll(System.Security.Claims.ClaimTypes.Role).Select(c => c.Value).ToArray()));
             return JsonContent(dto);
         }
 

@@ -6,9 +6,10 @@ namespace Lordetro.Em2s.Configuration.Services.Metrics;
 
 /// <summary>
 /// Metrics of the configuration tool, published by the meter <see cref="MeterName" />: how many version
-/// applications ran and how long each took, tagged with the user and the outcome.
+/// applications ran and how long each took, tagged with the user and the outcome. The meter comes from the
+/// container's <see cref="IMeterFactory" />, which disposes it with the container.
 /// </summary>
-public sealed class ConfigurationToolInstrumentation : IDisposable
+public sealed class ConfigurationToolInstrumentation
 {
     /// <summary>
     /// The name of the meter the instruments belong to.
@@ -22,9 +23,11 @@ public sealed class ConfigurationToolInstrumentation : IDisposable
     /// <summary>
     /// Initializes a new instance of the <see cref="ConfigurationToolInstrumentation" /> class.
     /// </summary>
-    public ConfigurationToolInstrumentation()
+    /// <param name="meterFactory">The container's meter factory (the meter belongs to the container that made it).</param>
+    public ConfigurationToolInstrumentation(IMeterFactory meterFactory)
     {
-        this.meter = new Meter(MeterName);
+        ArgumentNullException.ThrowIfNull(meterFactory);
+        this.meter = meterFactory.Create(MeterName);
         this.versionApplications = this.meter.CreateCounter<long>(
             "em2s.configuration_tool.version_applications",
             unit: "{application}",
@@ -55,11 +58,4 @@ public sealed class ConfigurationToolInstrumentation : IDisposable
         this.versionApplicationDuration.Record(milliseconds, tags);
     }
 
-    /// <summary>
-    /// Disposes the meter.
-    /// </summary>
-    public void Dispose()
-    {
-        this.meter.Dispose();
-    }
 }

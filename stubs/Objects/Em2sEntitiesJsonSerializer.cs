@@ -76,7 +76,7 @@ public class Em2sEntitiesJsonSerializer
             TypeNameHandling = typeNameHandling,
             SerializationBinder = new ModelSerializationBinder(this.modelMetadata),
             MetadataPropertyHandling = MetadataPropertyHandling.ReadAhead,
-            ContractResolver = new DefaultContractResolver
+            ContractResolver = new ModelContractResolver
             {
                 NamingStrategy = new CamelCaseNamingStrategy { OverrideSpecifiedNames = true, ProcessDictionaryKeys = false },
             },
@@ -88,5 +88,27 @@ public class Em2sEntitiesJsonSerializer
                 new StringEnumConverter(),
             },
         };
+    }
+
+    /// <summary>
+    /// Reads back DTOs that have no constructor Newtonsoft can call (only a non-public one, or
+    /// several public ones with parameters): like the data contract serializer, it creates them
+    /// uninitialized and sets their members.
+    /// </summary>
+    private sealed class ModelContractResolver : DefaultContractResolver
+    {
+        protected override JsonObjectContract CreateObjectContract(Type objectType)
+        {
+            var contract = base.CreateObjectContract(objectType);
+            var type = contract.CreatedType;
+            if (contract.DefaultCreator is null && contract.OverrideCreator is null && contract.CreatorParameters.Count == 0
+                && !type.IsAbstract && !type.IsInterface && !type.IsValueType)
+            {
+                contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+                contract.DefaultCreatorNonPublic = false;
+            }
+
+            return contract;
+        }
     }
 }

@@ -16,5 +16,6 @@ public class NoneDataConnectorSource : TimeSeriesSource<double>, IDataConnectorT
     /// </summary>
     [DataMember]
     [DisplayName("Default value")]
+    [DefaultValue(0d)]
     public double? DefaultValue { get; set; }
 }

@@ -38,7 +38,8 @@ public class ObjectCriteria
     public List<ObjectPropertyCriteria> Properties { get; } = new();
 
     /// <summary>
-    /// Gets or sets a value indicating whether mapping entities (attached entity mappings) are left out.
+    /// Gets or sets a value indicating whether mapping entities (attached entity mappings) are left out
+    /// (unless every searched type is a mapping type).
     /// </summary>
     public bool IgnoreMappingEntities { get; set; }
 

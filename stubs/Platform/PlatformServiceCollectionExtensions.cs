@@ -1,6 +1,7 @@
 // Stand-in for the platform: registers the stand-in platform services the module runs on.
 using Lordetro.Em2s.Application.Authorization;
 using Lordetro.Em2s.Application.BuildingBlocks;
+using Microsoft.AspNetCore.Authentication;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
@@ -14,7 +15,8 @@ namespace Lordetro.Em2s.Application.BuildingBlocks.Modularity;
 public static partial class PlatformServiceCollectionExtensions
 {
     /// <summary>
-    /// Registers the platform services: configuration, logging, cache, feature flags, authorization,
+    /// Registers the platform services: configuration, logging, cache, feature flags, the local user's
+    /// sign-in (its roles) and authorization,
     /// licence, then each area's stand-ins (model, objects, store, map and assets).
     /// </summary>
     public static IServiceCollection AddEm2sPlatform(this IServiceCollection services, IConfiguration configuration)
@@ -28,6 +30,8 @@ public static partial class PlatformServiceCollectionExtensions
         services.AddFeatureManagement(configuration);
 
         services.TryAddSingleton<IAuthorizationChecker, LocalUserAuthorizationChecker>();
+        services.AddAuthentication(LocalUserAuthenticationHandler.SchemeName)
+            .AddScheme<AuthenticationSchemeOptions, LocalUserAuthenticationHandler>(LocalUserAuthenticationHandler.SchemeName, null);
         services.TryAddSingleton<PlatformLicenseSource>();
         services.TryAddTransient<LicenseCheckerFilter>();
 

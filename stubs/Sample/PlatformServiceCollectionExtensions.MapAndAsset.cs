@@ -13,7 +13,7 @@ namespace Lordetro.Em2s.Application.BuildingBlocks.Modularity;
 public static partial class PlatformServiceCollectionExtensions
 {
     /// <summary>
-    /// Registers the asset data provider base and the sample model (site, station, pipe, CSV asset provider)
+    /// Registers the asset data provider base and the sample model (site, station and its operator, pipe, CSV asset provider)
     /// into the model metadata. The map and asset abstractions themselves hold no services.
     /// </summary>
     static partial void AddMapAndAssetStandIns(IServiceCollection services, IConfiguration configuration)
@@ -21,7 +21,7 @@ public static partial class PlatformServiceCollectionExtensions
         foreach (var modelType in new[]
                  {
                      typeof(AssetConnectorProviderBase),
-                     typeof(SampleSite), typeof(SampleStation), typeof(SamplePipe), typeof(SampleCsvAssetProvider),
+                     typeof(SampleSite), typeof(SampleStation), typeof(SampleStationOperator), typeof(SamplePipe), typeof(SampleCsvAssetProvider),
                  })
         {
             services.AddSingleton(new ModelTypeRegistration(modelType));

@@ -20,13 +20,14 @@ namespace FendaVia.Em2s.Sample;
 /// and lines starting with '#' skipped. Columns:
 /// <c>Action</c> (Add, Update or Delete), <c>Type</c> (Site or Station), <c>Id</c> (GUID; optional for Add),
 /// <c>Name</c>, <c>ParentId</c> (GUID, optional), <c>Code</c> (sites), <c>Latitude</c> and <c>Longitude</c>
-/// (stations, invariant culture). Example:
+/// (stations, invariant culture), and the optional <c>Operator</c> column (stations: the attached
+/// <see cref="SampleStationOperator"/>). Example:
 /// <code>
-/// Action;Type;Id;Name;ParentId;Code;Latitude;Longitude
-/// Add;Site;;North site;;N1;;
-/// Add;Station;;Pump 1;;;45.76;4.83
-/// Update;Station;3f2b...;Pump 2;;;45.70;4.80
-/// Delete;;9c1e...;;;;;
+/// Action;Type;Id;Name;ParentId;Code;Latitude;Longitude;Operator
+/// Add;Site;;North site;;N1;;;
+/// Add;Station;;Pump 1;;;45.76;4.83;Water Co
+/// Update;Station;3f2b...;Pump 2;;;45.70;4.80;
+/// Delete;;9c1e...;;;;;;
 /// </code>
 /// </para>
 /// <para>
@@ -49,6 +50,7 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
     private const string CodeColumn = "Code";
     private const string LatitudeColumn = "Latitude";
     private const string LongitudeColumn = "Longitude";
+    private const string OperatorColumn = "Operator";
 
     /// <summary>
     /// Rows in the file format (header line first), read when the synchronization has no uploaded file.
@@ -73,7 +75,9 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
             result.Warnings.Add(new AssetSynchronizationLog(Severity.Warning, "There is no asset row to synchronize.", null));
         }
 
-        var repositoriesFactory = context.ServiceProvider?.GetService<IConfigurationRepositoriesFactory>();
+        // The repositories belong to a scope: the provider opens its own on the services it is handed.
+        using var scope = context.ServiceProvider?.CreateScope();
+        var repositoriesFactory = scope?.ServiceProvider.GetService<IConfigurationRepositoriesFactory>();
         using var repository = repositoriesFactory?.CreateConfigurationRepositoryFromCurrentVersion();
         if (repository is null && rows.Count > 0)
         {
@@ -241,7 +245,7 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
     };
 
     /// <summary>
-    /// Applies the type's own cells (site code, station coordinates); logs and returns false on an unreadable cell.
+    /// Applies the type's own cells (site code, station coordinates and operator); logs and returns false on an unreadable cell.
     /// </summary>
     private static bool TryApplyValues(EntityBase entity, DelimitedAssetFileRow row, AssetProviderSynchronizationResult result)
     {
@@ -257,6 +261,19 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
                 return true;
 
             case SampleStation station:
+                if (row[OperatorColumn] is { } operatorName)
+                {
+                    // The operator is attached to the station: an existing attachment is changed in place.
+                    if (station.TryGetAttachedProperty(typeof(SampleStationOperator), out var attached))
+                    {
+                        ((SampleStationOperator)attached!).Operator = operatorName;
+                    }
+                    else
+                    {
+                        station.AttachedProperties.Add(new SampleStationOperator { Operator = operatorName });
+                    }
+                }
+
                 var latitude = row[LatitudeColumn];
                 var longitude = row[LongitudeColumn];
                 if (latitude is null && longitude is null)

@@ -42,6 +42,12 @@ public static class SampleModelResources
     /// <summary>Display name of the entities a pipe feeds.</summary>
     public static string NextEntities => "Feeds";
 
+    /// <summary>Display name of <see cref="SampleStationOperator"/>.</summary>
+    public static string SampleStationOperator => "Station operator";
+
+    /// <summary>Display name of the operator of a station.</summary>
+    public static string Operator => "Operator";
+
     /// <summary>Display name of the rows configured on the CSV provider.</summary>
     public static string Rows => "Rows (used when no file is uploaded)";
 }

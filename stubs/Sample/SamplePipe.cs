@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Core.Connectors;
 using FendaVia.Em2s.Metadata;
+using Microsoft.Extensions.DependencyInjection;
 using NetTopologySuite.Geometries;
 
 namespace FendaVia.Em2s.Sample;
@@ -10,7 +11,7 @@ namespace FendaVia.Em2s.Sample;
 /// <summary>
 /// A pipe: a line from the entities it comes from to the entities it feeds. The connections are kept
 /// as entity references (data members), read through <see cref="PreviousEntities"/> and <see cref="NextEntities"/>;
-/// a reference read back from the store without its instance is looked up in the current version through
+/// a reference read back from the store without its instance is looked up in the pipe's version through
 /// <see cref="EntityBase.ServiceProvider"/>, when the store has set it.
 /// </summary>
 [DataContract(Name = "SamplePipe", Namespace = SampleModelResources.DataContractNamespace)]
@@ -61,12 +62,17 @@ public class SamplePipe : EntityBase, IEdgeEntity
 
     private EntityBase? FindStoredEntity(Guid id)
     {
-        if (this.ServiceProvider?.TryGetService(typeof(IConfigurationRepositoriesFactory)) is not IConfigurationRepositoriesFactory repositoriesFactory)
+        // Looked up in the version the pipe was read from (the current one when unknown), in a scope of its own.
+        return this.ServiceProvider?.RunUnderServiceScope<IServiceProvider, EntityBase?>(services =>
         {
-            return null;
-        }
-
-        using var repository = repositoriesFactory.CreateConfigurationRepositoryFromCurrentVersion();
-        return repository.Get(id) as EntityBase;
+            var repositoriesFactory = services.GetRequiredService<IConfigurationRepositoriesFactory>();
+            var version = this.VersionId is { } versionId
+                ? services.GetRequiredService<IConfigurationVersionManager>().Get(new ConfigurationVersionCriteria { VersionId = versionId }).SingleOrDefault()
+                : null;
+            using var repository = version is null
+                ? repositoriesFactory.CreateConfigurationRepositoryFromCurrentVersion()
+                : repositoriesFactory.CreateConfigurationRepository(version);
+            return repository.Get(id) as EntityBase;
+        });
     }
 }

@@ -26,6 +26,7 @@ public class SampleSite : EntityBase
     /// The site code (required: a site without code does not validate).
     /// </summary>
     [DataMember]
+    [ConfigurationPersistable]
     [Required]
     [LocalizableDisplayName(typeof(SampleModelResources), nameof(SampleModelResources.Code))]
     public string? Code { get; set; }
@@ -44,6 +45,7 @@ public class SampleSite : EntityBase
     /// The stored reference behind <see cref="Flow"/> (data member "Flow", required).
     /// </summary>
     [DataMember(Name = "Flow")]
+    [ConfigurationPersistable]
     [EntityReferenceRequired]
     [LocalizableDisplayName(typeof(SampleModelResources), nameof(SampleModelResources.Flow))]
     private EntityReference<ScalarTimeSeries> FlowReference { get; set; }

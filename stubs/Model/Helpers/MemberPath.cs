@@ -6,7 +6,9 @@ namespace FendaVia.Em2s;
 
 /// <summary>
 /// A path of properties (CLR or data member names), with optional list indexes, checked against a
-/// root type; reads and writes the value at its end.
+/// root type; reads and writes the value at its end. A member missing from a type that derived types
+/// may extend (e.g. the abstract item type of "AttachedProperties[0].Operator") is looked up on the
+/// value met at run time.
 /// </summary>
 public sealed class MemberPath
 {
@@ -29,7 +31,8 @@ public sealed class MemberPath
     public Type MemberType => this.segments[^1].ValueType;
 
     /// <summary>
-    /// Parses a path against a root type; throws <see cref="ArgumentException"/> when a member is missing.
+    /// Parses a path against a root type; throws <see cref="ArgumentException"/> when a member is missing
+    /// from a sealed or value type (no derived type can carry it).
     /// </summary>
     public static MemberPath FromString(string path, Type rootType)
     {
@@ -48,10 +51,15 @@ public sealed class MemberPath
                 index = int.Parse(part[(bracket + 1)..part.IndexOf(']', bracket)], System.Globalization.CultureInfo.InvariantCulture);
             }
 
-            var property = FindProperty(currentType, name)
-                ?? throw new ArgumentException($"'{name}' is not a member of {currentType.FullName} (path '{path}').", nameof(path));
-            var valueType = index is null ? property.PropertyType : GetItemType(property.PropertyType);
-            segments.Add(new Segment(property, index, valueType));
+            var property = FindProperty(currentType, name);
+            if (property is null && (currentType.IsSealed || currentType.IsValueType))
+            {
+                throw new ArgumentException($"'{name}' is not a member of {currentType.FullName} (path '{path}').", nameof(path));
+            }
+
+            // A member only derived types carry is resolved on the value met at run time.
+            var valueType = property is null ? typeof(object) : index is null ? property.PropertyType : GetItemType(property.PropertyType);
+            segments.Add(new Segment(name, property, index, valueType));
             currentType = valueType;
         }
 
@@ -87,7 +95,7 @@ public sealed class MemberPath
         for (var i = 0; i < this.segments.Count - 1; i++)
         {
             current = this.segments[i].Read(current)
-                ?? throw new InvalidOperationException($"'{this.segments[i].Property.Name}' is null on the path '{this.Path}'.");
+                ?? throw new InvalidOperationException($"'{this.segments[i].Name}' is null on the path '{this.Path}'.");
         }
 
         this.segments[^1].Write(current, value);
@@ -117,11 +125,11 @@ public sealed class MemberPath
         return enumerable?.GetGenericArguments()[0] ?? typeof(object);
     }
 
-    private sealed record Segment(PropertyInfo Property, int? Index, Type ValueType)
+    private sealed record Segment(string Name, PropertyInfo? Property, int? Index, Type ValueType)
     {
         public object? Read(object owner)
         {
-            var value = this.Property.GetValue(owner);
+            var value = this.GetProperty(owner).GetValue(owner);
             if (this.Index is null || value is null)
             {
                 return value;
@@ -132,18 +140,23 @@ public sealed class MemberPath
 
         public void Write(object owner, object? value)
         {
+            var property = this.GetProperty(owner);
             if (this.Index is null)
             {
-                this.Property.SetValue(owner, value);
+                property.SetValue(owner, value);
                 return;
             }
 
-            if (this.Property.GetValue(owner) is not IList list)
+            if (property.GetValue(owner) is not IList list)
             {
-                throw new InvalidOperationException($"'{this.Property.Name}' is not a list.");
+                throw new InvalidOperationException($"'{this.Name}' is not a list.");
             }
 
             list[this.Index.Value] = value;
         }
+
+        private PropertyInfo GetProperty(object owner) => this.Property
+            ?? FindProperty(owner.GetType(), this.Name)
+            ?? throw new InvalidOperationException($"'{this.Name}' is not a member of {owner.GetType().FullName}.");
     }
 }

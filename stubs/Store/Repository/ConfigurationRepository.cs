@@ -332,7 +332,9 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
             return false;
         }
 
-        if (criteria.IgnoreMappingEntities && entity is AttachedEntityMapping)
+        // Mapping entities are left out of broader searches; a search for mapping types only still gets them.
+        if (criteria.IgnoreMappingEntities && entity is AttachedEntityMapping
+            && !(criteria.Types.Count > 0 && criteria.Types.All(t => typeof(AttachedEntityMapping).IsAssignableFrom(t))))
         {
             return false;
         }

@@ -7,7 +7,7 @@ namespace FendaVia.Em2s.Configuration;
 
 /// <summary>
 /// Deep copies through a Newtonsoft.Json round trip with type names: the persisted members
-/// (<c>[DataMember]</c> on data contracts) are copied, the concrete types are kept, and embedded
+/// (<c>[DataMember]</c> on data contracts) are copied, the concrete types are kept, geometries go as WKT, and embedded
 /// instances of entity references are always copied (whatever the serialization settings say).
 /// </summary>
 internal static class EntitySnapshots
@@ -20,6 +20,7 @@ internal static class EntitySnapshots
         ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
         NullValueHandling = NullValueHandling.Include,
         ContractResolver = new SnapshotContractResolver(),
+        Converters = { new Lordetro.Em2s.Configuration.Common.GeometryJsonConverter(new FendaVia.Em2s.Geography.WktTextGeometryServices()) },
     };
 
     /// <summary>

@@ -1,0 +1,265 @@
+using System.Globalization;
+using System.Text.Json;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Sample;
+using FendaVia.Em2s.TimeSeries;
+using Lordetro.Em2s.Configuration.Common;
+using Lordetro.Em2s.Configuration.Services;
+using Lordetro.Em2s.Configuration.Services.BulkEdition;
+using Lordetro.Em2s.Configuration.Services.BulkEdition.Models;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+
+namespace Lordetro.Em2s.Configuration.Tests;
+
+/// <summary>
+/// Mass import (jobs 39-40) and time-series bulk edition (jobs 41-43), through the controllers the host builds.
+/// </summary>
+public class ImportBulkEditionTests
+{
+    private const string Site = "http://schemas.fendavia.com/em2s/sample/1.0.0/SampleSite";
+    private const string Series = "http://schemas.fendavia.com/em2s/1.0.0/ScalarTimeSeries";
+    private const string NoneSource = "http://schemas.fendavia.com/em2s/1.0.0/NoneDataConnectorSource";
+    private const string Csv = "Name,Code,Description\nS1,C1,d1\n\"S,2\",C2,\"say \"\"hi\"\"\"\nS3,,d3\n";
+
+    [Fact]
+    public void MappingConfigurationListsTheHeaderColumnsAndTheTemplateFields()
+    {
+        using var env = new Env();
+
+        var mapping = env.GetMapping(env.ImportTemplate());
+
+        Assert.Equal(new[] { "Name", "Code", "Description" }, mapping.Columns.Select(c => c.Name));
+        Assert.Equal(new[] { 0, 1, 2 }, mapping.Columns.Select(c => c.Index));
+        Assert.Equal(new[] { "Code", "Description", "Mnemonic", "Name" }, mapping.Mapping.Select(m => m.PropertyName).Order());
+        Assert.All(mapping.Mapping, m => Assert.True(m.IsInput));
+    }
+
+    [Theory]
+    [InlineData(true, 3)]
+    [InlineData(false, 0)]
+    public void ImportBuildsOneEntityARowReportsFailuresAndSavesOnlyWhenAsked(bool persists, int stored)
+    {
+        using var env = new Env();
+        var template = env.ImportTemplate();
+        var mapping = env.GetMapping(template);
+        foreach (var field in mapping.Mapping)
+        {
+            field.MappedColumn = mapping.Columns.FirstOrDefault(c => c.Name == field.PropertyName);
+        }
+
+        // A harmless mistake: a field naming no property of the site is skipped.
+        var unknown = new MassImportEntityFieldMapping(env.SiteProperty("Name")) { PropertyName = "Nope", IsInput = true, MappedColumn = mapping.Columns[1] };
+        mapping = new MassImportMappingConfiguration(mapping.Columns, mapping.Mapping.Append(unknown).ToArray());
+        var body = env.Serializer.WriteJson(new MassImportRequest { Entity = template, StringContent = Csv, Mapping = mapping });
+
+        var result = JObject.Parse(Content(env.Get<MassImportController>().ImportEntities(persists, body).Result));
+
+        var sites = env.Serializer.ReadJson<SampleSite[]>(result["addedEntities"]!.ToString());
+        Assert.Equal(new[] { "S1", "S,2", "S3" }, sites.Select(s => s.Name));
+        Assert.Equal(new[] { "C1", "C2", null }, sites.Select(s => s.Code));
+        Assert.Equal(new[] { "d1", "say \"hi\"", "d3" }, sites.Select(s => s.Description));
+        Assert.Equal(new[] { "The Code field is required." }, result["errors"]!.ToObject<string[]>());
+        Assert.Equal(stored, env.Stored<SampleSite>().Length);
+    }
+
+    [Fact]
+    public async Task MetadataListsTheParentTypesAndTheColumnsOfEachSeriesAndSourceType()
+    {
+        using var env = new Env();
+
+        var metadata = await env.Get<BulkEditionTimeSeriesController>().GetMetadataAsync(default);
+
+        Assert.Equal(new[] { Site }, metadata.ParentTypes);
+        Assert.Contains(Series, metadata.MetadataByTypeName.Keys);
+        Assert.Equal("defaultValue", Assert.Single(metadata.MetadataByTypeName[NoneSource]).MemberName);
+    }
+
+    [Fact]
+    public async Task QueryGivesARowPerReferenceSlotBelowTheNode()
+    {
+        using var env = new Env();
+        var a = env.CreateSite("Site A");
+        env.CreateSite("Site B");
+        var c = env.CreateSite("Site C", a.Id);
+
+        var all = await env.Find();
+        var belowA = await env.Find(a.Id);
+
+        Assert.Equal(new[] { "Site A", "Site B", "Site C" }, all.Select(r => r.ReferenceMetadata.EntityName));
+        Assert.Equal(3, all.Select(r => r.Id).OfType<Guid>().Distinct().Count());
+        Assert.All(all, r => Assert.Equal(r.ReferenceMetadata.EntityId, r.Parent.Value));
+        Assert.All(all, r => Assert.Equal((SampleMassEditTableMetadataBuilder.FlowDisplayName, "Flow", "Code"), (r.ReferenceMetadata.PropertyName, r.ReferenceMetadata.PropertyPath, r.ReferenceEntityAdditionalProperties.Single().PropertyPath)));
+        Assert.Equal(c.Id, Assert.Single(belowA).ReferenceMetadata.EntityId);
+    }
+
+    [Fact]
+    public async Task SaveUpdatesDetachesAndDeletesSeries()
+    {
+        using var env = new Env();
+        env.CreateSite("Site A");
+        env.CreateSite("Site B");
+        env.CreateSite("Site C");
+        var rows = await env.Find();
+        var source = new Dictionary<string, JsonElement> { ["defaultValue"] = JsonSerializer.SerializeToElement(4.5) };
+
+        await env.Get<BulkEditionTimeSeriesController>().SaveAsync(new BulkEditionTimeSeriesSaveRequest
+        {
+            TimeSeriesTypeName = Series,
+            Updated = new[] { rows[0] with { Name = "Flow A2", SourceType = NoneSource, Source = source } },
+            Detached = new[] { Key(rows[1]) },
+            Deleted = new[] { Key(rows[2]) },
+        }, default);
+
+        var after = await env.Find();
+        Assert.Equal(("Flow A2", NoneSource, 4.5), (after[0].Name, after[0].SourceType, after[0].Source["defaultValue"].GetDouble()));
+        Assert.Null(after[1].Id);
+        Assert.Contains(after, r => r.Id == rows[1].Id && r.ReferenceMetadata is null);
+        Assert.DoesNotContain(env.Stored<ScalarTimeSeries>(), s => s.Id == rows[2].Id);
+    }
+
+    [Fact]
+    public async Task SaveFillsDetachedSlotsWithNewSeriesSavedWithTheirParents()
+    {
+        using var env = new Env();
+        env.CreateSite("Site A");
+        env.CreateSite("Site B");
+        var rows = await env.Find();
+
+        await env.Get<BulkEditionTimeSeriesController>().SaveAsync(new BulkEditionTimeSeriesSaveRequest
+        {
+            TimeSeriesTypeName = Series,
+            Detached = rows.Select(Key).ToArray(),
+            Updated = new[] { NewSeries(rows[0], "New A"), NewSeries(rows[1], null) },
+        }, default);
+
+        var after = await env.Find();
+        var slotted = after.Where(r => r.ReferenceMetadata is not null).ToArray();
+        Assert.Equal(new[] { "New A", "Flow" }, slotted.Select(r => r.Name));
+        Assert.All(slotted, r => Assert.Equal(r.ReferenceMetadata.EntityId, r.Parent.Value));
+        Assert.Equal(rows.Select(r => r.Id).Order(), after.Where(r => r.ReferenceMetadata is null).Select(r => r.Id).Order());
+        Assert.Equal(4, env.Stored<ScalarTimeSeries>().Length);
+    }
+
+    [Fact]
+    public async Task SaveDeletesBeforeItUpsertsSoAnEmbeddedSeriesCanBeReplacedInOneRequest()
+    {
+        using var env = new Env();
+        var siteId = Guid.NewGuid();
+        var embeddedId = Guid.NewGuid();
+        env.Get<EntitiesController>().SaveEntities($$$$"""[{"$type":"{{{{Site}}}}","id":"{{{{siteId}}}}","name":"Site E","code":"E","flow":{"isEmbedded":true,"instance":{"id":"{{{{embeddedId}}}}","name":"Old"}}}]""");
+        var row = Assert.Single(await env.Find());
+        Assert.Equal((embeddedId, true), (row.Id!.Value, row.ReferenceMetadata.IsEmbedded));
+
+        await env.Get<BulkEditionTimeSeriesController>().SaveAsync(new BulkEditionTimeSeriesSaveRequest
+        {
+            TimeSeriesTypeName = Series,
+            Deleted = new[] { Key(row) },
+            Updated = new[] { NewSeries(row, "New") },
+        }, default);
+
+        var replaced = Assert.Single(await env.Find());
+        Assert.Equal(("New", true), (replaced.Name, replaced.ReferenceMetadata.IsEmbedded));
+        Assert.NotEqual(embeddedId, replaced.Id);
+    }
+
+    [Fact]
+    public async Task SaveNamingAnUnknownSeriesTypeIsRefusedAndChangesNothing()
+    {
+        using var env = new Env();
+        env.CreateSite("Site A");
+        env.CreateSite("Site B");
+        var rows = await env.Find();
+
+        await Assert.ThrowsAsync<ArgumentException>(() => env.Get<BulkEditionTimeSeriesController>().SaveAsync(new BulkEditionTimeSeriesSaveRequest
+        {
+            TimeSeriesTypeName = "http://schemas.fendavia.com/em2s/1.0.0/Unknown",
+            Deleted = rows.Select(Key).ToArray(),
+        }, default));
+        Assert.Equal(rows.Select(r => r.Id), (await env.Find()).Select(r => r.Id));
+    }
+
+    [Theory]
+    [InlineData("a,\"b,c\",d", ",", "|", new[] { "a", "b,c", "d" })]
+    [InlineData("\"say \"\"hi\"\"\";x", ";", "|", new[] { "say \"hi\"", "x" })]
+    [InlineData("a;b,c", "", ";", new[] { "a", "b,c" })]
+    public void CsvReaderSplitsOnTheDelimiterOrTheCultureListSeparatorOutsideQuotes(string line, string delimiter, string listSeparator, string[] expected)
+    {
+        var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        culture.TextInfo.ListSeparator = listSeparator;
+        var previous = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = culture;
+        try
+        {
+            Assert.Equal(expected, Assert.Single(new CsvReader(new StringReader(line), delimiter).ReadToEnd()));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = previous;
+        }
+    }
+
+    private static BulkEditionTimeSeriesRowKey Key(BulkEditionTimeSeriesRow row) => new() { Id = row.Id!.Value, ReferenceMetadata = row.ReferenceMetadata };
+
+    private static BulkEditionTimeSeriesRow NewSeries(BulkEditionTimeSeriesRow slot, string? name)
+        => slot with { Id = null, Name = name, Parent = new(null, null), Quantity = new(null, null) };
+
+    private static string Content(IActionResult? result) => Assert.IsType<ContentResult>(result).Content!;
+
+    /// <summary>
+    /// The host's provider, a scope and an open configuration version.
+    /// </summary>
+    private sealed class Env : IDisposable
+    {
+        private readonly ServiceProvider provider = TestHost.Build();
+        private readonly IServiceScope scope;
+
+        public Env()
+        {
+            this.scope = this.provider.CreateScope();
+            this.Get<VersionsController>().CreateNewVersion("v1", "test");
+            this.Serializer = this.Get<Em2sEntitiesJsonSerializer>();
+        }
+
+        public Em2sEntitiesJsonSerializer Serializer { get; }
+
+        public T Get<T>() where T : notnull => this.scope.ServiceProvider.GetRequiredService<T>();
+
+        public SampleSite CreateSite(string name, Guid? parentId = null)
+            => (SampleSite)this.Serializer.ReadJson<EntityBase>(Content(this.Get<EntitiesController>().CreateObject(
+                new CreateObjectInfo { DataContractFullName = Site, EntityName = name, ParentId = parentId, SaveEntityAfterCreate = true }).Result));
+
+        /// <summary>
+        /// A site template whose flow points at a stored series, so only the code can fail validation.
+        /// </summary>
+        public SampleSite ImportTemplate()
+        {
+            var flow = this.Serializer.ReadJson<EntityBase>(Content(this.Get<EntitiesController>().CreateObject(
+                new CreateObjectInfo { DataContractFullName = Series, EntityName = "flow", SaveEntityAfterCreate = true }).Result));
+            return this.Serializer.ReadJson<SampleSite>($$$"""{"name":"template","flow":{"id":"{{{flow.Id}}}"}}""");
+        }
+
+        public MassImportMappingConfiguration GetMapping(SampleSite template)
+        {
+            var body = this.Serializer.WriteJson(new MassImportRequest { Entity = template, StringContent = Csv });
+            return this.Serializer.ReadJson<MassImportMappingConfiguration>(Content(this.Get<MassImportController>().GetImportConfiguration(body).Result));
+        }
+
+        public FendaVia.Em2s.Metadata.PropertyMetadata SiteProperty(string name)
+            => this.Get<FendaVia.Em2s.Metadata.IModelMetadata>().GetTypeMetadata(typeof(SampleSite))!.Properties.Single(p => p.Name == name);
+
+        public T[] Stored<T>() where T : EntityBase
+            => this.Get<IEntityRepository>().GetEntitiesFromRepository(new EntityCriteria { Types = { typeof(T) } }).OfType<T>().ToArray();
+
+        public async Task<BulkEditionTimeSeriesRow[]> Find(Guid? node = null)
+            => (await this.Get<BulkEditionTimeSeriesController>().FindAsync(new BulkEditionTimeSeriesFindRequest { ParentTypeName = Site, TimeSeriesTypeName = Series, HierarchyNodeId = node }, default))
+                .Rows.OrderBy(r => r.ReferenceMetadata is null).ThenBy(r => r.ReferenceMetadata?.EntityName).ThenBy(r => r.Name, StringComparer.Ordinal).ToArray();
+
+        public void Dispose()
+        {
+            this.scope.Dispose();
+            this.provider.Dispose();
+        }
+    }
+}

@@ -1,0 +1,341 @@
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Security.Claims;
+using FendaVia.Em2s;
+using FendaVia.Em2s.Metadata;
+using FendaVia.Em2s.Sample;
+using FendaVia.Em2s.TimeSeries;
+using Lordetro.Em2s.Configuration.Host;
+using Lordetro.Em2s.Configuration.Services;
+using Lordetro.Em2s.Configuration.Services.ConfigurationTree;
+using Lordetro.Em2s.Configuration.Services.PublicConfiguration;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+
+namespace Lordetro.Em2s.Configuration.Tests;
+
+/// <summary>
+/// Jobs 23-27 and 44: client settings, configuration tree, public configuration API and formula parsing.
+/// </summary>
+public class SettingsTreeApiTests
+{
+    private const string Sample = "http://schemas.fendavia.com/em2s/sample/1.0.0/";
+    private const string ScalarTimeSeriesContract = "http://schemas.fendavia.com/em2s/1.0.0/ScalarTimeSeries";
+
+    [Fact]
+    public async Task SettingsCarryMetadataFormsRulesMassEditAndFlags()
+    {
+        using var provider = TestHost.Build(new Dictionary<string, string?> { ["MultiUserConfiguration:Enabled"] = "true" });
+        using var scope = provider.CreateScope();
+
+        var settings = await scope.ServiceProvider.GetRequiredService<ConfigurationSettingsController>().GetSettings();
+
+        var site = Assert.Single(settings.MetaData.OfType<ClientTypeMetadataBase>(), t => t.TypeName == Sample + "SampleSite");
+        Assert.Contains(site.Members, m => m.Name == "code");
+        var form = Assert.Single(settings.FormMetada, f => f.TypeName == Sample + "SampleSite");
+        Assert.Contains(form.Items.OfType<ClientFormMetadataField>(), f => f.Name == "code" && f.IsRequired);
+        Assert.Contains(form.Items.OfType<ClientFormMetadataField>(), f => f.Name == "flow" && f.IsReadonly);
+        var rule = Assert.Single(settings.FormHierarchyMetadata);
+        Assert.Equal([Sample + "SampleSite", Sample + "SampleStation", Sample + "SamplePipe", ScalarTimeSeriesContract], rule.AllowedChildrenTypes);
+        Assert.Contains(settings.MassEditionConfiguration.ColumnConverters, c => c.TypeName.EndsWith("NoneDataConnectorSource", StringComparison.Ordinal));
+        Assert.Empty(settings.DropDownListTypes);
+        Assert.False(settings.IsReadOnly);
+        Assert.True(settings.IsMultiUserEnabled);
+    }
+
+    [Theory]
+    [InlineData("AccessConfiguratorInReadOnlyMode", "AccessConfiguratorInEdition", false)]
+    [InlineData("AccessConfiguratorInReadOnlyMode", "", true)]
+    [InlineData("", "AccessConfiguratorInEdition", true)]
+    [InlineData("", "", true)]
+    public async Task SettingsAreReadOnlyUnlessBothGrantsAreHeld(string first, string second, bool readOnly)
+    {
+        using var provider = TestHost.Build(new Dictionary<string, string?> { ["Em2s:LocalUser:Grants:0"] = first, ["Em2s:LocalUser:Grants:1"] = second });
+        using var scope = provider.CreateScope();
+
+        var settings = await scope.ServiceProvider.GetRequiredService<ConfigurationSettingsController>().GetSettings();
+
+        Assert.Equal(readOnly, settings.IsReadOnly);
+    }
+
+    [Theory]
+    [InlineData("Configurator", new[] { "Sites" })]
+    [InlineData("configurator", new[] { "Sites" })]
+    [InlineData("Viewer", new string[0])]
+    public void RootsAreThoseTheUserRolesOpen(string role, string[] roots)
+    {
+        using var provider = TestHost.Build();
+        using var scope = provider.CreateScope();
+
+        var nodes = Nodes(Resolve<ConfigurationTreeController>(scope, role).GetRootNodes());
+
+        Assert.Equal(roots, nodes.Select(n => (string)n["name"]!));
+    }
+
+    [Fact]
+    public async Task ChildNodesShowFoldersChildrenReferencedAttachedAndEmbeddedEntities()
+    {
+        using var provider = TestHost.Build();
+        using var scope = provider.CreateScope();
+        var data = await Seed(scope);
+        var tree = Resolve<ConfigurationTreeController>(scope);
+
+        var nodes = Nodes(tree.GetEntityNodes(new EntityNodeQuery { ParentId = data.Sub }));
+        var embedded = Assert.Single(Nodes(tree.GetEntityNodes(new EntityNodeQuery { ParentId = data.Emb })), n => (string)n["kind"]! == "Entity");
+
+        Assert.Equal(["Pipes", "Flow", "Flow", "Gate", "Loose"], nodes.Select(n => (string)n["displayName"]!));
+        Assert.Equal(["Main"], nodes[0]["children"]!.Select(c => (string)c["name"]!));
+        var reference = Assert.Single(nodes, n => (Guid)n["id"]! == data.NorthFlow);
+        Assert.Equal(("fa fa-external-link-alt", "North/Flow", false), ((string)reference["iconCssClass"]!, (string)reference["fullName"]!, (bool)reference["canBeDeleted"]!));
+        Assert.True((bool)nodes.Single(n => (Guid)n["id"]! == data.SubFlow)["canBeDeleted"]!);
+        Assert.False((bool)nodes.Single(n => (Guid)n["id"]! == data.Loose)["canBeDeleted"]!);
+        Assert.Equal(("Flow", data.Emb, false), ((string)embedded["name"]!, (Guid)embedded["ownerId"]!, (bool)embedded["canBeDeleted"]!));
+    }
+
+    [Theory]
+    [InlineData(true, "SamplePipe", new[] { "Pipes", "Flow", "Loose" }, new[] { "Main" })]
+    [InlineData(true, "SampleStation", new[] { "Pipes", "Flow", "Gate", "Loose" }, new string[0])]
+    [InlineData(false, null, new[] { "Loose", "North" }, new string[0])]
+    public async Task FoldersComeOnlyFromTheParentsHierarchyRule(bool underSub, string? type, string[] level, string[] inFolders)
+    {
+        using var provider = TestHost.Build();
+        using var scope = provider.CreateScope();
+        var data = await Seed(scope);
+
+        var nodes = Nodes(Resolve<ConfigurationTreeController>(scope).GetEntityNodes(
+            new EntityNodeQuery { ParentId = underSub ? data.Sub : null, EntityTypes = type is null ? null : [Sample + type] }));
+
+        Assert.Equal(level, nodes.Select(n => (string)n["displayName"]!));
+        Assert.Equal(inFolders, nodes.Where(n => (string)n["kind"]! == "EntityContainer").SelectMany(f => f["children"]!).Select(c => (string)c["name"]!));
+    }
+
+    [Fact]
+    public async Task ChildNodesOfAnUnknownTypeAreRefused()
+    {
+        using var provider = TestHost.Build();
+        using var scope = provider.CreateScope();
+
+        var error = Assert.Throws<ArgumentException>(() => Resolve<ConfigurationTreeController>(scope).GetEntityNodes(new EntityNodeQuery { EntityTypes = [Sample + "Nothing"] }));
+
+        Assert.Contains(Sample + "Nothing", error.Message, StringComparison.Ordinal);
+    }
+
+    [Theory]
+    [InlineData(null, "Gat", "Gate")]
+    [InlineData("Description", "downstream", "Sub")]
+    [InlineData("Mnemonic", "subx", "Sub")]
+    [InlineData("Id", "", "Main")]
+    public async Task FindSearchesTheGivenAttribute(string? attribute, string keywords, string found)
+    {
+        using var provider = TestHost.Build();
+        using var scope = provider.CreateScope();
+        var data = await Seed(scope);
+        var query = new FindEntityQuery { Keywords = attribute == "Id" ? data.Pipe.ToString() : keywords, Attributes = attribute is null ? null : [attribute] };
+
+        var nodes = Nodes(Resolve<ConfigurationTreeController>(scope).FindEntityNodes(query));
+
+        Assert.Equal([found], nodes.Select(n => (string)n["name"]!));
+    }
+
+    [Fact]
+    public async Task TypeNamesListTheConcreteEntityTypes()
+    {
+        using var provider = TestHost.Build();
+        using var scope = provider.CreateScope();
+
+        var names = await Resolve<PublicConfigurationController>(scope).GetTypeNames();
+
+        var site = Assert.Single(names, n => n.Name == "SampleSite");
+        Assert.Equal(("FendaVia.Em2s.Sample.SampleSite", "FendaVia.Em2s.Sample.SampleSite, Stubs", "Site"), (site.FullName, site.AssemblyQualifiedName, (string)site.DisplayName));
+        Assert.Contains(names, n => n.Name == "ScalarTimeSeries");
+        Assert.DoesNotContain(names, n => n.Name is "EntityBase" or "TimeSeriesBase" || n.Name.Contains('`'));
+    }
+
+    [Fact]
+    public async Task CreateEntityAddsEntitiesUnderTheirParent()
+    {
+        using var provider = TestHost.Build();
+        using var scope = provider.CreateScope();
+        var data = await Seed(scope);
+
+        var children = scope.ServiceProvider.GetRequiredService<IEntityRepository>().GetEntities(new EntityQuery { ParentId = data.Sub });
+
+        Assert.Equal(["Flow", "Gate", "Main"], children.Select(c => c.Entity.Name));
+        Assert.IsType<SamplePipe>(children.Single(c => c.Entity.Id == data.Pipe).Entity);
+    }
+
+    [Theory]
+    [InlineData("SampleStation", typeof(SampleStation))]
+    [InlineData("fendavia.em2s.sample.SampleSite", typeof(SampleSite))]
+    [InlineData("Lordetro.Em2s.Configuration.Tests.SettingsTreeApiTests+OtherModule+SampleSite", typeof(OtherModule.SampleSite))]
+    [InlineData("FendaVia.Em2s.Sample.SampleSite, Stubs", typeof(SampleSite))]
+    public async Task CreateEntityFindsTheTypeBySimpleFullOrAssemblyQualifiedName(string typeName, Type created)
+    {
+        using var provider = BuildWithOtherSite();
+        using var scope = provider.CreateScope();
+        scope.ServiceProvider.GetRequiredService<VersionsController>().CreateNewVersion("v1");
+
+        var result = await Resolve<PublicConfigurationController>(scope).CreateEntityAsync(typeName, "New");
+
+        var id = (Guid)Assert.IsType<OkObjectResult>(result.Result).Value!;
+        Assert.IsType(created, scope.ServiceProvider.GetRequiredService<IEntityRepository>().GetEntities(new EntityQuery { EntityId = id }).Single().Entity);
+    }
+
+    [Theory]
+    [InlineData("", "A", "none", PublicConfigurationApiErrorCode.EntityTypeMissing)]
+    [InlineData("SampleSite", "A", "none", PublicConfigurationApiErrorCode.EntityTypeNameCollision)]
+    [InlineData("Nothing", "A", "none", PublicConfigurationApiErrorCode.EntityTypeNotFound)]
+    [InlineData("SampleStation", "", "none", PublicConfigurationApiErrorCode.EntityNameMissing)]
+    [InlineData("SampleStation", "A", "unknown", PublicConfigurationApiErrorCode.ParentNotFound)]
+    [InlineData("SampleStation", "A", "unlisted", PublicConfigurationApiErrorCode.ParentTypeNotFound)]
+    [InlineData("SampleStation", "A", "station", PublicConfigurationApiErrorCode.InvalidParent)]
+    public async Task CreateEntityReportsEachMistake(string typeName, string name, string parent, string code)
+    {
+        using var provider = BuildWithOtherSite();
+        using var scope = provider.CreateScope();
+        var data = await Seed(scope);
+        var unlisted = new Unlisted { Id = Guid.NewGuid(), Name = "Unlisted" };
+        scope.ServiceProvider.GetRequiredService<IEntityRepository>().SaveEntities([unlisted]);
+        Guid? parentId = parent switch { "unknown" => Guid.NewGuid(), "unlisted" => unlisted.Id, "station" => data.Station, _ => null };
+
+        var result = await Resolve<PublicConfigurationController>(scope).CreateEntityAsync(typeName, name, parentId);
+
+        AssertProblem(result.Result, code);
+    }
+
+    [Fact]
+    public async Task DeleteEntityRemovesTheEntityWithItsDescendants()
+    {
+        using var provider = TestHost.Build();
+        using var scope = provider.CreateScope();
+        var data = await Seed(scope);
+
+        var result = await Resolve<PublicConfigurationController>(scope).DeleteEntityAsync(data.North);
+
+        Assert.IsType<OkResult>(result);
+        var left = scope.ServiceProvider.GetRequiredService<IEntityRepository>().GetEntitiesFromRepository(new EntityCriteria { Types = { typeof(EntityBase) } });
+        Assert.Equal([data.Loose], left.Select(e => e.Id));
+    }
+
+    [Theory]
+    [InlineData("empty", PublicConfigurationApiErrorCode.InvalidEntityId)]
+    [InlineData("unknown", PublicConfigurationApiErrorCode.EntityNotFound)]
+    [InlineData("referenced", PublicConfigurationApiErrorCode.DependentEntitiesPreventDeletion)]
+    public async Task DeleteEntityReportsEachMistake(string target, string code)
+    {
+        using var provider = TestHost.Build();
+        using var scope = provider.CreateScope();
+        var data = await Seed(scope);
+        var id = target switch { "empty" => Guid.Empty, "unknown" => Guid.NewGuid(), _ => data.NorthFlow };
+
+        var result = await Resolve<PublicConfigurationController>(scope).DeleteEntityAsync(id);
+
+        AssertProblem(result, code);
+        Assert.Equal(target == "referenced", scope.ServiceProvider.GetRequiredService<IEntityRepository>().GetEntities(new EntityQuery { EntityId = id }).Length == 1);
+    }
+
+    [Theory]
+    [InlineData("flow * 2 + [level]", true, new[] { "flow", "level" })]
+    [InlineData("flow * (2 +", false, new string[0])]
+    public void ParseGivesArgumentsValidityAndErrors(string expression, bool valid, string[] arguments)
+    {
+        using var provider = TestHost.Build();
+        using var scope = provider.CreateScope();
+
+        var result = scope.ServiceProvider.GetRequiredService<MathematicalExpressionCalculatorController>()
+            .Parse(new MathematicalExpressionParseQuery { Expression = expression });
+
+        Assert.Equal(valid, result.IsValid);
+        Assert.Equal(arguments, result.Arguments);
+        Assert.Equal(valid, result.Errors.Count == 0);
+    }
+
+    private static JArray Nodes(ActionResult<IEnumerable<Services.ConfigurationTree.Serialization.TreeNodeDto>> result)
+        => JArray.Parse(Assert.IsType<ContentResult>(result.Result).Content!);
+
+    private static void AssertProblem(IActionResult? result, string code)
+    {
+        var problem = Assert.IsType<ValidationProblemDetails>(Assert.IsAssignableFrom<ObjectResult>(result).Value);
+        Assert.Equal([code], problem.Errors.Keys);
+    }
+
+    private static T Resolve<T>(IServiceScope scope, string role = SampleConfigurationTreeServiceBuilder.ConfiguratorRole)
+        where T : ControllerBase
+    {
+        var controller = scope.ServiceProvider.GetRequiredService<T>();
+        var user = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Role, role)], "test"));
+        controller.ControllerContext = new ControllerContext { HttpContext = new DefaultHttpContext { RequestServices = scope.ServiceProvider, User = user } };
+        return controller;
+    }
+
+    /// <summary>
+    /// The host's provider, plus another module's entity type that shares the simple name SampleSite.
+    /// </summary>
+    private static ServiceProvider BuildWithOtherSite()
+    {
+        var configuration = new ConfigurationBuilder().AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).Build();
+        var services = new ServiceCollection();
+        HostSetup.ConfigureServices(services, configuration);
+        services.AddSingleton(new ModelTypeRegistration(typeof(OtherModule.SampleSite)));
+        return services.BuildServiceProvider();
+    }
+
+    /// <summary>
+    /// North (site) holds Sub (site) and Emb (site with an embedded flow); Sub holds Gate (station) and Main (pipe),
+    /// references North's flow and has Loose (top-level station) attached; all made through createEntity but Emb.
+    /// </summary>
+    private static async Task<Data> Seed(IServiceScope scope)
+    {
+        scope.ServiceProvider.GetRequiredService<VersionsController>().CreateNewVersion("v1");
+        var api = Resolve<PublicConfigurationController>(scope);
+        async Task<Guid> Create(string type, string name, Guid? parent)
+            => (Guid)Assert.IsType<OkObjectResult>((await api.CreateEntityAsync(type, name, parent)).Result).Value!;
+        var north = await Create("FendaVia.Em2s.Sample.SampleSite", "North", null);
+        var sub = await Create("FendaVia.Em2s.Sample.SampleSite", "Sub", north);
+        var station = await Create("SampleStation", "Gate", sub);
+        var pipe = await Create("SamplePipe", "Main", sub);
+        var loose = await Create("SampleStation", "Loose", null);
+
+        var repository = scope.ServiceProvider.GetRequiredService<IEntityRepository>();
+        var all = repository.GetEntitiesFromRepository(new EntityCriteria { Types = { typeof(EntityBase) } });
+        var northFlow = (ScalarTimeSeries)all.Single(e => e is ScalarTimeSeries && e.ParentId == north);
+        var subSite = (SampleSite)all.Single(e => e.Id == sub);
+        (subSite.Code, subSite.Description, subSite.Mnemonic) = ("S1", "downstream", "SUBX");
+        var subFlow = FlowReference(subSite).Id!.Value;
+        subSite.Flow = northFlow;
+        var mapping = new AttachedEntityMapping { Id = Guid.NewGuid(), Name = "attach" };
+        (mapping.OwnerEntityReference.Id, mapping.AttachedEntityReference.Id) = (sub, loose);
+        var emb = new SampleSite { Id = Guid.NewGuid(), Name = "Emb", Code = "E1", ParentId = north };
+        var embeddedFlow = FlowReference(emb);
+        embeddedFlow.IsEmbedded = true;
+        embeddedFlow.Instance = new ScalarTimeSeries { Id = Guid.NewGuid(), Name = "inner" };
+        var saved = repository.SaveEntities([subSite, mapping, emb]);
+        Assert.All(saved, s => Assert.False(s.ValidationResults.HasErrors));
+        return new Data(north, northFlow.Id, sub, subFlow, station, pipe, loose, emb.Id);
+    }
+
+    private static EntityReference FlowReference(SampleSite site)
+        => (EntityReference)typeof(SampleSite).GetProperty("FlowReference", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(site)!;
+
+    private sealed record Data(Guid North, Guid NorthFlow, Guid Sub, Guid SubFlow, Guid Station, Guid Pipe, Guid Loose, Guid Emb);
+
+    /// <summary>
+    /// An entity type the model metadata does not know.
+    /// </summary>
+    public sealed class Unlisted : EntityBase;
+
+    /// <summary>
+    /// Another module, whose entity type shares the simple name SampleSite.
+    /// </summary>
+    public static class OtherModule
+    {
+        /// <summary>
+        /// The other module's site.
+        /// </summary>
+        [DataContract(Name = "SampleSite", Namespace = "http://schemas.example/other/1.0.0")]
+        public sealed class SampleSite : EntityBase;
+    }
+}
