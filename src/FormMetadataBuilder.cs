@@ -30,7 +30,7 @@ public class FormMetadataBuilder<T> : BaseFormMetadataBuilder
     /// <returns>The field.</returns>
     public FormMetadataField Field<TMember>(Expression<Func<T, TMember>> member)
     {
-        return this.Field(GetProperty(member).Name);
+        return this.Field(GetProperty(member));
     }
 
     /// <summary>
@@ -42,18 +42,6 @@ public class FormMetadataBuilder<T> : BaseFormMetadataBuilder
     public FormMetadataBuilder<T> Show<TMember>(Expression<Func<T, TMember>> member)
     {
         this.Field(member).IsVisible = true;
-        return this;
-    }
-
-    /// <summary>
-    /// Hides the member.
-    /// </summary>
-    /// <typeparam name="TMember">The member type.</typeparam>
-    /// <param name="member">The member, as <c>p =&gt; p.Member</c>.</param>
-    /// <returns>This builder.</returns>
-    public FormMetadataBuilder<T> Hide<TMember>(Expression<Func<T, TMember>> member)
-    {
-        this.Field(member).IsVisible = false;
         return this;
     }
 

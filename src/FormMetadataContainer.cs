@@ -22,18 +22,4 @@ public abstract class FormMetadataContainer : FormMetadataItem
     /// Gets the items of the container.
     /// </summary>
     public List<FormMetadataItem> Items { get; }
-
-    /// <summary>
-    /// Adds an item at the end of the container and gives it the next order.
-    /// </summary>
-    /// <typeparam name="TItem">The item type.</typeparam>
-    /// <param name="item">The item.</param>
-    /// <returns>The added item.</returns>
-    public TItem Add<TItem>(TItem item) where TItem : FormMetadataItem
-    {
-        ArgumentNullException.ThrowIfNull(item);
-        item.Order = this.Items.Count;
-        this.Items.Add(item);
-        return item;
-    }
 }

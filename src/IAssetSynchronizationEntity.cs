@@ -1,5 +1,3 @@
-using System.Threading.Tasks;
-
 namespace Lordetro.Em2s.Configuration.Services;
 
 /// <summary>

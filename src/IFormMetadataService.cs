@@ -34,11 +34,6 @@ public interface IFormMetadataService
     List<ClientFormMetadataField> ExportRequiredMetadata();
 
     /// <summary>
-    /// Returns a builder for the form of the given type, creating the form on first use.
-    /// </summary>
-    BaseFormMetadataBuilder ForType(Type type, AllFieldsBehavior allFieldsBehavior);
-
-    /// <summary>
     /// Returns a typed builder for the form of <typeparamref name="T" />, creating the form on first use.
     /// </summary>
     FormMetadataBuilder<T> ForType<T>(AllFieldsBehavior allFieldsBehavior) where T : class;

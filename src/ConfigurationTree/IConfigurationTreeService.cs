@@ -2,7 +2,6 @@ namespace Lordetro.Em2s.Configuration.Services.ConfigurationTree;
 
 using System;
 using System.Collections.Generic;
-using FendaVia.Em2s;
 using Lordetro.Em2s.Configuration.Services.ConfigurationTree.Abstraction;
 
 /// <summary>
@@ -42,21 +41,6 @@ public interface IConfigurationTreeService
     IReadOnlyList<TreeNode> GetRootNodes(params string[] userRoles);
 
     /// <summary>
-    /// Ajoute aux racines les noeuds décrits par un tableau JSON de <see cref="Serialization.TreeNodeDto"/>.
-    /// </summary>
-    /// <param name="json">texte JSON.</param>
-    void LoadJson(string json);
-
-    /// <summary>
-    /// Cherche, parmi les noeuds accessibles à l'un des rôles donnés, ceux du type donné qui vérifient le prédicat.
-    /// </summary>
-    /// <typeparam name="T">type de noeud.</typeparam>
-    /// <param name="predicat">prédicat.</param>
-    /// <param name="userRoles">rôles de l'utilisateur.</param>
-    /// <returns>les noeuds trouvés.</returns>
-    IEnumerable<T> SearchNode<T>(Func<T, bool> predicat, params string[] userRoles);
-
-    /// <summary>
     /// Exporte les règles de hiérarchie pour le client.
     /// </summary>
     /// <returns>les règles.</returns>
@@ -83,18 +67,4 @@ public interface IConfigurationTreeService
     /// <param name="entityType">type d'entité.</param>
     /// <param name="cssClass">classe CSS.</param>
     void RegisterIconCssClass(Type entityType, string cssClass);
-
-    /// <summary>
-    /// Renvoie la classe CSS de l'icône d'un type d'entités.
-    /// </summary>
-    /// <param name="entityType">type d'entité.</param>
-    /// <returns>la classe CSS, ou null.</returns>
-    string? GetIconCssClass(Type entityType);
-
-    /// <summary>
-    /// Renvoie la classe CSS de l'icône d'une entité.
-    /// </summary>
-    /// <param name="entity">entité.</param>
-    /// <returns>la classe CSS, ou null.</returns>
-    string? GetIconCssClass(IEntityBase entity);
 }

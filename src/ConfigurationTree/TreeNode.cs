@@ -22,13 +22,19 @@ public abstract class TreeNode : ITreeNode
         this.Id = Guid.NewGuid();
     }
 
-    /// <inheritdoc />
+    /// <summary>
+    /// Identifiant du noeud.
+    /// </summary>
     public Guid Id { get; internal set; }
 
-    /// <inheritdoc />
+    /// <summary>
+    /// Nom technique du noeud.
+    /// </summary>
     public string Name { get; internal set; }
 
-    /// <inheritdoc />
+    /// <summary>
+    /// Nom affiché du noeud.
+    /// </summary>
     public LocalizableString DisplayName { get; internal set; }
 
     /// <summary>

@@ -1,7 +1,6 @@
 namespace Lordetro.Em2s.Configuration.Services.ConfigurationTree.Serialization;
 
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -14,8 +13,6 @@ using Lordetro.Em2s.Configuration.Services.ConfigurationTree.Abstraction;
 /// </summary>
 public static class TreeNodeTranslator
 {
-    private static readonly ConcurrentDictionary<string, Type> TypesByName = new(StringComparer.Ordinal);
-
     /// <summary>
     /// Traduit des noeuds, enfants compris.
     /// </summary>
@@ -166,16 +163,8 @@ public static class TreeNodeTranslator
             return null;
         }
 
-        if (TypesByName.TryGetValue(typeName, out var known))
-        {
-            return known;
-        }
-
-        // Only found types are cached, so an assembly loaded later can still provide the type.
-        var type = Type.GetType(typeName, false) ?? FindLoadedType(typeName)
+        return Type.GetType(typeName, false) ?? FindLoadedType(typeName)
             ?? throw new ArgumentException("Unknown entity type: " + typeName, nameof(typeName));
-        TypesByName[typeName] = type;
-        return type;
     }
 
     private static Type? FindLoadedType(string typeName)

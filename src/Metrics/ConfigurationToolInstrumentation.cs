@@ -57,5 +57,4 @@ public sealed class ConfigurationToolInstrumentation
         this.versionApplications.Add(1, tags);
         this.versionApplicationDuration.Record(milliseconds, tags);
     }
-
 }

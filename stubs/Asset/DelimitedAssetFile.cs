@@ -4,24 +4,26 @@ using System.Text;
 namespace Lordetro.Em2s.Asset.Abstractions.Services;
 
 /// <summary>
-/// Reads a delimited text file (first line = column names) into rows keyed by column name.
+/// Reads a ';'-delimited text file (first line = column names) into rows keyed by column name.
 /// </summary>
 public static class DelimitedAssetFile
 {
+    private const char Separator = ';';
+
     /// <summary>
     /// Reads UTF-8 content (a BOM is skipped) into rows.
     /// </summary>
-    public static IReadOnlyList<DelimitedAssetFileRow> Read(byte[] content, char separator = ';')
+    public static IReadOnlyList<DelimitedAssetFileRow> Read(byte[] content)
     {
         ArgumentNullException.ThrowIfNull(content);
-        return Read(new UTF8Encoding(false).GetString(content).TrimStart('\uFEFF'), separator);
+        return Read(new UTF8Encoding(false).GetString(content).TrimStart('\uFEFF'));
     }
 
     /// <summary>
     /// Reads text into rows. Blank lines and lines starting with '#' are skipped; cells are trimmed;
     /// column names are matched case-insensitively; missing trailing cells read as empty.
     /// </summary>
-    public static IReadOnlyList<DelimitedAssetFileRow> Read(string text, char separator = ';')
+    public static IReadOnlyList<DelimitedAssetFileRow> Read(string text)
     {
         ArgumentNullException.ThrowIfNull(text);
 
@@ -34,11 +36,11 @@ public static class DelimitedAssetFile
             return Array.Empty<DelimitedAssetFileRow>();
         }
 
-        var header = lines[0].Text.Split(separator).Select(c => c.Trim()).ToArray();
+        var header = lines[0].Text.Split(Separator).Select(c => c.Trim()).ToArray();
         var rows = new List<DelimitedAssetFileRow>();
         foreach (var (line, lineNumber) in lines.Skip(1))
         {
-            var cells = line.Split(separator);
+            var cells = line.Split(Separator);
             var values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             for (var i = 0; i < header.Length; i++)
             {

@@ -2,17 +2,8 @@
 namespace Lordetro.Em2s.Application.Web.API.Abstractions.Map.Contracts;
 
 /// <summary>
-/// Who asks for the map content and when.
+/// The context of a map content request (the module only checks that a query carries one).
 /// </summary>
 public class MapContentQueryContext
 {
-    /// <summary>
-    /// The name of the user asking, when known.
-    /// </summary>
-    public string? UserName { get; set; }
-
-    /// <summary>
-    /// When the request was made.
-    /// </summary>
-    public DateTimeOffset RequestedAt { get; set; } = DateTimeOffset.UtcNow;
 }

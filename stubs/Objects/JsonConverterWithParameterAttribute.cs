@@ -10,6 +10,9 @@ namespace Lordetro.Em2s.Application.Json;
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Interface | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
 public sealed class JsonConverterWithParameterAttribute : JsonConverterAttribute
 {
+    private readonly Type converterType;
+    private readonly object[] parameters;
+
     /// <summary>
     /// Initializes a new instance of the <see cref="JsonConverterWithParameterAttribute"/> class.
     /// </summary>
@@ -20,21 +23,11 @@ public sealed class JsonConverterWithParameterAttribute : JsonConverterAttribute
             throw new ArgumentException($"{converterType} is not a {nameof(JsonConverter)}.", nameof(converterType));
         }
 
-        this.Parameters = parameters ?? Array.Empty<object>();
-        this.ConverterTypeWithParameters = converterType;
+        this.parameters = parameters ?? Array.Empty<object>();
+        this.converterType = converterType;
     }
-
-    /// <summary>
-    /// Gets the converter type.
-    /// </summary>
-    public Type ConverterTypeWithParameters { get; }
-
-    /// <summary>
-    /// Gets the converter's constructor arguments.
-    /// </summary>
-    public object[] Parameters { get; }
 
     /// <inheritdoc />
     public override JsonConverter? CreateConverter(Type typeToConvert)
-        => (JsonConverter)Activator.CreateInstance(this.ConverterTypeWithParameters, this.Parameters)!;
+        => (JsonConverter)Activator.CreateInstance(this.converterType, this.parameters)!;
 }

@@ -23,8 +23,7 @@ public static partial class PlatformServiceCollectionExtensions
     static partial void AddObjectStandIns(IServiceCollection services, IConfiguration configuration)
     {
         services.TryAddSingleton<ITextGeometryServices, WktTextGeometryServices>();
-        services.TryAddSingleton(TimeProvider.System);
-        services.TryAddSingleton<ITimeService>(sp => new TimeService(sp.GetRequiredService<TimeProvider>()));
+        services.TryAddSingleton<ITimeService, TimeService>();
         services.TryAddSingleton<IStandardQuantityService, StandardQuantityService>();
         services.TryAddSingleton<IMathematicalExpressionFactory, NCalcMathematicalExpressionFactory>();
 
@@ -32,7 +31,7 @@ public static partial class PlatformServiceCollectionExtensions
                  {
                      typeof(TimeSeriesBase), typeof(TimeSeriesBase<double>), typeof(ScalarTimeSeries), typeof(Quantity),
                      typeof(TimeSeriesSource<double>), typeof(NoneDataConnectorSource),
-                     typeof(ComputeMethodBase<double>), typeof(FormulaComputeMethod),
+                     typeof(ComputeMethodBase<double>),
                      typeof(Location), typeof(LineStringVisualOptions),
                  })
         {

@@ -48,14 +48,14 @@ public sealed class LoggingMetricExporter : BaseExporter<Metric>
         return ExportResult.Success;
     }
 
+    /// <summary>
+    /// The value of a point of the instruments the module records (a long counter, a histogram).
+    /// </summary>
     private static string ValueOf(MetricType metricType, in MetricPoint point)
     {
         return metricType switch
         {
-            MetricType.LongSum or MetricType.LongSumNonMonotonic => point.GetSumLong().ToString(System.Globalization.CultureInfo.InvariantCulture),
-            MetricType.DoubleSum or MetricType.DoubleSumNonMonotonic => point.GetSumDouble().ToString(System.Globalization.CultureInfo.InvariantCulture),
-            MetricType.LongGauge => point.GetGaugeLastValueLong().ToString(System.Globalization.CultureInfo.InvariantCulture),
-            MetricType.DoubleGauge => point.GetGaugeLastValueDouble().ToString(System.Globalization.CultureInfo.InvariantCulture),
+            MetricType.LongSum => FormattableString.Invariant($"{point.GetSumLong()}"),
             MetricType.Histogram => FormattableString.Invariant($"count {point.GetHistogramCount()}, sum {point.GetHistogramSum()}"),
             _ => metricType.ToString(),
         };

@@ -1,6 +1,4 @@
 // Stand-in for the platform: base of the application modules the runtime initializes.
-using System.Reflection;
-
 namespace Lordetro.Em2s.Application.BuildingBlocks.Modularity;
 
 /// <summary>
@@ -8,26 +6,12 @@ namespace Lordetro.Em2s.Application.BuildingBlocks.Modularity;
 /// </summary>
 public abstract class ModuleBase
 {
-    private bool initialized;
-
     /// <summary>
-    /// The module name, from <see cref="ApplicationModuleAttribute"/> or else the class name.
-    /// </summary>
-    public string Name => this.GetType().GetCustomAttribute<ApplicationModuleAttribute>()?.Name ?? this.GetType().Name;
-
-    /// <summary>
-    /// Initializes the module once; a second call is refused.
+    /// Initializes the module.
     /// </summary>
     public void Initialize(RuntimeInitializationContext context)
     {
         ArgumentNullException.ThrowIfNull(context);
-
-        if (this.initialized)
-        {
-            throw new InvalidOperationException($"The module '{this.Name}' is already initialized.");
-        }
-
-        this.initialized = true;
         this.OnInitialize(context);
     }
 

@@ -14,7 +14,7 @@ namespace Lordetro.Em2s.Application.Observability;
 public static class ObservabilityFeatureExtensions
 {
     /// <summary>
-    /// Registers the OpenTelemetry meter provider (once, with a periodic reader exporting to the log) and
+    /// Registers the OpenTelemetry meter provider (with a periodic reader exporting to the log) and
     /// lets a module configure it.
     /// </summary>
     public static RuntimeFeatures Observability(this RuntimeFeatures features, Action<ObservabilityFeatureOptions> configure)
@@ -22,16 +22,13 @@ public static class ObservabilityFeatureExtensions
         ArgumentNullException.ThrowIfNull(features);
         ArgumentNullException.ThrowIfNull(configure);
 
-        if (!features.Services.Any(descriptor => descriptor.ImplementationType == typeof(MeterProviderStartupService)))
-        {
-            // The platform's meter provider, once per service collection, exporting to the log; the
-            // reader owns the exporter and disposes it with the provider.
-            new PlatformOpenTelemetryBuilder(features.Services).WithMetrics();
-            features.Services.ConfigureOpenTelemetryMeterProvider((serviceProvider, builder) =>
-                builder.AddReader(new PeriodicExportingMetricReader(
-                    new LoggingMetricExporter(serviceProvider.GetRequiredService<ILogger<LoggingMetricExporter>>()))));
-            features.Services.AddSingleton<IHostedService, MeterProviderStartupService>();
-        }
+        // The platform's meter provider, exporting to the log; the reader owns the exporter and
+        // disposes it with the provider.
+        new PlatformOpenTelemetryBuilder(features.Services).WithMetrics();
+        features.Services.ConfigureOpenTelemetryMeterProvider((serviceProvider, builder) =>
+            builder.AddReader(new PeriodicExportingMetricReader(
+                new LoggingMetricExporter(serviceProvider.GetRequiredService<ILogger<LoggingMetricExporter>>()))));
+        features.Services.AddSingleton<IHostedService, MeterProviderStartupService>();
 
         configure(new ObservabilityFeatureOptions(features.Services));
 

@@ -1,5 +1,4 @@
 // Stand-in for the platform: the entry point of the platform features that modules register into.
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Lordetro.Em2s.Application.BuildingBlocks.Modularity;
@@ -10,21 +9,15 @@ namespace Lordetro.Em2s.Application.BuildingBlocks.Modularity;
 public sealed class RuntimeFeatures
 {
     /// <summary>
-    /// Creates the features over the host's services and configuration.
+    /// Creates the features over the host's services.
     /// </summary>
-    public RuntimeFeatures(IServiceCollection services, IConfiguration configuration)
+    public RuntimeFeatures(IServiceCollection services)
     {
         this.Services = services;
-        this.Configuration = configuration;
     }
 
     /// <summary>
     /// The service collection the features register into.
     /// </summary>
     public IServiceCollection Services { get; }
-
-    /// <summary>
-    /// The host's configuration.
-    /// </summary>
-    public IConfiguration Configuration { get; }
 }

@@ -16,7 +16,7 @@ public sealed class RuntimeInitializationContext
     {
         this.Services = services ?? throw new ArgumentNullException(nameof(services));
         this.Configuration = configuration ?? throw new ArgumentNullException(nameof(configuration));
-        this.Features = new RuntimeFeatures(services, configuration);
+        this.Features = new RuntimeFeatures(services);
     }
 
     /// <summary>

@@ -76,13 +76,10 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
         }
 
         // The repositories belong to a scope: the provider opens its own on the services it is handed.
-        using var scope = context.ServiceProvider?.CreateScope();
-        var repositoriesFactory = scope?.ServiceProvider.GetService<IConfigurationRepositoriesFactory>();
-        using var repository = repositoriesFactory?.CreateConfigurationRepositoryFromCurrentVersion();
-        if (repository is null && rows.Count > 0)
-        {
-            result.Warnings.Add(new AssetSynchronizationLog(Severity.Warning, "The configuration cannot be read: ids are not checked and updates are built from the rows only.", null));
-        }
+        var services = context.ServiceProvider
+            ?? throw new InvalidOperationException("The CSV asset provider needs the platform services to read the configuration.");
+        using var scope = services.CreateScope();
+        using var repository = scope.ServiceProvider.GetRequiredService<IConfigurationRepositoriesFactory>().CreateConfigurationRepositoryFromCurrentVersion();
 
         foreach (var row in rows)
         {
@@ -108,7 +105,7 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
         return Task.FromResult(result);
     }
 
-    private static void Add(DelimitedAssetFileRow row, IConfigurationRepository? repository, AssetProviderSynchronizationResult result, SampleAssetAdditionalFieldsProvider fields)
+    private static void Add(DelimitedAssetFileRow row, IConfigurationRepository repository, AssetProviderSynchronizationResult result, SampleAssetAdditionalFieldsProvider fields)
     {
         var entity = CreateEntity(row[TypeColumn]);
         if (entity is null)
@@ -129,7 +126,7 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
             return;
         }
 
-        if (id is not null && repository?.Get(id.Value) is { } existing)
+        if (id is not null && repository.Get(id.Value) is { } existing)
         {
             Log(result.Errors, Severity.Error, row, $"An entity with id {id} exists already ('{existing.Name}'); use Update.", id, existing.Name);
             return;
@@ -158,7 +155,7 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
         }
     }
 
-    private static void Update(DelimitedAssetFileRow row, IConfigurationRepository? repository, AssetProviderSynchronizationResult result, SampleAssetAdditionalFieldsProvider fields)
+    private static void Update(DelimitedAssetFileRow row, IConfigurationRepository repository, AssetProviderSynchronizationResult result, SampleAssetAdditionalFieldsProvider fields)
     {
         if (!TryReadGuid(row, IdColumn, result, out var id) || !TryReadGuid(row, ParentIdColumn, result, out var parentId))
         {
@@ -171,33 +168,17 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
             return;
         }
 
-        EntityBase? entity;
-        if (repository is not null)
+        // The repository hands out its own copy, so changing it proposes values without touching the store.
+        if (repository.Get(id.Value) is not EntityBase entity)
         {
-            // The repository hands out its own copy, so changing it proposes values without touching the store.
-            entity = repository.Get(id.Value) as EntityBase;
-            if (entity is null)
-            {
-                Log(result.Warnings, Severity.Warning, row, $"There is no entity with id {id}; the row is skipped.", id);
-                return;
-            }
-
-            if (row[TypeColumn] is { } typeName && CreateEntity(typeName)?.GetType() != entity.GetType())
-            {
-                Log(result.Errors, Severity.Error, row, $"The entity {id} is a {entity.GetType().Name}, not a '{typeName}'.", id, entity.Name);
-                return;
-            }
+            Log(result.Warnings, Severity.Warning, row, $"There is no entity with id {id}; the row is skipped.", id);
+            return;
         }
-        else
-        {
-            entity = CreateEntity(row[TypeColumn]);
-            if (entity is null)
-            {
-                Log(result.Errors, Severity.Error, row, $"Unknown type '{row[TypeColumn]}' (expected Site or Station).", id);
-                return;
-            }
 
-            entity.Id = id.Value;
+        if (row[TypeColumn] is { } typeName && CreateEntity(typeName)?.GetType() != entity.GetType())
+        {
+            Log(result.Errors, Severity.Error, row, $"The entity {id} is a {entity.GetType().Name}, not a '{typeName}'.", id, entity.Name);
+            return;
         }
 
         entity.Name = row[NameColumn] ?? entity.Name;
@@ -212,7 +193,7 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
         Log(result.Informations, Severity.Information, row, $"Update {entity.GetType().Name} '{entity.Name}'.", entity.Id, entity.Name);
     }
 
-    private static void Delete(DelimitedAssetFileRow row, IConfigurationRepository? repository, AssetProviderSynchronizationResult result, SampleAssetAdditionalFieldsProvider fields)
+    private static void Delete(DelimitedAssetFileRow row, IConfigurationRepository repository, AssetProviderSynchronizationResult result, SampleAssetAdditionalFieldsProvider fields)
     {
         if (!TryReadGuid(row, IdColumn, result, out var id))
         {
@@ -225,8 +206,8 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
             return;
         }
 
-        var entity = repository?.Get(id.Value);
-        if (repository is not null && entity is null)
+        var entity = repository.Get(id.Value);
+        if (entity is null)
         {
             Log(result.Warnings, Severity.Warning, row, $"There is no entity with id {id}; the row is skipped.", id);
             return;
@@ -234,7 +215,7 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
 
         result.DeletedEntities.Add(id.Value);
         fields.Register(id.Value, row.LineNumber);
-        Log(result.Informations, Severity.Information, row, $"Delete '{entity?.Name ?? id.ToString()}'.", id, entity?.Name);
+        Log(result.Informations, Severity.Information, row, $"Delete '{entity.Name ?? id.ToString()}'.", id, entity.Name);
     }
 
     private static EntityBase? CreateEntity(string? typeName) => typeName?.ToUpperInvariant() switch

@@ -26,7 +26,6 @@ public static partial class PlatformServiceCollectionExtensions
     static partial void AddStoreStandIns(IServiceCollection services, IConfiguration configuration)
     {
         services.AddHttpContextAccessor();
-        services.AddMemoryCache();
 
         // Multi-user: the switch comes from the "MultiUserConfiguration" section; the user and context belong to the scope.
         services.TryAddSingleton(configuration.GetSection(MultiUserConfigurationOptions.SectionName).Get<MultiUserConfigurationOptions>() ?? new MultiUserConfigurationOptions());

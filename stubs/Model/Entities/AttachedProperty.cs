@@ -9,10 +9,6 @@ namespace FendaVia.Em2s;
 [DataContract(Name = "AttachedProperty", Namespace = "http://schemas.fendavia.com/em2s/1.0.0")]
 public abstract class AttachedProperty
 {
-    /// <summary>
-    /// Gets the entity type this attached property applies to (and its subclasses).
-    /// </summary>
-    public abstract Type TargetType { get; }
 }
 
 /// <summary>
@@ -23,6 +19,4 @@ public abstract class AttachedProperty
 public abstract class AttachedProperty<TEntity> : AttachedProperty
     where TEntity : IEntityBase
 {
-    /// <inheritdoc />
-    public override Type TargetType => typeof(TEntity);
 }

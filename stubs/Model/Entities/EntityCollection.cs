@@ -11,29 +11,4 @@ namespace FendaVia.Em2s;
 public class EntityCollection<T> : List<EntityReference<T>>
     where T : class, IEntityBase
 {
-    /// <summary>
-    /// Adds a reference to an entity.
-    /// </summary>
-    public void Add(T entity)
-    {
-        ArgumentNullException.ThrowIfNull(entity);
-        this.Add(new EntityReference<T>(entity));
-    }
-
-    /// <summary>
-    /// Adds a reference to each entity.
-    /// </summary>
-    public void AddRange(IEnumerable<T> entities)
-    {
-        ArgumentNullException.ThrowIfNull(entities);
-        foreach (var entity in entities)
-        {
-            this.Add(entity);
-        }
-    }
-
-    /// <summary>
-    /// Gets the referenced ids, in order.
-    /// </summary>
-    public IEnumerable<Guid> Ids => this.Where(r => r?.Id is not null).Select(r => r.Id!.Value);
 }

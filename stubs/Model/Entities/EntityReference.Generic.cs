@@ -13,30 +13,6 @@ public class EntityReference<T> : EntityReference
     where T : class, IEntityBase
 {
     /// <summary>
-    /// Initializes a new instance of the <see cref="EntityReference{T}"/> class, empty.
-    /// </summary>
-    public EntityReference()
-    {
-    }
-
-    /// <summary>
-    /// Initializes a new instance of the <see cref="EntityReference{T}"/> class on an id.
-    /// </summary>
-    public EntityReference(Guid? id)
-    {
-        this.Id = id;
-    }
-
-    /// <summary>
-    /// Initializes a new instance of the <see cref="EntityReference{T}"/> class on an instance.
-    /// </summary>
-    public EntityReference(T? instance, bool isEmbedded = false)
-    {
-        this.Instance = instance;
-        this.IsEmbedded = isEmbedded;
-    }
-
-    /// <summary>
     /// Gets or sets the referenced instance.
     /// </summary>
     [DataMember(Name = "Instance", Order = 9, EmitDefaultValue = false)]

@@ -10,9 +10,6 @@ public interface IEntityReference
     /// <summary>Gets or sets the referenced entity identifier.</summary>
     Guid? Id { get; set; }
 
-    /// <summary>Gets or sets the referenced entity name (filled on request).</summary>
-    string? Name { get; set; }
-
     /// <summary>Gets or sets the referenced instance (embedded, or loaded).</summary>
     IEntityBase? Instance { get; set; }
 

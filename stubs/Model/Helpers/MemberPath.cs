@@ -14,21 +14,14 @@ public sealed class MemberPath
 {
     private readonly IReadOnlyList<Segment> segments;
 
-    private MemberPath(string path, Type rootType, IReadOnlyList<Segment> segments)
+    private MemberPath(string path, IReadOnlyList<Segment> segments)
     {
         this.Path = path;
-        this.RootType = rootType;
         this.segments = segments;
     }
 
     /// <summary>Gets the path text.</summary>
     public string Path { get; }
-
-    /// <summary>Gets the type the path starts from.</summary>
-    public Type RootType { get; }
-
-    /// <summary>Gets the type of the value at the end of the path.</summary>
-    public Type MemberType => this.segments[^1].ValueType;
 
     /// <summary>
     /// Parses a path against a root type; throws <see cref="ArgumentException"/> when a member is missing
@@ -59,11 +52,11 @@ public sealed class MemberPath
 
             // A member only derived types carry is resolved on the value met at run time.
             var valueType = property is null ? typeof(object) : index is null ? property.PropertyType : GetItemType(property.PropertyType);
-            segments.Add(new Segment(name, property, index, valueType));
+            segments.Add(new Segment(name, property, index));
             currentType = valueType;
         }
 
-        return new MemberPath(path, rootType, segments);
+        return new MemberPath(path, segments);
     }
 
     /// <summary>
@@ -125,7 +118,7 @@ public sealed class MemberPath
         return enumerable?.GetGenericArguments()[0] ?? typeof(object);
     }
 
-    private sealed record Segment(string Name, PropertyInfo? Property, int? Index, Type ValueType)
+    private sealed record Segment(string Name, PropertyInfo? Property, int? Index)
     {
         public object? Read(object owner)
         {

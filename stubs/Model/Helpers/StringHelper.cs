@@ -16,18 +16,6 @@ public static class StringHelper
         => string.Format(CultureInfo.CurrentCulture, format ?? string.Empty, args);
 
     /// <summary>
-    /// Formats with the current UI culture.
-    /// </summary>
-    public static string FormatCurrentUICulture(this string format, params object?[] args)
-        => string.Format(CultureInfo.CurrentUICulture, format ?? string.Empty, args);
-
-    /// <summary>
-    /// Formats with the invariant culture.
-    /// </summary>
-    public static string FormatInvariantCulture(this string format, params object?[] args)
-        => string.Format(CultureInfo.InvariantCulture, format ?? string.Empty, args);
-
-    /// <summary>
     /// Lower-cases the first letter ("DataMember" gives "dataMember"); null stays null.
     /// </summary>
     public static string ToCamelCase(this string value)

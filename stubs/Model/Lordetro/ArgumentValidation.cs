@@ -12,25 +12,13 @@ public static class ArgumentValidation
     /// Throws when the value is null.
     /// </summary>
     public static void IsNotNull<T>(T value, [CallerArgumentExpression(nameof(value))] string? paramName = null)
-    {
-        if (value is null)
-        {
-            throw new ArgumentNullException(paramName);
-        }
-    }
+        => FendaVia.Em2s.ValidationHelper.IsNotNull(value, paramName);
 
     /// <summary>
     /// Throws when the value is null; returns it otherwise, so it can be checked inside an expression.
     /// </summary>
     public static T PassThroughNonNull<T>(T value, [CallerArgumentExpression(nameof(value))] string? paramName = null)
-    {
-        if (value is null)
-        {
-            throw new ArgumentNullException(paramName);
-        }
-
-        return value;
-    }
+        => FendaVia.Em2s.ValidationHelper.IsNotNull(value, paramName);
 
     /// <summary>
     /// Throws when the sequence is null or holds a null item.

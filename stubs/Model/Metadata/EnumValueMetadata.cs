@@ -10,24 +10,17 @@ namespace FendaVia.Em2s.Metadata;
 /// </summary>
 public class EnumValueMetadata : MemberMetadata
 {
+    private readonly FieldInfo field;
+
     /// <summary>
     /// Initializes a new instance of the <see cref="EnumValueMetadata"/> class.
     /// </summary>
     public EnumValueMetadata(FieldInfo field, TypeMetadataBase declaringType)
         : base(field, ArgumentValidation.PassThroughNonNull(field).FieldType, declaringType)
     {
-        this.Field = field;
+        this.field = field;
     }
 
-    /// <summary>
-    /// Gets the reflected enum field.
-    /// </summary>
-    public FieldInfo Field { get; }
-
     /// <inheritdoc />
-    public override object? GetValue(object? instance) => this.Field.GetValue(null);
-
-    /// <inheritdoc />
-    public override void SetValue(object instance, object? value)
-        => throw new InvalidOperationException($"The enum value {this.Field.Name} cannot be written.");
+    public override object? GetValue(object? instance) => this.field.GetValue(null);
 }

@@ -16,24 +16,13 @@ public sealed class LocalizableDisplayNameAttribute : DisplayNameAttribute
     /// <param name="resourceKey">The name of its static string property.</param>
     public LocalizableDisplayNameAttribute(Type resourceType, string resourceKey)
     {
-        this.ResourceType = resourceType ?? throw new ArgumentNullException(nameof(resourceType));
-        this.ResourceKey = resourceKey ?? throw new ArgumentNullException(nameof(resourceKey));
+        this.LocalizableDisplayName = LocalizableString.FromResource(resourceType, resourceKey);
     }
-
-    /// <summary>
-    /// Gets the resource class.
-    /// </summary>
-    public Type ResourceType { get; }
-
-    /// <summary>
-    /// Gets the resource key.
-    /// </summary>
-    public string ResourceKey { get; }
 
     /// <summary>
     /// Gets the display name as a localizable string, read each time it is shown.
     /// </summary>
-    public LocalizableString LocalizableDisplayName => LocalizableString.FromResource(this.ResourceType, this.ResourceKey);
+    public LocalizableString LocalizableDisplayName { get; }
 
     /// <inheritdoc />
     public override string DisplayName => this.LocalizableDisplayName.Value;

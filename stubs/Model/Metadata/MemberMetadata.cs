@@ -21,8 +21,6 @@ public abstract class MemberMetadata : MetadataBase
     {
         ArgumentNullException.ThrowIfNull(memberType);
         ArgumentNullException.ThrowIfNull(declaringType);
-        this.MemberInfo = memberInfo;
-        this.DeclaringType = declaringType;
         this.DataMemberName = MetadataHelper.GetDataMemberName(memberInfo);
         this.type = new Lazy<TypeMetadataBase>(() => declaringType.ResolveType(memberType));
         this.IsEntityReference = typeof(IEntityReference).IsAssignableFrom(memberType);
@@ -33,16 +31,6 @@ public abstract class MemberMetadata : MetadataBase
             this.AddTag("IsRequired");
         }
     }
-
-    /// <summary>
-    /// Gets the reflected member.
-    /// </summary>
-    public MemberInfo MemberInfo { get; }
-
-    /// <summary>
-    /// Gets the metadata of the type declaring the member (the one it was read from).
-    /// </summary>
-    public TypeMetadataBase DeclaringType { get; }
 
     /// <summary>
     /// Gets the data member name, or null when the member is no data member.
@@ -73,9 +61,4 @@ public abstract class MemberMetadata : MetadataBase
     /// Reads the member's value on an instance (null for a static member).
     /// </summary>
     public abstract object? GetValue(object? instance);
-
-    /// <summary>
-    /// Writes the member's value on an instance.
-    /// </summary>
-    public abstract void SetValue(object instance, object? value);
 }

@@ -35,7 +35,7 @@ public abstract class MetadataBase
     /// <summary>
     /// Adds a tag, once.
     /// </summary>
-    public void AddTag(string tag)
+    protected void AddTag(string tag)
     {
         if (!string.IsNullOrWhiteSpace(tag) && !this.tags.Contains(tag))
         {

@@ -12,7 +12,7 @@ public static class MetadataHelper
     /// <summary>
     /// Namespace given to a contract that does not name one (the DataContractSerializer default).
     /// </summary>
-    public const string DefaultNamespacePrefix = "http://schemas.datacontract.org/2004/07/";
+    private const string DefaultNamespacePrefix = "http://schemas.datacontract.org/2004/07/";
 
     /// <summary>
     /// Gets the data contract name of a type: [DataContract] Name, else the CLR name; for other
@@ -75,7 +75,7 @@ public static class MetadataHelper
     /// <summary>
     /// Joins a contract namespace and name with one '/'.
     /// </summary>
-    public static string CombineFullName(string? contractNamespace, string name)
+    private static string CombineFullName(string? contractNamespace, string name)
     {
         if (string.IsNullOrEmpty(contractNamespace))
         {

@@ -18,8 +18,7 @@ public class PropertyMetadata : MemberMetadata
         : base(propertyInfo, ArgumentValidation.PassThroughNonNull(propertyInfo).PropertyType, declaringType)
     {
         this.PropertyInfo = propertyInfo;
-        this.IsReadOnly = !propertyInfo.CanWrite || propertyInfo.GetCustomAttribute<ReadOnlyAttribute>(true)?.IsReadOnly == true;
-        if (this.IsReadOnly)
+        if (!propertyInfo.CanWrite || propertyInfo.GetCustomAttribute<ReadOnlyAttribute>(true)?.IsReadOnly == true)
         {
             this.AddTag("IsReadOnly");
         }
@@ -30,14 +29,11 @@ public class PropertyMetadata : MemberMetadata
     /// </summary>
     public PropertyInfo PropertyInfo { get; }
 
-    /// <summary>
-    /// Gets a value indicating whether the property cannot be written.
-    /// </summary>
-    public bool IsReadOnly { get; }
-
     /// <inheritdoc />
     public override object? GetValue(object? instance) => this.PropertyInfo.GetValue(instance);
 
-    /// <inheritdoc />
-    public override void SetValue(object instance, object? value) => this.PropertyInfo.SetValue(instance, value);
+    /// <summary>
+    /// Writes the property's value on an instance.
+    /// </summary>
+    public void SetValue(object instance, object? value) => this.PropertyInfo.SetValue(instance, value);
 }

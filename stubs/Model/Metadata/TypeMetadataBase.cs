@@ -29,7 +29,6 @@ public abstract class TypeMetadataBase : MetadataBase
         this.ClrType = clrType;
         this.typeResolver = typeResolver ?? throw new ArgumentNullException(nameof(typeResolver));
         this.DataContractName = MetadataHelper.GetDataContractName(clrType);
-        this.DataContractNamespace = MetadataHelper.GetDataContractNamespace(clrType);
         this.DataContractFullName = MetadataHelper.GetDataContractFullName(clrType);
         this.FullName = clrType.AssemblyQualifiedName is null ? clrType.FullName ?? clrType.Name : AssemblyDetails.Replace(clrType.AssemblyQualifiedName, string.Empty);
         this.properties = new Lazy<IReadOnlyList<PropertyMetadata>>(this.BuildProperties);
@@ -50,11 +49,6 @@ public abstract class TypeMetadataBase : MetadataBase
     /// Gets the data contract name, or null when the type is no data contract.
     /// </summary>
     public string? DataContractName { get; }
-
-    /// <summary>
-    /// Gets the data contract namespace, or null when the type is no data contract.
-    /// </summary>
-    public string? DataContractNamespace { get; }
 
     /// <summary>
     /// Gets the data contract full name, "namespace/name", or null when the type is no data contract.

@@ -22,27 +22,7 @@ public sealed class DefaultValueProcessor : IDefaultValueProcessor
     private static object? Convert(object? value, Type targetType)
     {
         var type = Nullable.GetUnderlyingType(targetType) ?? targetType;
-        if (value is null || type.IsInstanceOfType(value))
-        {
-            return value;
-        }
-
-        if (type.IsEnum)
-        {
-            return value is string text ? Enum.Parse(type, text) : Enum.ToObject(type, value);
-        }
-
-        if (type == typeof(TimeSpan) && value is string span)
-        {
-            return TimeSpan.Parse(span, CultureInfo.InvariantCulture);
-        }
-
-        if (type == typeof(Guid) && value is string guid)
-        {
-            return Guid.Parse(guid);
-        }
-
-        return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        return value is null || type.IsInstanceOfType(value) ? value : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
     }
 
     private void Apply(object instance, HashSet<object> visited)

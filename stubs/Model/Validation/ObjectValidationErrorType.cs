@@ -8,10 +8,4 @@ public enum ObjectValidationErrorType
 {
     /// <summary>The object is invalid.</summary>
     Failure,
-
-    /// <summary>The object is valid but something deserves attention.</summary>
-    Warning,
-
-    /// <summary>Information only.</summary>
-    Information,
 }

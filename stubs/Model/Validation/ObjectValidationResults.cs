@@ -16,7 +16,6 @@ public sealed class ObjectValidationResults
         ArgumentNullException.ThrowIfNull(entity);
         this.EntityId = entity.Id;
         this.EntityName = entity.Name;
-        this.EntityType = entity.GetType();
         this.Errors = (errors ?? Array.Empty<ObjectValidationError>()).ToArray();
     }
 
@@ -25,9 +24,6 @@ public sealed class ObjectValidationResults
 
     /// <summary>Gets the validated entity's name.</summary>
     public string? EntityName { get; }
-
-    /// <summary>Gets the validated entity's type.</summary>
-    public Type EntityType { get; }
 
     /// <summary>Gets the messages.</summary>
     public IReadOnlyList<ObjectValidationError> Errors { get; }

@@ -12,11 +12,5 @@ public class LongRunningOperationNotFoundException : Exception
     public LongRunningOperationNotFoundException(Guid jobId)
         : base($"Long-running operation '{jobId}' was not found.")
     {
-        this.JobId = jobId;
     }
-
-    /// <summary>
-    /// Gets the identifier that was not found.
-    /// </summary>
-    public Guid JobId { get; }
 }

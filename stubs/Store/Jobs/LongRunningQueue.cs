@@ -13,7 +13,7 @@ public class LongRunningQueue
     /// <summary>
     /// How long the results of an ended job are kept.
     /// </summary>
-    public static readonly TimeSpan RetentionTime = TimeSpan.FromHours(1);
+    private static readonly TimeSpan RetentionTime = TimeSpan.FromHours(1);
 
     private readonly ConcurrentDictionary<Guid, JobEntry> jobs = new();
     private readonly ILogger<LongRunningQueue>? logger;

@@ -12,7 +12,4 @@ public sealed record ConfigurationUser(string Name, string? Context = null)
     /// Gets the name the changes are recorded under: the name, followed by the context when there is one.
     /// </summary>
     public string Identity => string.IsNullOrEmpty(this.Context) ? this.Name : $"{this.Name} ({this.Context})";
-
-    /// <inheritdoc />
-    public override string ToString() => this.Identity;
 }

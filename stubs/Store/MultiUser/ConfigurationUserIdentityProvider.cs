@@ -9,14 +9,14 @@ namespace Lordetro.Em2s.Configuration.Common;
 /// </summary>
 internal sealed class ConfigurationUserIdentityProvider : IScopedConfigurationUserIdentityProvider
 {
-    private readonly IHttpContextAccessor? httpContextAccessor;
+    private readonly IHttpContextAccessor httpContextAccessor;
     private ConfigurationUser? user;
     private string? context;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ConfigurationUserIdentityProvider"/> class.
     /// </summary>
-    public ConfigurationUserIdentityProvider(IHttpContextAccessor? httpContextAccessor = null)
+    public ConfigurationUserIdentityProvider(IHttpContextAccessor httpContextAccessor)
     {
         this.httpContextAccessor = httpContextAccessor;
     }
@@ -50,7 +50,7 @@ internal sealed class ConfigurationUserIdentityProvider : IScopedConfigurationUs
 
     private string GetAmbientUserName()
     {
-        var name = this.httpContextAccessor?.HttpContext?.User?.Identity?.Name;
+        var name = this.httpContextAccessor.HttpContext?.User?.Identity?.Name;
         return string.IsNullOrWhiteSpace(name) ? Environment.UserName : name;
     }
 }

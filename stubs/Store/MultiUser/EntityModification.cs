@@ -10,7 +10,6 @@ namespace FendaVia.Em2s.Configuration.MultiUser;
 /// <param name="EntityType">The entity's CLR type.</param>
 /// <param name="UserIdentity">Who made the change (<see cref="ConfigurationUser.Identity"/>).</param>
 /// <param name="Context">The work context of the change.</param>
-/// <param name="Kind">The kind of change.</param>
 /// <param name="Time">When the change was saved (UTC).</param>
 /// <param name="Snapshot">The entity as saved (null for a deletion); never handed out as is.</param>
 internal sealed record EntityModification(
@@ -18,6 +17,5 @@ internal sealed record EntityModification(
     Type EntityType,
     string UserIdentity,
     ConfigurationUserContext Context,
-    EntityModificationKind Kind,
     DateTime Time,
     IEntityBase? Snapshot);

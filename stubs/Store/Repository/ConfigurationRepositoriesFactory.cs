@@ -15,7 +15,7 @@ internal sealed class ConfigurationRepositoriesFactory : IConfigurationRepositor
     private readonly IConfigurationUserScope userScope;
     private readonly MultiUserConfigurationOptions multiUserOptions;
     private readonly IModelMetadata modelMetadata;
-    private readonly IRootServiceProvider? rootServiceProvider;
+    private readonly IRootServiceProvider rootServiceProvider;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ConfigurationRepositoriesFactory"/> class.
@@ -26,7 +26,7 @@ internal sealed class ConfigurationRepositoriesFactory : IConfigurationRepositor
         IConfigurationUserScope userScope,
         MultiUserConfigurationOptions multiUserOptions,
         IModelMetadata modelMetadata,
-        IRootServiceProvider? rootServiceProvider = null)
+        IRootServiceProvider rootServiceProvider)
     {
         this.store = store;
         this.identityProvider = identityProvider;

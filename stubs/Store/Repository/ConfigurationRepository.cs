@@ -20,7 +20,7 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
     private readonly IConfigurationUserScope userScope;
     private readonly MultiUserConfigurationOptions multiUserOptions;
     private readonly IModelMetadata modelMetadata;
-    private readonly IRootServiceProvider? rootServiceProvider;
+    private readonly IRootServiceProvider rootServiceProvider;
     private readonly Dictionary<Guid, IEntityBase> tracked = new();
     private readonly HashSet<Guid> added = new();
     private readonly HashSet<Guid> updated = new();
@@ -37,7 +37,7 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
         IConfigurationUserScope userScope,
         MultiUserConfigurationOptions multiUserOptions,
         IModelMetadata modelMetadata,
-        IRootServiceProvider? rootServiceProvider)
+        IRootServiceProvider rootServiceProvider)
     {
         this.store = store;
         this.storedVersion = storedVersion;
@@ -46,13 +46,7 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
         this.multiUserOptions = multiUserOptions;
         this.modelMetadata = modelMetadata;
         this.rootServiceProvider = rootServiceProvider;
-        this.Version = storedVersion is null ? null : store.Read(_ => storedVersion.Version.Copy());
     }
-
-    /// <summary>
-    /// Gets the version the repository works on (null when no version exists).
-    /// </summary>
-    public ConfigurationVersion? Version { get; }
 
     /// <inheritdoc />
     public IEntityBase[] Get(ObjectCriteria criteria)
@@ -268,19 +262,19 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
             // All checks are done: from here the changes are applied as one unit.
             foreach (var id in this.added)
             {
-                this.Store(id, EntityModificationKind.Added, user, context, now);
+                this.Store(id, user, context, now);
             }
 
             foreach (var id in this.updated)
             {
-                this.Store(id, EntityModificationKind.Updated, user, context, now);
+                this.Store(id, user, context, now);
             }
 
             foreach (var id in this.deleted)
             {
                 if (this.storedVersion.Entities.Remove(id, out var removed))
                 {
-                    this.storedVersion.Modifications.Add(new EntityModification(id, removed.GetType(), user.Identity, context, EntityModificationKind.Deleted, now, null));
+                    this.storedVersion.Modifications.Add(new EntityModification(id, removed.GetType(), user.Identity, context, now, null));
                 }
             }
 
@@ -378,17 +372,17 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
         return this.store.Read(_ => EntityConflicts.Find(this.storedVersion, fromAutoConfiguration).Select(c => c.EntityId).ToHashSet());
     }
 
-    private void Store(Guid id, EntityModificationKind kind, ConfigurationUser user, ConfigurationUserContext context, DateTime now)
+    private void Store(Guid id, ConfigurationUser user, ConfigurationUserContext context, DateTime now)
     {
         var entity = this.tracked[id];
         var snapshot = EntitySnapshots.Copy(entity);
         this.storedVersion!.Entities[id] = snapshot;
-        this.storedVersion.Modifications.Add(new EntityModification(id, entity.GetType(), user.Identity, context, kind, now, snapshot));
+        this.storedVersion.Modifications.Add(new EntityModification(id, entity.GetType(), user.Identity, context, now, snapshot));
     }
 
     private IEntityBase Track(IEntityBase entity)
     {
-        entity.VersionId = this.Version?.Id;
+        entity.VersionId = this.storedVersion?.Version.Id;
         if (entity is EntityBase entityBase)
         {
             entityBase.ServiceProvider = this.rootServiceProvider;

@@ -12,7 +12,7 @@ internal sealed class RunningVersionEntityDependenciesProvider : IEntityDependen
     /// <summary>
     /// The type display name given to the running version in the results.
     /// </summary>
-    public const string RunningVersionTypeDisplayName = "Running configuration version";
+    private const string RunningVersionTypeDisplayName = "Running configuration version";
 
     private readonly ConfigurationStore store;
     private readonly IExecutionManager executionManager;

@@ -11,7 +11,7 @@ public static class ConfigurationVersionApplicationContextExtensions
     /// <summary>
     /// The name used when the context carries no user.
     /// </summary>
-    public const string DefaultUserName = "system";
+    private const string DefaultUserName = "system";
 
     /// <summary>
     /// Gets the identity of the context's user, or <see cref="DefaultUserName"/>.

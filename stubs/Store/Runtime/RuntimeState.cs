@@ -42,18 +42,7 @@ internal sealed class RuntimeState : IEm2sRuntime, IExecutionManager
     {
         lock (this.sync)
         {
-            this.state = new ExecutionStateInfo(Execution.ExecutionState.Started, new SimulationInfo(versionId, DateTime.UtcNow));
-        }
-    }
-
-    /// <summary>
-    /// Stops the runtime.
-    /// </summary>
-    public void Stop()
-    {
-        lock (this.sync)
-        {
-            this.state = new ExecutionStateInfo(Execution.ExecutionState.Stopped, null);
+            this.state = new ExecutionStateInfo(Execution.ExecutionState.Started, new SimulationInfo(versionId));
         }
     }
 }

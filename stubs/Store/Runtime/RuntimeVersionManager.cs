@@ -14,12 +14,12 @@ internal sealed class RuntimeVersionManager : IRuntimeVersionManager
     private readonly ConfigurationStore store;
     private readonly ConfigurationVersionManager versionManager;
     private readonly RuntimeState runtime;
-    private readonly ILogger<RuntimeVersionManager>? logger;
+    private readonly ILogger<RuntimeVersionManager> logger;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="RuntimeVersionManager"/> class.
     /// </summary>
-    public RuntimeVersionManager(ConfigurationStore store, ConfigurationVersionManager versionManager, RuntimeState runtime, ILogger<RuntimeVersionManager>? logger = null)
+    public RuntimeVersionManager(ConfigurationStore store, ConfigurationVersionManager versionManager, RuntimeState runtime, ILogger<RuntimeVersionManager> logger)
     {
         this.store = store;
         this.versionManager = versionManager;
@@ -36,7 +36,7 @@ internal sealed class RuntimeVersionManager : IRuntimeVersionManager
         var results = this.versionManager.Validate(id, progress, force: true);
         if (results.HasErrors)
         {
-            this.logger?.LogWarning("Configuration version {VersionId} not applied: {FailuresCount} validation failure(s).", id, results.FailuresCount);
+            this.logger.LogWarning("Configuration version {VersionId} not applied: {FailuresCount} validation failure(s).", id, results.FailuresCount);
             return Task.FromResult(results);
         }
 
@@ -53,7 +53,7 @@ internal sealed class RuntimeVersionManager : IRuntimeVersionManager
             return true;
         });
 
-        this.logger?.LogInformation("Configuration version {VersionId} applied by {User}.", id, user?.Identity ?? "system");
+        this.logger.LogInformation("Configuration version {VersionId} applied by {User}.", id, user?.Identity ?? "system");
         return Task.FromResult(results);
     }
 }

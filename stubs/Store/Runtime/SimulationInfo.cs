@@ -5,5 +5,4 @@ namespace FendaVia.Em2s.Execution;
 /// The running simulation.
 /// </summary>
 /// <param name="VersionId">The configuration version the simulation runs.</param>
-/// <param name="StartTime">When the simulation started.</param>
-public sealed record SimulationInfo(int VersionId, DateTime StartTime);
+public sealed record SimulationInfo(int VersionId);

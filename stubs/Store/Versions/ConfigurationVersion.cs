@@ -7,13 +7,6 @@ namespace FendaVia.Em2s.Configuration;
 public class ConfigurationVersion
 {
     /// <summary>
-    /// Initializes a new, unsaved version.
-    /// </summary>
-    public ConfigurationVersion()
-    {
-    }
-
-    /// <summary>
     /// Initializes a new, unsaved version with the given name.
     /// </summary>
     public ConfigurationVersion(string name)

@@ -15,7 +15,7 @@ internal sealed class ConfigurationVersionManager : IConfigurationVersionManager
     private readonly IConfigurationApplication application;
     private readonly IConfigurationUserIdentityProvider identityProvider;
     private readonly IModelMetadata modelMetadata;
-    private readonly ILogger<ConfigurationVersionManager>? logger;
+    private readonly ILogger<ConfigurationVersionManager> logger;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ConfigurationVersionManager"/> class.
@@ -25,7 +25,7 @@ internal sealed class ConfigurationVersionManager : IConfigurationVersionManager
         IConfigurationApplication application,
         IConfigurationUserIdentityProvider identityProvider,
         IModelMetadata modelMetadata,
-        ILogger<ConfigurationVersionManager>? logger = null)
+        ILogger<ConfigurationVersionManager> logger)
     {
         this.store = store;
         this.application = application;
@@ -89,7 +89,7 @@ internal sealed class ConfigurationVersionManager : IConfigurationVersionManager
             return 0;
         });
 
-        this.logger?.LogInformation("Configuration version {VersionId} '{VersionName}' created.", version.Id, version.Name);
+        this.logger.LogInformation("Configuration version {VersionId} '{VersionName}' created.", version.Id, version.Name);
     }
 
     /// <inheritdoc />
@@ -114,7 +114,7 @@ internal sealed class ConfigurationVersionManager : IConfigurationVersionManager
         var results = this.Validate(current, options.Progress, force: false);
         if (results.HasErrors)
         {
-            this.logger?.LogWarning("Configuration version {VersionId} not closed: {FailuresCount} validation failure(s).", results.VersionId, results.FailuresCount);
+            this.logger.LogWarning("Configuration version {VersionId} not closed: {FailuresCount} validation failure(s).", results.VersionId, results.FailuresCount);
             return results;
         }
 
