@@ -16,8 +16,16 @@ namespace Lordetro.Em2s.Configuration.Common;
 public class Em2sEntitiesJsonSerializer
 {
     private readonly IModelMetadata modelMetadata;
-    private readonly ITextGeometryServices textGeometryServices;
     private readonly bool indented;
+
+    // Built once: the resolver caches each type's contract, so every call reuses it.
+    private readonly ModelSerializationBinder binder;
+    private readonly ModelContractResolver contractResolver = new()
+    {
+        NamingStrategy = new CamelCaseNamingStrategy { OverrideSpecifiedNames = true, ProcessDictionaryKeys = false },
+    };
+
+    private readonly GeometryJsonConverter geometryConverter;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="Em2sEntitiesJsonSerializer"/> class.
@@ -28,7 +36,8 @@ public class Em2sEntitiesJsonSerializer
     public Em2sEntitiesJsonSerializer(IModelMetadata modelMetadata, ITextGeometryServices textGeometryServices, bool indented = false)
     {
         this.modelMetadata = modelMetadata ?? throw new ArgumentNullException(nameof(modelMetadata));
-        this.textGeometryServices = textGeometryServices ?? throw new ArgumentNullException(nameof(textGeometryServices));
+        this.geometryConverter = new GeometryJsonConverter(textGeometryServices ?? throw new ArgumentNullException(nameof(textGeometryServices)));
+        this.binder = new ModelSerializationBinder(modelMetadata);
         this.indented = indented;
     }
 
@@ -74,17 +83,14 @@ public class Em2sEntitiesJsonSerializer
         return new JsonSerializerSettings
         {
             TypeNameHandling = typeNameHandling,
-            SerializationBinder = new ModelSerializationBinder(this.modelMetadata),
+            SerializationBinder = this.binder,
             MetadataPropertyHandling = MetadataPropertyHandling.ReadAhead,
-            ContractResolver = new ModelContractResolver
-            {
-                NamingStrategy = new CamelCaseNamingStrategy { OverrideSpecifiedNames = true, ProcessDictionaryKeys = false },
-            },
+            ContractResolver = this.contractResolver,
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
             Formatting = this.indented ? Formatting.Indented : Formatting.None,
             Converters =
             {
-                new GeometryJsonConverter(this.textGeometryServices),
+                this.geometryConverter,
                 new StringEnumConverter(),
             },
         };

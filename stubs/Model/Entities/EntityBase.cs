@@ -151,19 +151,7 @@ public abstract class EntityBase : IEntityBase
             throw new ArgumentException($"Cannot copy a {source.GetType().FullName} onto a {this.GetType().FullName}.", nameof(source));
         }
 
-        var sourceType = source.GetType();
-        foreach (var property in ReflectionHelper.GetProperties(this.GetType()))
-        {
-            if (property.Name == nameof(this.Id) || !property.IsDataMember() || property.DeclaringType is null
-                || !property.DeclaringType.IsAssignableFrom(sourceType))
-            {
-                continue;
-            }
-
-            ReflectionHelper.CopyPropertyValue(property, source, this);
-        }
-
-        this.LinkEmbeddedEntities();
+        ConfigurationHelper.CopyPropertyValues(this, source, p => p.IsDataMember());
     }
 
     /// <summary>

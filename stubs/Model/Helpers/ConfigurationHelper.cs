@@ -1,4 +1,6 @@
 // Stand-in for the platform: copies the persisted member values of one object onto another.
+using System.Reflection;
+
 namespace FendaVia.Em2s;
 
 /// <summary>
@@ -14,8 +16,18 @@ public static class ConfigurationHelper
     {
         ArgumentNullException.ThrowIfNull(target);
         ArgumentNullException.ThrowIfNull(source);
+        CopyPropertyValues(target, source, ConfigurationPersistableObjectVisitorContext.Instance.ShouldVisit);
+    }
+
+    /// <summary>
+    /// Copies the properties of the target's type that <paramref name="include"/> keeps, the
+    /// identifier excepted and only those the source's type has too, then links the target's
+    /// embedded entities.
+    /// </summary>
+    internal static void CopyPropertyValues(object target, object source, Func<PropertyInfo, bool> include)
+    {
         var sourceType = source.GetType();
-        foreach (var property in ReflectionHelper.GetProperties(target.GetType()).Where(ConfigurationPersistableObjectVisitorContext.Instance.ShouldVisit))
+        foreach (var property in ReflectionHelper.GetProperties(target.GetType()).Where(include))
         {
             if (property.Name == nameof(IObjectBase.Id) || property.DeclaringType is null || !property.DeclaringType.IsAssignableFrom(sourceType))
             {

@@ -1,6 +1,5 @@
 // Stand-in for the platform: says which members an object walk visits (persisted ones).
 using System.Reflection;
-using System.Runtime.Serialization;
 
 namespace FendaVia.Em2s;
 
@@ -25,7 +24,6 @@ public sealed class ConfigurationPersistableObjectVisitorContext
     {
         ArgumentNullException.ThrowIfNull(property);
         return property.GetMethod is not null
-            && (property.GetCustomAttribute<DataMemberAttribute>(true) is not null
-                || property.GetCustomAttribute<ConfigurationPersistableAttribute>(true) is not null);
+            && (property.IsDataMember() || property.GetCustomAttribute<ConfigurationPersistableAttribute>(true) is not null);
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the platform: reflection helpers over properties and instantiation.
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Reflection;
 using FendaVia.Em2s.Metadata;
 
@@ -12,6 +13,9 @@ public static class ReflectionHelper
 {
     private const BindingFlags InstanceMembers = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
 
+    // Read on every entity walk, copy and deserialization: each type is reflected once.
+    private static readonly ConcurrentDictionary<Type, IReadOnlyList<PropertyInfo>> PropertiesByType = new();
+
     /// <summary>
     /// Gets every instance property of a type (public or not, inherited included), most derived
     /// first; a property hidden by a derived one is listed once, as the derived one.
@@ -19,20 +23,7 @@ public static class ReflectionHelper
     public static IEnumerable<PropertyInfo> GetProperties(Type type)
     {
         ArgumentNullException.ThrowIfNull(type);
-        var names = new HashSet<string>(StringComparer.Ordinal);
-        var result = new List<PropertyInfo>();
-        for (var current = type; current is not null && current != typeof(object); current = current.BaseType)
-        {
-            foreach (var property in current.GetProperties(InstanceMembers))
-            {
-                if (property.GetIndexParameters().Length == 0 && !IsPrivateBaseMember(property, type) && names.Add(property.Name))
-                {
-                    result.Add(property);
-                }
-            }
-        }
-
-        return result;
+        return PropertiesByType.GetOrAdd(type, CollectProperties);
     }
 
     /// <summary>
@@ -100,6 +91,24 @@ public static class ReflectionHelper
 
                 break;
         }
+    }
+
+    private static IReadOnlyList<PropertyInfo> CollectProperties(Type type)
+    {
+        var names = new HashSet<string>(StringComparer.Ordinal);
+        var result = new List<PropertyInfo>();
+        for (var current = type; current is not null && current != typeof(object); current = current.BaseType)
+        {
+            foreach (var property in current.GetProperties(InstanceMembers))
+            {
+                if (property.GetIndexParameters().Length == 0 && !IsPrivateBaseMember(property, type) && names.Add(property.Name))
+                {
+                    result.Add(property);
+                }
+            }
+        }
+
+        return result.AsReadOnly();
     }
 
     private static bool IsPrivateBaseMember(PropertyInfo property, Type type)

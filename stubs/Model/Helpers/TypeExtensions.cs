@@ -44,8 +44,8 @@ public static class TypeExtensions
     public static IEnumerable<T> GetPropertiesInstances<T>(this object instance)
     {
         ArgumentNullException.ThrowIfNull(instance);
-        return ReflectionHelper.GetProperties(instance.GetType())
-            .Where(p => p.GetMethod is not null && typeof(T).IsAssignableFrom(p.PropertyType))
+        return EntityReflectionHelpers.GetProperties<T>(instance)
+            .Where(p => p.GetMethod is not null)
             .Select(p => p.GetValue(instance))
             .OfType<T>()
             .ToArray();

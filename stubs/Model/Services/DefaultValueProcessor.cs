@@ -42,7 +42,7 @@ public sealed class DefaultValueProcessor : IDefaultValueProcessor
             }
 
             if (property.GetMethod is null || property.PropertyType.IsValueType || property.PropertyType == typeof(string)
-                || property.GetCustomAttribute<DataMemberAttribute>(true) is null)
+                || !property.IsDataMember())
             {
                 continue;
             }

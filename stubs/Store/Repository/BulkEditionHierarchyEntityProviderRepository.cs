@@ -25,7 +25,8 @@ internal sealed class BulkEditionHierarchyEntityProviderRepository : IBulkEditio
 
         var ids = this.store.Read(versions =>
         {
-            var version = ConfigurationStore.Current(versions) ?? ConfigurationStore.Last(versions);
+            // The current version, when there is one, is the last version.
+            var version = ConfigurationStore.Last(versions);
             if (version is null)
             {
                 return new List<Guid>();

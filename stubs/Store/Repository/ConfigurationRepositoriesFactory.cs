@@ -51,7 +51,8 @@ internal sealed class ConfigurationRepositoriesFactory : IConfigurationRepositor
     /// <inheritdoc />
     public IConfigurationRepository CreateConfigurationRepositoryFromCurrentVersion()
     {
-        return this.Open(this.store.Read(versions => ConfigurationStore.Current(versions) ?? ConfigurationStore.Last(versions)));
+        // The current version, when there is one, is the last version: either way the last one is opened.
+        return this.CreateConfigurationRepository(null);
     }
 
     private ConfigurationRepository Open(StoredVersion? stored)

@@ -176,7 +176,7 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
             return;
         }
 
-        if (this.added.Contains(id) || this.store.Read(_ => this.storedVersion?.Entities.ContainsKey(id) == true))
+        if (this.added.Contains(id) || this.IsStored(id))
         {
             throw new InvalidOperationException($"An entity with id '{id}' already exists in the configuration version.");
         }
@@ -198,7 +198,7 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
             return;
         }
 
-        if (this.deleted.Contains(id) || !this.store.Read(_ => this.storedVersion?.Entities.ContainsKey(id) == true))
+        if (this.deleted.Contains(id) || !this.IsStored(id))
         {
             throw new InvalidOperationException($"The entity '{id}' does not exist in the configuration version.");
         }
@@ -218,7 +218,7 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
             return;
         }
 
-        if (this.store.Read(_ => this.storedVersion?.Entities.ContainsKey(id) == true))
+        if (this.IsStored(id))
         {
             this.updated.Remove(id);
             this.tracked.Remove(id);
@@ -260,12 +260,7 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
             }
 
             // All checks are done: from here the changes are applied as one unit.
-            foreach (var id in this.added)
-            {
-                this.Store(id, user, context, now);
-            }
-
-            foreach (var id in this.updated)
+            foreach (var id in this.added.Concat(this.updated))
             {
                 this.Store(id, user, context, now);
             }
@@ -370,6 +365,11 @@ internal sealed class ConfigurationRepository : IConfigurationRepository
         }
 
         return this.store.Read(_ => EntityConflicts.Find(this.storedVersion, fromAutoConfiguration).Select(c => c.EntityId).ToHashSet());
+    }
+
+    private bool IsStored(Guid id)
+    {
+        return this.store.Read(_ => this.storedVersion?.Entities.ContainsKey(id) == true);
     }
 
     private void Store(Guid id, ConfigurationUser user, ConfigurationUserContext context, DateTime now)

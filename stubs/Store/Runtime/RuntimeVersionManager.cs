@@ -30,7 +30,8 @@ internal sealed class RuntimeVersionManager : IRuntimeVersionManager
     /// <inheritdoc />
     public Task<ConfigurationVersionValidationResults> ApplyAsync(int? versionId, IProgress<decimal>? progress, ConfigurationUser? user)
     {
-        var id = versionId ?? this.store.Read(versions => (ConfigurationStore.Current(versions) ?? ConfigurationStore.Last(versions))?.Version.Id)
+        // The current version, when there is one, is the last version.
+        var id = versionId ?? this.store.Read(versions => ConfigurationStore.Last(versions)?.Version.Id)
             ?? throw new InvalidOperationException("There is no configuration version to apply.");
 
         var results = this.versionManager.Validate(id, progress, force: true);
