@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.Reflection;
-using System.Runtime.Serialization;
 using FendaVia.Em2s.Metadata;
 
 namespace Lordetro.Em2s.Configuration.Services;
@@ -62,9 +61,5 @@ public class BaseFormMetadataBuilder
     /// </summary>
     /// <param name="property">The property.</param>
     /// <returns>The member name.</returns>
-    protected static string GetMemberName(PropertyInfo property)
-    {
-        var dataMember = property.GetCustomAttribute<DataMemberAttribute>(true);
-        return string.IsNullOrEmpty(dataMember?.Name) ? property.Name : dataMember.Name;
-    }
+    protected static string GetMemberName(PropertyInfo property) => MetadataHelper.GetDataMemberName(property) ?? property.Name;
 }

@@ -60,8 +60,7 @@ public abstract class MassEditMetadataBase
     {
         foreach (var property in properties)
         {
-            var dataMember = property.GetCustomAttribute<System.Runtime.Serialization.DataMemberAttribute>(true);
-            var name = string.IsNullOrEmpty(dataMember?.Name) ? property.Name : dataMember.Name;
+            var name = MetadataHelper.GetDataMemberName(property) ?? property.Name;
             var readOnly = property.SetMethod is not { IsPublic: true }
                            || property.GetCustomAttribute<System.ComponentModel.ReadOnlyAttribute>(true)?.IsReadOnly == true
                            || property.GetCustomAttribute<System.ComponentModel.DataAnnotations.EditableAttribute>(true)?.AllowEdit == false;

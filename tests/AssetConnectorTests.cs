@@ -6,7 +6,6 @@ using Lordetro.Em2s.Configuration.Common;
 using Lordetro.Em2s.Configuration.Services;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace Lordetro.Em2s.Configuration.Tests;
 
@@ -20,10 +19,9 @@ public class AssetConnectorTests
     [Fact]
     public void SynchronizeRunsTheConnectorOfTheStoreAsAJob()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var store = Seed(scope.ServiceProvider, s => Changes(s));
-        var controller = scope.ServiceProvider.GetRequiredService<AssetConnectorController>();
+        using var host = new TestScope(TestHost.Build());
+        var store = Seed(host, s => Changes(s));
+        var controller = host.Get<AssetConnectorController>();
 
         var result = Wait(controller, controller.Synchronize(store.Connector));
 
@@ -34,16 +32,15 @@ public class AssetConnectorTests
         Assert.Equal(["AttachedProperties[0].Operator", "Location.Latitude", "Location.Longitude", "Name"], updated.UpdatedProperties.Select(p => p.PropertyPath).Order());
         Assert.Equal("Pump B", Assert.Single(result.DeletedEntities).Name);
         Assert.Equal("4", Assert.Single(updated.AdditionalFieldValues).Value);
-        Assert.Equal("Pump B", Read(scope.ServiceProvider, store.Delete)?.Name);
+        Assert.Equal("Pump B", host.Read(store.Delete)?.Name);
     }
 
     [Fact]
     public void SynchronizeWithInputReadsTheUploadedFileInsteadOfTheConfiguredRows()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var store = Seed(scope.ServiceProvider, _ => "Add;Station;;From rows;;;;;\n");
-        var controller = scope.ServiceProvider.GetRequiredService<AssetConnectorController>();
+        using var host = new TestScope(TestHost.Build());
+        var store = Seed(host, _ => "Add;Station;;From rows;;;;;\n");
+        var controller = host.Get<AssetConnectorController>();
         var file = Encoding.UTF8.GetBytes(Header + "Add;Site;;North;;N1;;;\nAdd;Station;;From file;;;45.1;4.2;\n");
 
         var result = Wait(controller, controller.SynchronizeWithInput(store.Connector, new FormFile(new MemoryStream(file), 0, file.Length, "assetConnectorFile", "assets.csv")));
@@ -53,30 +50,33 @@ public class AssetConnectorTests
     }
 
     [Fact]
-    public void ConfirmAppliesThePreviewAsAJob()
+    public void ConfirmAppliesThePreviewAsAJobAndThenTheTransactionIsGone()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var store = Seed(scope.ServiceProvider, s => Changes(s));
-        var controller = scope.ServiceProvider.GetRequiredService<AssetConnectorController>();
+        using var host = new TestScope(TestHost.Build());
+        var store = Seed(host, s => Changes(s));
+        var controller = host.Get<AssetConnectorController>();
         var preview = Wait(controller, controller.Synchronize(store.Connector));
+        var context = Choose(preview.TransactionId, preview.AddedEntities.Select(e => e.Id), preview.UpdatedEntities.Single().UpdatedProperties.Select(p => p.PropertyPath), preview.DeletedEntities.Select(e => e.Id), store.Update);
 
-        var confirmed = Confirm(controller, Choose(preview.TransactionId, preview.AddedEntities.Select(e => e.Id), preview.UpdatedEntities.Single().UpdatedProperties.Select(p => p.PropertyPath), preview.DeletedEntities.Select(e => e.Id), store.Update));
+        var confirmed = Confirm(controller, context);
+        var again = Confirm(controller, context);
 
         Assert.True(confirmed.IsSuccessful);
-        Assert.All(preview.AddedEntities, e => Assert.NotNull(Read(scope.ServiceProvider, e.Id)));
-        var pump = (SampleStation)Read(scope.ServiceProvider, store.Update)!;
+        Assert.All(preview.AddedEntities, e => Assert.NotNull(host.Read(e.Id)));
+        var pump = (SampleStation)host.Read(store.Update)!;
         Assert.Equal(("Pump A2", 45.7, "New Co"), (pump.Name, pump.Location!.Latitude, Operator(pump)));
-        Assert.Null(Read(scope.ServiceProvider, store.Delete));
+        Assert.Null(host.Read(store.Delete));
+        Assert.False(again.IsSuccessful);
+        var log = Assert.Single(again.Logs!);
+        Assert.Equal((Severity.Error, $"The synchronization transaction '{preview.TransactionId}' was not found."), (log.Severity, log.Message));
     }
 
     [Fact]
     public void CancelDropsThePreviewAndAppliesNothing()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var store = Seed(scope.ServiceProvider, s => Changes(s));
-        var controller = scope.ServiceProvider.GetRequiredService<AssetConnectorController>();
+        using var host = new TestScope(TestHost.Build());
+        var store = Seed(host, s => Changes(s));
+        var controller = host.Get<AssetConnectorController>();
         var preview = Wait(controller, controller.Synchronize(store.Connector));
 
         controller.CancelSynchronization(Choose(preview.TransactionId, [], [], [], store.Update));
@@ -84,8 +84,8 @@ public class AssetConnectorTests
 
         Assert.False(confirmed.IsSuccessful);
         Assert.Contains(preview.TransactionId.ToString(), Assert.Single(confirmed.Logs!).Message);
-        Assert.Equal("Pump A", Read(scope.ServiceProvider, store.Update)!.Name);
-        Assert.NotNull(Read(scope.ServiceProvider, store.Delete));
+        Assert.Equal("Pump A", host.Read(store.Update)!.Name);
+        Assert.NotNull(host.Read(store.Delete));
     }
 
     [Theory]
@@ -93,10 +93,9 @@ public class AssetConnectorTests
     [InlineData(false)]
     public async Task AddedEntitiesWithoutParentGetTheDefaultParent(bool withDefaultParent)
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var store = Seed(scope.ServiceProvider, s => $"Add;Station;;Orphan;;;45;4;\nAdd;Station;;Placed;{s.Update};;45;5;\n", withDefaultParent);
-        var connector = (AssetConnector)Read(scope.ServiceProvider, store.Connector)!;
+        using var host = new TestScope(TestHost.Build());
+        var store = Seed(host, s => $"Add;Station;;Orphan;;;45;4;\nAdd;Station;;Placed;{s.Update};;45;5;\n", withDefaultParent);
+        var connector = (AssetConnector)host.Read(store.Connector)!;
 
         var result = await connector.SynchronizeAsync(new AssetConnectorContext { AssetConnectorId = store.Connector });
 
@@ -107,49 +106,29 @@ public class AssetConnectorTests
     [Fact]
     public void ConfirmAppliesOnlyWhatWasChosenAmongTheProposedChanges()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var store = Seed(scope.ServiceProvider, s => Changes(s));
-        var controller = scope.ServiceProvider.GetRequiredService<AssetConnectorController>();
+        using var host = new TestScope(TestHost.Build());
+        var store = Seed(host, s => Changes(s));
+        var controller = host.Get<AssetConnectorController>();
         var preview = Wait(controller, controller.Synchronize(store.Connector));
         var chosen = preview.AddedEntities.First();
 
         var confirmed = Confirm(controller, Choose(preview.TransactionId, [chosen.Id, store.Parent], ["AttachedProperties[0].Operator", "Location.Latitude"], [store.Parent], store.Update));
 
         Assert.True(confirmed.IsSuccessful);
-        Assert.NotNull(Read(scope.ServiceProvider, chosen.Id));
-        Assert.Null(Read(scope.ServiceProvider, preview.AddedEntities.Last().Id));
-        var pump = (SampleStation)Read(scope.ServiceProvider, store.Update)!;
+        Assert.NotNull(host.Read(chosen.Id));
+        Assert.Null(host.Read(preview.AddedEntities.Last().Id));
+        var pump = (SampleStation)host.Read(store.Update)!;
         Assert.Equal(("Pump A", 45.7, 4.0, "New Co"), (pump.Name, pump.Location!.Latitude, pump.Location.Longitude, Operator(pump)));
-        Assert.NotNull(Read(scope.ServiceProvider, store.Delete));
-        Assert.NotNull(Read(scope.ServiceProvider, store.Parent));
-    }
-
-    [Fact]
-    public void AConfirmedTransactionIsGone()
-    {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var store = Seed(scope.ServiceProvider, s => Changes(s));
-        var controller = scope.ServiceProvider.GetRequiredService<AssetConnectorController>();
-        var preview = Wait(controller, controller.Synchronize(store.Connector));
-        var context = Choose(preview.TransactionId, preview.AddedEntities.Select(e => e.Id), [], [], store.Update);
-        Assert.True(Confirm(controller, context).IsSuccessful);
-
-        var again = Confirm(controller, context);
-
-        Assert.False(again.IsSuccessful);
-        var log = Assert.Single(again.Logs!);
-        Assert.Equal((Severity.Error, $"The synchronization transaction '{preview.TransactionId}' was not found."), (log.Severity, log.Message));
+        Assert.NotNull(host.Read(store.Delete));
+        Assert.NotNull(host.Read(store.Parent));
     }
 
     [Fact]
     public void ProviderLogsComeBackErrorsFirst()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var store = Seed(scope.ServiceProvider, _ => $"Add;Station;;Pump C;;;;;\nUpdate;Station;{Guid.NewGuid()};Ghost;;;;;\nMove;Station;;Pump E;;;;;\nAdd;Station;;Pump F;;;91;4;\n");
-        var controller = scope.ServiceProvider.GetRequiredService<AssetConnectorController>();
+        using var host = new TestScope(TestHost.Build());
+        var store = Seed(host, _ => $"Add;Station;;Pump C;;;;;\nUpdate;Station;{Guid.NewGuid()};Ghost;;;;;\nMove;Station;;Pump E;;;;;\nAdd;Station;;Pump F;;;91;4;\n");
+        var controller = host.Get<AssetConnectorController>();
 
         var result = Wait(controller, controller.Synchronize(store.Connector));
 
@@ -161,10 +140,9 @@ public class AssetConnectorTests
     [Fact]
     public void SynchronizeAnUnknownConnectorAnswersOneErrorAndNoTransaction()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        Seed(scope.ServiceProvider, s => Changes(s));
-        var controller = scope.ServiceProvider.GetRequiredService<AssetConnectorController>();
+        using var host = new TestScope(TestHost.Build());
+        Seed(host, s => Changes(s));
+        var controller = host.Get<AssetConnectorController>();
         var unknown = Guid.NewGuid();
 
         var result = Wait(controller, controller.Synchronize(unknown));
@@ -179,9 +157,8 @@ public class AssetConnectorTests
     [InlineData(true)]
     public void WaitOnAnUnknownJobAnswersNotFound(bool confirmation)
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var controller = scope.ServiceProvider.GetRequiredService<AssetConnectorController>();
+        using var host = new TestScope(TestHost.Build());
+        var controller = host.Get<AssetConnectorController>();
         var job = new LongRunningJob { Id = Guid.NewGuid() };
 
         var result = confirmation ? controller.ConfirmSynchronizationWaitEnd(job).Result : controller.SynchronizeWaitEnd(job).Result;
@@ -198,9 +175,9 @@ public class AssetConnectorTests
     /// Creates a version holding the default parent site "Plant", the stations Pump A (located, operated by
     /// "Old Co") and Pump B, and a connector with the sample CSV provider configured with the given rows.
     /// </summary>
-    private static Stored Seed(IServiceProvider services, Func<Stored, string> rows, bool withDefaultParent = true)
+    private static Stored Seed(TestScope host, Func<Stored, string> rows, bool withDefaultParent = true)
     {
-        services.GetRequiredService<IConfigurationVersionManager>().Create(new ConfigurationVersion("Assets"));
+        host.Get<IConfigurationVersionManager>().Create(new ConfigurationVersion("Assets"));
         var stored = new Stored(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
         var parent = new SampleSite { Id = stored.Parent, Name = "Plant", Code = "P" };
         var pumpA = new SampleStation { Id = stored.Update, Name = "Pump A", ParentId = parent.Id, Location = new Location(45, 4) };
@@ -214,13 +191,7 @@ public class AssetConnectorTests
             DefaultParent = withDefaultParent ? parent : null,
         };
 
-        using var repository = services.GetRequiredService<IConfigurationRepositoriesFactory>().CreateConfigurationRepositoryFromCurrentVersion();
-        foreach (var entity in new EntityBase[] { parent, pumpA, pumpB, connector })
-        {
-            repository.Add(entity);
-        }
-
-        repository.SaveChanges();
+        host.Add(parent, pumpA, pumpB, connector);
         return stored;
     }
 
@@ -233,25 +204,10 @@ public class AssetConnectorTests
     };
 
     private static AssetSynchronizationResultDto Wait(AssetConnectorController controller, LongRunningJob job)
-    {
-        var results = Assert.IsType<LongRunningJobResults<AssetSynchronizationResultDto>>(Assert.IsType<OkObjectResult>(controller.SynchronizeWaitEnd(job).Result).Value);
-        Assert.Equal(LongRunningJobStatus.Completed, results.Status);
-        return results.Results!;
-    }
+        => TestHost.Completed(controller.SynchronizeWaitEnd(job));
 
     private static ConfirmSynchronizationDto Confirm(AssetConnectorController controller, SynchronizationConfirmationContext context)
-    {
-        var job = controller.ConfirmSynchronization(context);
-        var results = Assert.IsType<LongRunningJobResults<ConfirmSynchronizationDto>>(Assert.IsType<OkObjectResult>(controller.ConfirmSynchronizationWaitEnd(job).Result).Value);
-        Assert.Equal((LongRunningJobStatus.Completed, 1m), (results.Status, results.Progress));
-        return results.Results!;
-    }
-
-    private static IEntityBase? Read(IServiceProvider services, Guid id)
-    {
-        using var repository = services.GetRequiredService<IConfigurationRepositoriesFactory>().CreateConfigurationRepositoryFromCurrentVersion();
-        return repository.Get(id);
-    }
+        => TestHost.Completed(controller.ConfirmSynchronizationWaitEnd(controller.ConfirmSynchronization(context)));
 
     private static string? Operator(EntityBase entity)
         => entity.TryGetAttachedProperty(typeof(SampleStationOperator), out var attached) ? ((SampleStationOperator)attached!).Operator : null;

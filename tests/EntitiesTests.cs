@@ -3,11 +3,9 @@ using System.Reflection;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Configuration.TimeSeries;
 using Lordetro.Em2s.Configuration.Common;
-using Lordetro.Em2s.Configuration.Host;
 using Lordetro.Em2s.Configuration.Services;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Infrastructure;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 
@@ -44,7 +42,7 @@ public class EntitiesTests
     {
         using var host = Host.Start();
 
-        var site = JObject.Parse(Content(host.Entities.CreateObject(new CreateObjectInfo { DataContractFullName = Ns + "SampleSite", EntityName = "New site", SaveEntityAfterCreate = true })));
+        var site = JObject.Parse(TestHost.Content(host.Entities.CreateObject(new CreateObjectInfo { DataContractFullName = Ns + "SampleSite", EntityName = "New site", SaveEntityAfterCreate = true })));
 
         var flowId = (Guid)site["flow"]!["id"]!;
         var flow = Rows(host.Entities.GetEntities(new EntityQuery { ParentId = (Guid)site["id"]! }, false, false)).Single()["entity"]!;
@@ -59,8 +57,8 @@ public class EntitiesTests
     {
         using var host = Host.Start();
 
-        var series = JObject.Parse(Content(host.MassEdit.CreateObject(new CreateObjectInfo { DataContractFullName = "http://schemas.fendavia.com/em2s/1.0.0/ScalarTimeSeries", OwnerDataContractFullName = Ns + "SampleSite", MemberName = "flow" })));
-        var source = JObject.Parse(Content(host.Entities.CreateObject(new CreateObjectInfo { DataContractFullName = "http://schemas.fendavia.com/em2s/1.0.0/NoneDataConnectorSource" })));
+        var series = JObject.Parse(TestHost.Content(host.MassEdit.CreateObject(new CreateObjectInfo { DataContractFullName = "http://schemas.fendavia.com/em2s/1.0.0/ScalarTimeSeries", OwnerDataContractFullName = Ns + "SampleSite", MemberName = "flow" })));
+        var source = JObject.Parse(TestHost.Content(host.Entities.CreateObject(new CreateObjectInfo { DataContractFullName = "http://schemas.fendavia.com/em2s/1.0.0/NoneDataConnectorSource" })));
 
         Assert.Equal(host.Get<IStandardQuantityService>().GetStandardQuantity("Flow").Id, (Guid)series["quantity"]!["id"]!);
         Assert.Equal(0d, (double)source["defaultValue"]!);
@@ -192,8 +190,8 @@ public class EntitiesTests
         bob.ServiceProvider.GetRequiredService<IScopedConfigurationUserIdentityProvider>().SetUser(new ConfigurationUser("bob"));
         bob.ServiceProvider.GetRequiredService<EntitiesController>().SaveEntities(Json(Station(t.A, "A by bob", t.R)), false);
 
-        var entities = Content(bob.ServiceProvider.GetRequiredService<EntitiesController>().GetCurrentUserConflicts());
-        var massEdit = Content(bob.ServiceProvider.GetRequiredService<MassEditEntitiesController>().GetCurrentUserConflicts());
+        var entities = TestHost.Content(bob.ServiceProvider.GetRequiredService<EntitiesController>().GetCurrentUserConflicts());
+        var massEdit = TestHost.Content(bob.ServiceProvider.GetRequiredService<MassEditEntitiesController>().GetCurrentUserConflicts());
 
         if (!multiUser)
         {
@@ -262,9 +260,7 @@ public class EntitiesTests
     private static string Pipe(Guid id, string name, Guid? parent, Guid from)
         => Entity("SamplePipe", id, name, parent, $$""","previousEntities":[{"id":"{{from}}"}]""");
 
-    private static string Content(IConvertToActionResult result) => ((ContentResult)result.Convert()).Content!;
-
-    private static JArray Rows(IConvertToActionResult result) => JArray.Parse(Content(result));
+    private static JArray Rows(IConvertToActionResult result) => JArray.Parse(TestHost.Content(result));
 
     private static string[] Names(IConvertToActionResult result) => Rows(result).Select(r => (string)r["entity"]!["name"]!).ToArray();
 
@@ -274,54 +270,29 @@ public class EntitiesTests
     /// The host's provider (multi-user and stateless flags set), a scope and a first version; optionally records
     /// the ids the repositories delete, in order.
     /// </summary>
-    private sealed class Host : IDisposable
+    private sealed class Host(ServiceProvider provider) : TestScope(provider, withVersion: true)
     {
-        private readonly IServiceScope scope;
-
-        private Host(ServiceProvider provider)
-        {
-            this.Provider = provider;
-            this.scope = provider.CreateScope();
-            this.Get<VersionsController>().CreateNewVersion("v1", "first");
-        }
-
-        public ServiceProvider Provider { get; }
-
         public EntitiesController Entities => this.Get<EntitiesController>();
 
         public MassEditEntitiesController MassEdit => this.Get<MassEditEntitiesController>();
 
         public static Host Start(bool multiUser = false, bool stateless = false, List<Guid>? deleted = null)
-        {
-            var configuration = new ConfigurationBuilder()
-                .AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json"))
-                .AddInMemoryCollection(new Dictionary<string, string?> { ["MultiUserConfiguration:Enabled"] = multiUser.ToString(), ["FeatureManagement:Stateless"] = stateless.ToString() })
-                .Build();
-            var services = new ServiceCollection();
-            HostSetup.ConfigureServices(services, configuration);
-            if (deleted is not null)
-            {
-                var factory = services.Last(d => d.ServiceType == typeof(IConfigurationRepositoriesFactory)).ImplementationType!;
-                services.AddScoped(sp => DeleteRecorder.Wrap<IConfigurationRepositoriesFactory>(ActivatorUtilities.CreateInstance(sp, factory), deleted));
-            }
-
-            return new Host(services.BuildServiceProvider());
-        }
-
-        public T Get<T>()
-            where T : notnull => this.scope.ServiceProvider.GetRequiredService<T>();
+            => new(TestHost.Build(
+                new Dictionary<string, string?> { ["MultiUserConfiguration:Enabled"] = multiUser.ToString(), ["FeatureManagement:Stateless"] = stateless.ToString() },
+                services =>
+                {
+                    if (deleted is not null)
+                    {
+                        var factory = services.Last(d => d.ServiceType == typeof(IConfigurationRepositoriesFactory)).ImplementationType!;
+                        services.AddScoped(sp => DeleteRecorder.Wrap<IConfigurationRepositoriesFactory>(ActivatorUtilities.CreateInstance(sp, factory), deleted));
+                    }
+                }));
 
         public Tree Seed()
         {
             var t = new Tree(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
             this.Entities.SaveEntities(Json(Site(t.R, "R", null, "R1"), Station(t.A, "A", t.R), Station(t.A1, "A1", t.A), Pipe(t.P, "P", t.R, t.A), Pipe(t.O, "O", null, t.A1)), false);
             return t;
-        }
-
-        public void Dispose()
-        {
-            this.scope.Dispose();
-            this.Provider.Dispose();
         }
     }
 

@@ -7,8 +7,6 @@ using Lordetro.Em2s.Configuration.Common;
 using Lordetro.Em2s.Configuration.Services;
 using Lordetro.Em2s.Configuration.Services.BulkEdition;
 using Lordetro.Em2s.Configuration.Services.BulkEdition.Models;
-using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 
 namespace Lordetro.Em2s.Configuration.Tests;
@@ -54,7 +52,7 @@ public class ImportBulkEditionTests
         mapping = new MassImportMappingConfiguration(mapping.Columns, mapping.Mapping.Append(unknown).ToArray());
         var body = env.Serializer.WriteJson(new MassImportRequest { Entity = template, StringContent = Csv, Mapping = mapping });
 
-        var result = JObject.Parse(Content(env.Get<MassImportController>().ImportEntities(persists, body).Result));
+        var result = JObject.Parse(TestHost.Content(env.Get<MassImportController>().ImportEntities(persists, body)));
 
         var sites = env.Serializer.ReadJson<SampleSite[]>(result["addedEntities"]!.ToString());
         Assert.Equal(new[] { "S1", "S,2", "S3" }, sites.Select(s => s.Name));
@@ -205,45 +203,37 @@ public class ImportBulkEditionTests
     private static BulkEditionTimeSeriesRow NewSeries(BulkEditionTimeSeriesRow slot, string? name)
         => slot with { Id = null, Name = name, Parent = new(null, null), Quantity = new(null, null) };
 
-    private static string Content(IActionResult? result) => Assert.IsType<ContentResult>(result).Content!;
-
     /// <summary>
     /// The host's provider, a scope and an open configuration version.
     /// </summary>
-    private sealed class Env : IDisposable
+    private sealed class Env : TestScope
     {
-        private readonly ServiceProvider provider = TestHost.Build();
-        private readonly IServiceScope scope;
-
         public Env()
+            : base(TestHost.Build(), withVersion: true)
         {
-            this.scope = this.provider.CreateScope();
-            this.Get<VersionsController>().CreateNewVersion("v1", "test");
             this.Serializer = this.Get<Em2sEntitiesJsonSerializer>();
         }
 
         public Em2sEntitiesJsonSerializer Serializer { get; }
 
-        public T Get<T>() where T : notnull => this.scope.ServiceProvider.GetRequiredService<T>();
-
         public SampleSite CreateSite(string name, Guid? parentId = null)
-            => (SampleSite)this.Serializer.ReadJson<EntityBase>(Content(this.Get<EntitiesController>().CreateObject(
-                new CreateObjectInfo { DataContractFullName = Site, EntityName = name, ParentId = parentId, SaveEntityAfterCreate = true }).Result));
+            => (SampleSite)this.Serializer.ReadJson<EntityBase>(TestHost.Content(this.Get<EntitiesController>().CreateObject(
+                new CreateObjectInfo { DataContractFullName = Site, EntityName = name, ParentId = parentId, SaveEntityAfterCreate = true })));
 
         /// <summary>
         /// A site template whose flow points at a stored series, so only the code can fail validation.
         /// </summary>
         public SampleSite ImportTemplate()
         {
-            var flow = this.Serializer.ReadJson<EntityBase>(Content(this.Get<EntitiesController>().CreateObject(
-                new CreateObjectInfo { DataContractFullName = Series, EntityName = "flow", SaveEntityAfterCreate = true }).Result));
+            var flow = this.Serializer.ReadJson<EntityBase>(TestHost.Content(this.Get<EntitiesController>().CreateObject(
+                new CreateObjectInfo { DataContractFullName = Series, EntityName = "flow", SaveEntityAfterCreate = true })));
             return this.Serializer.ReadJson<SampleSite>($$$"""{"name":"template","flow":{"id":"{{{flow.Id}}}"}}""");
         }
 
         public MassImportMappingConfiguration GetMapping(SampleSite template)
         {
             var body = this.Serializer.WriteJson(new MassImportRequest { Entity = template, StringContent = Csv });
-            return this.Serializer.ReadJson<MassImportMappingConfiguration>(Content(this.Get<MassImportController>().GetImportConfiguration(body).Result));
+            return this.Serializer.ReadJson<MassImportMappingConfiguration>(TestHost.Content(this.Get<MassImportController>().GetImportConfiguration(body)));
         }
 
         public FendaVia.Em2s.Metadata.PropertyMetadata SiteProperty(string name)
@@ -255,11 +245,5 @@ public class ImportBulkEditionTests
         public async Task<BulkEditionTimeSeriesRow[]> Find(Guid? node = null)
             => (await this.Get<BulkEditionTimeSeriesController>().FindAsync(new BulkEditionTimeSeriesFindRequest { ParentTypeName = Site, TimeSeriesTypeName = Series, HierarchyNodeId = node }, default))
                 .Rows.OrderBy(r => r.ReferenceMetadata is null).ThenBy(r => r.ReferenceMetadata?.EntityName).ThenBy(r => r.Name, StringComparer.Ordinal).ToArray();
-
-        public void Dispose()
-        {
-            this.scope.Dispose();
-            this.provider.Dispose();
-        }
     }
 }

@@ -4,7 +4,6 @@ using Lordetro.Em2s.Application.Map;
 using Lordetro.Em2s.Application.Web.API.Abstractions.Map;
 using Lordetro.Em2s.Application.Web.API.Abstractions.Map.Contracts;
 using Lordetro.Em2s.Configuration.Services;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace Lordetro.Em2s.Configuration.Tests;
 
@@ -17,24 +16,17 @@ public sealed class MapTests : IDisposable
     private const string Station = "http://schemas.fendavia.com/em2s/sample/1.0.0/SampleStation";
     private const string Pipe = "http://schemas.fendavia.com/em2s/sample/1.0.0/SamplePipe";
 
-    private readonly ServiceProvider provider = TestHost.Build();
-    private readonly IServiceScope scope;
+    private readonly TestScope host = new(TestHost.Build(), withVersion: true);
     private readonly MapEntitiesController controller;
     private readonly IEntityRepository repository;
 
     public MapTests()
     {
-        this.scope = this.provider.CreateScope();
-        this.scope.ServiceProvider.GetRequiredService<VersionsController>().CreateNewVersion("v1", "map");
-        this.controller = this.scope.ServiceProvider.GetRequiredService<MapEntitiesController>();
-        this.repository = this.scope.ServiceProvider.GetRequiredService<IEntityRepository>();
+        this.controller = this.host.Get<MapEntitiesController>();
+        this.repository = this.host.Get<IEntityRepository>();
     }
 
-    public void Dispose()
-    {
-        this.scope.Dispose();
-        this.provider.Dispose();
-    }
+    public void Dispose() => this.host.Dispose();
 
     [Fact]
     public void TypesListTheLocalizableAndTheEdgeTypes()
@@ -97,16 +89,24 @@ public sealed class MapTests : IDisposable
     }
 
     [Fact]
-    public void InjectSplitsTheEdgeAtTheNewPoint()
+    public void InjectSplitsTheEdgeAtTheProjectedPointAndMovesTheSuccessorsToTheNewEdge()
     {
         var (a, b, p1, _) = this.BuildNetwork();
 
-        var response = this.Inject(p1[0].Id, 2.5, 48.0);
+        // The point lies off the line: both parts meet at its projection (2.5, 48), not at the point itself.
+        var response = this.Inject(p1[0].Id, 2.5, 48.2);
 
         Assert.Equal(p1[0].Id, response.ModifiedEdge.Id);
         Assert.Equal(new[] { a.Id, response.LocalizableEntity.Id }, response.ModifiedEdge.PreviousIds.Concat(response.ModifiedEdge.NextIds));
         Assert.Equal(new[] { response.LocalizableEntity.Id, b.Id }, response.NewEdge.PreviousIds.Concat(response.NewEdge.NextIds));
         Assert.StartsWith("Pipe_", response.NewEdge.Name);
+        var end = response.ModifiedEdge.LineStringCoordinates.Last();
+        var start = response.NewEdge.LineStringCoordinates.First();
+        Assert.Equal((48.0, 2.5), (end.Latitude, end.Longitude));
+        Assert.Equal((end.Latitude, end.Longitude), (start.Latitude, start.Longitude));
+        Assert.Equal(48.2, response.LocalizableEntity.Location.Latitude);
+        Assert.Equal(new[] { response.LocalizableEntity.Id }, this.repository.GetRequiredEntity<IEdgeEntity>(p1[0].Id).NextEntities.Select(e => e.Id));
+        Assert.Equal(new[] { b.Id }, this.repository.GetRequiredEntity<IEdgeEntity>(response.NewEdge.Id).NextEntities.Select(e => e.Id));
     }
 
     [Fact]
@@ -140,23 +140,6 @@ public sealed class MapTests : IDisposable
         Assert.Equal(120, this.repository.GetRequiredEntity<IEdgeEntity>(edge.Id).LineString!.Coordinates[0].X);
         var marker = ((MapMarkerLayer)(await this.GetContentAsync(null)).Layers[0]).Markers.Single();
         Assert.Equal((30.0, 120.0), (marker.Location!.Latitude!.Value, marker.Location.Longitude!.Value));
-    }
-
-    [Fact]
-    public void SplitSharesTheProjectedPointAndMovesTheSuccessorsToTheNewEdge()
-    {
-        var (_, b, p1, _) = this.BuildNetwork();
-
-        // The point lies off the line: both parts meet at its projection (2.5, 48), not at the point itself.
-        var response = this.Inject(p1[0].Id, 2.5, 48.2);
-
-        var end = response.ModifiedEdge.LineStringCoordinates.Last();
-        var start = response.NewEdge.LineStringCoordinates.First();
-        Assert.Equal((48.0, 2.5), (end.Latitude, end.Longitude));
-        Assert.Equal((end.Latitude, end.Longitude), (start.Latitude, start.Longitude));
-        Assert.Equal(48.2, response.LocalizableEntity.Location.Latitude);
-        Assert.Equal(new[] { response.LocalizableEntity.Id }, this.repository.GetRequiredEntity<IEdgeEntity>(p1[0].Id).NextEntities.Select(e => e.Id));
-        Assert.Equal(new[] { b.Id }, this.repository.GetRequiredEntity<IEdgeEntity>(response.NewEdge.Id).NextEntities.Select(e => e.Id));
     }
 
     [Theory]
@@ -230,7 +213,7 @@ public sealed class MapTests : IDisposable
         });
 
     private Task<MapContent> GetContentAsync(string[]? layerIds) =>
-        this.scope.ServiceProvider.GetRequiredService<MapContentService>().GetAsync(new MapContentQuery
+        this.host.Get<MapContentService>().GetAsync(new MapContentQuery
         {
             Source = new MapViewConfigurationContentSource(),
             Filter = layerIds is null ? null : new MapContentFilter { LayerIds = layerIds },

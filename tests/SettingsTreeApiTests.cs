@@ -11,7 +11,6 @@ using Lordetro.Em2s.Configuration.Services.ConfigurationTree;
 using Lordetro.Em2s.Configuration.Services.PublicConfiguration;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 
@@ -28,11 +27,11 @@ public class SettingsTreeApiTests
     [Fact]
     public async Task SettingsCarryMetadataFormsRulesMassEditAndFlags()
     {
-        using var provider = TestHost.Build(new Dictionary<string, string?> { ["MultiUserConfiguration:Enabled"] = "true" });
-        using var scope = provider.CreateScope();
+        using var host = new TestScope(TestHost.Build(new Dictionary<string, string?> { ["MultiUserConfiguration:Enabled"] = "true" }));
 
-        var settings = await scope.ServiceProvider.GetRequiredService<ConfigurationSettingsController>().GetSettings();
+        var settings = await host.Get<ConfigurationSettingsController>().GetSettings();
 
+        Assert.Contains(settings.MetaData.OfType<ClientTypeMetadataBase>(), t => t.TypeName == "http://schemas.vendor.example/configuration/1.0.0/AssetConnector");
         var site = Assert.Single(settings.MetaData.OfType<ClientTypeMetadataBase>(), t => t.TypeName == Sample + "SampleSite");
         Assert.Contains(site.Members, m => m.Name == "code");
         var form = Assert.Single(settings.FormMetada, f => f.TypeName == Sample + "SampleSite");
@@ -53,10 +52,9 @@ public class SettingsTreeApiTests
     [InlineData("", "", true)]
     public async Task SettingsAreReadOnlyUnlessBothGrantsAreHeld(string first, string second, bool readOnly)
     {
-        using var provider = TestHost.Build(new Dictionary<string, string?> { ["Em2s:LocalUser:Grants:0"] = first, ["Em2s:LocalUser:Grants:1"] = second });
-        using var scope = provider.CreateScope();
+        using var host = new TestScope(TestHost.Build(new Dictionary<string, string?> { ["Em2s:LocalUser:Grants:0"] = first, ["Em2s:LocalUser:Grants:1"] = second }));
 
-        var settings = await scope.ServiceProvider.GetRequiredService<ConfigurationSettingsController>().GetSettings();
+        var settings = await host.Get<ConfigurationSettingsController>().GetSettings();
 
         Assert.Equal(readOnly, settings.IsReadOnly);
     }
@@ -67,10 +65,9 @@ public class SettingsTreeApiTests
     [InlineData("Viewer", new string[0])]
     public void RootsAreThoseTheUserRolesOpen(string role, string[] roots)
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
+        using var host = new TestScope(TestHost.Build());
 
-        var nodes = Nodes(Resolve<ConfigurationTreeController>(scope, role).GetRootNodes());
+        var nodes = Nodes(Resolve<ConfigurationTreeController>(host, role).GetRootNodes());
 
         Assert.Equal(roots, nodes.Select(n => (string)n["name"]!));
     }
@@ -78,10 +75,9 @@ public class SettingsTreeApiTests
     [Fact]
     public async Task ChildNodesShowFoldersChildrenReferencedAttachedAndEmbeddedEntities()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var data = await Seed(scope);
-        var tree = Resolve<ConfigurationTreeController>(scope);
+        using var host = new TestScope(TestHost.Build());
+        var data = await Seed(host);
+        var tree = Resolve<ConfigurationTreeController>(host);
 
         var nodes = Nodes(tree.GetEntityNodes(new EntityNodeQuery { ParentId = data.Sub }));
         var embedded = Assert.Single(Nodes(tree.GetEntityNodes(new EntityNodeQuery { ParentId = data.Emb })), n => (string)n["kind"]! == "Entity");
@@ -101,11 +97,10 @@ public class SettingsTreeApiTests
     [InlineData(false, null, new[] { "Loose", "North" }, new string[0])]
     public async Task FoldersComeOnlyFromTheParentsHierarchyRule(bool underSub, string? type, string[] level, string[] inFolders)
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var data = await Seed(scope);
+        using var host = new TestScope(TestHost.Build());
+        var data = await Seed(host);
 
-        var nodes = Nodes(Resolve<ConfigurationTreeController>(scope).GetEntityNodes(
+        var nodes = Nodes(Resolve<ConfigurationTreeController>(host).GetEntityNodes(
             new EntityNodeQuery { ParentId = underSub ? data.Sub : null, EntityTypes = type is null ? null : [Sample + type] }));
 
         Assert.Equal(level, nodes.Select(n => (string)n["displayName"]!));
@@ -115,10 +110,9 @@ public class SettingsTreeApiTests
     [Fact]
     public async Task ChildNodesOfAnUnknownTypeAreRefused()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
+        using var host = new TestScope(TestHost.Build());
 
-        var error = Assert.Throws<ArgumentException>(() => Resolve<ConfigurationTreeController>(scope).GetEntityNodes(new EntityNodeQuery { EntityTypes = [Sample + "Nothing"] }));
+        var error = Assert.Throws<ArgumentException>(() => Resolve<ConfigurationTreeController>(host).GetEntityNodes(new EntityNodeQuery { EntityTypes = [Sample + "Nothing"] }));
 
         Assert.Contains(Sample + "Nothing", error.Message, StringComparison.Ordinal);
     }
@@ -130,12 +124,11 @@ public class SettingsTreeApiTests
     [InlineData("Id", "", "Main")]
     public async Task FindSearchesTheGivenAttribute(string? attribute, string keywords, string found)
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var data = await Seed(scope);
+        using var host = new TestScope(TestHost.Build());
+        var data = await Seed(host);
         var query = new FindEntityQuery { Keywords = attribute == "Id" ? data.Pipe.ToString() : keywords, Attributes = attribute is null ? null : [attribute] };
 
-        var nodes = Nodes(Resolve<ConfigurationTreeController>(scope).FindEntityNodes(query));
+        var nodes = Nodes(Resolve<ConfigurationTreeController>(host).FindEntityNodes(query));
 
         Assert.Equal([found], nodes.Select(n => (string)n["name"]!));
     }
@@ -143,10 +136,9 @@ public class SettingsTreeApiTests
     [Fact]
     public async Task TypeNamesListTheConcreteEntityTypes()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
+        using var host = new TestScope(TestHost.Build());
 
-        var names = await Resolve<PublicConfigurationController>(scope).GetTypeNames();
+        var names = await Resolve<PublicConfigurationController>(host).GetTypeNames();
 
         var site = Assert.Single(names, n => n.Name == "SampleSite");
         Assert.Equal(("FendaVia.Em2s.Sample.SampleSite", "FendaVia.Em2s.Sample.SampleSite, Stubs", "Site"), (site.FullName, site.AssemblyQualifiedName, (string)site.DisplayName));
@@ -157,11 +149,10 @@ public class SettingsTreeApiTests
     [Fact]
     public async Task CreateEntityAddsEntitiesUnderTheirParent()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var data = await Seed(scope);
+        using var host = new TestScope(TestHost.Build());
+        var data = await Seed(host);
 
-        var children = scope.ServiceProvider.GetRequiredService<IEntityRepository>().GetEntities(new EntityQuery { ParentId = data.Sub });
+        var children = host.Get<IEntityRepository>().GetEntities(new EntityQuery { ParentId = data.Sub });
 
         Assert.Equal(["Flow", "Gate", "Main"], children.Select(c => c.Entity.Name));
         Assert.IsType<SamplePipe>(children.Single(c => c.Entity.Id == data.Pipe).Entity);
@@ -174,14 +165,13 @@ public class SettingsTreeApiTests
     [InlineData("FendaVia.Em2s.Sample.SampleSite, Stubs", typeof(SampleSite))]
     public async Task CreateEntityFindsTheTypeBySimpleFullOrAssemblyQualifiedName(string typeName, Type created)
     {
-        using var provider = BuildWithOtherSite();
-        using var scope = provider.CreateScope();
-        scope.ServiceProvider.GetRequiredService<VersionsController>().CreateNewVersion("v1");
+        using var host = new TestScope(BuildWithOtherSite());
+        host.Get<VersionsController>().CreateNewVersion("v1");
 
-        var result = await Resolve<PublicConfigurationController>(scope).CreateEntityAsync(typeName, "New");
+        var result = await Resolve<PublicConfigurationController>(host).CreateEntityAsync(typeName, "New");
 
         var id = (Guid)Assert.IsType<OkObjectResult>(result.Result).Value!;
-        Assert.IsType(created, scope.ServiceProvider.GetRequiredService<IEntityRepository>().GetEntities(new EntityQuery { EntityId = id }).Single().Entity);
+        Assert.IsType(created, host.Get<IEntityRepository>().GetEntities(new EntityQuery { EntityId = id }).Single().Entity);
     }
 
     [Theory]
@@ -194,14 +184,13 @@ public class SettingsTreeApiTests
     [InlineData("SampleStation", "A", "station", PublicConfigurationApiErrorCode.InvalidParent)]
     public async Task CreateEntityReportsEachMistake(string typeName, string name, string parent, string code)
     {
-        using var provider = BuildWithOtherSite();
-        using var scope = provider.CreateScope();
-        var data = await Seed(scope);
+        using var host = new TestScope(BuildWithOtherSite());
+        var data = await Seed(host);
         var unlisted = new Unlisted { Id = Guid.NewGuid(), Name = "Unlisted" };
-        scope.ServiceProvider.GetRequiredService<IEntityRepository>().SaveEntities([unlisted]);
+        host.Get<IEntityRepository>().SaveEntities([unlisted]);
         Guid? parentId = parent switch { "unknown" => Guid.NewGuid(), "unlisted" => unlisted.Id, "station" => data.Station, _ => null };
 
-        var result = await Resolve<PublicConfigurationController>(scope).CreateEntityAsync(typeName, name, parentId);
+        var result = await Resolve<PublicConfigurationController>(host).CreateEntityAsync(typeName, name, parentId);
 
         AssertProblem(result.Result, code);
     }
@@ -209,14 +198,13 @@ public class SettingsTreeApiTests
     [Fact]
     public async Task DeleteEntityRemovesTheEntityWithItsDescendants()
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var data = await Seed(scope);
+        using var host = new TestScope(TestHost.Build());
+        var data = await Seed(host);
 
-        var result = await Resolve<PublicConfigurationController>(scope).DeleteEntityAsync(data.North);
+        var result = await Resolve<PublicConfigurationController>(host).DeleteEntityAsync(data.North);
 
         Assert.IsType<OkResult>(result);
-        var left = scope.ServiceProvider.GetRequiredService<IEntityRepository>().GetEntitiesFromRepository(new EntityCriteria { Types = { typeof(EntityBase) } });
+        var left = host.Get<IEntityRepository>().GetEntitiesFromRepository(new EntityCriteria { Types = { typeof(EntityBase) } });
         Assert.Equal([data.Loose], left.Select(e => e.Id));
     }
 
@@ -226,15 +214,14 @@ public class SettingsTreeApiTests
     [InlineData("referenced", PublicConfigurationApiErrorCode.DependentEntitiesPreventDeletion)]
     public async Task DeleteEntityReportsEachMistake(string target, string code)
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
-        var data = await Seed(scope);
+        using var host = new TestScope(TestHost.Build());
+        var data = await Seed(host);
         var id = target switch { "empty" => Guid.Empty, "unknown" => Guid.NewGuid(), _ => data.NorthFlow };
 
-        var result = await Resolve<PublicConfigurationController>(scope).DeleteEntityAsync(id);
+        var result = await Resolve<PublicConfigurationController>(host).DeleteEntityAsync(id);
 
         AssertProblem(result, code);
-        Assert.Equal(target == "referenced", scope.ServiceProvider.GetRequiredService<IEntityRepository>().GetEntities(new EntityQuery { EntityId = id }).Length == 1);
+        Assert.Equal(target == "referenced", host.Get<IEntityRepository>().GetEntities(new EntityQuery { EntityId = id }).Length == 1);
     }
 
     [Theory]
@@ -242,10 +229,9 @@ public class SettingsTreeApiTests
     [InlineData("flow * (2 +", false, new string[0])]
     public void ParseGivesArgumentsValidityAndErrors(string expression, bool valid, string[] arguments)
     {
-        using var provider = TestHost.Build();
-        using var scope = provider.CreateScope();
+        using var host = new TestScope(TestHost.Build());
 
-        var result = scope.ServiceProvider.GetRequiredService<MathematicalExpressionCalculatorController>()
+        var result = host.Get<MathematicalExpressionCalculatorController>()
             .Parse(new MathematicalExpressionParseQuery { Expression = expression });
 
         Assert.Equal(valid, result.IsValid);
@@ -254,7 +240,7 @@ public class SettingsTreeApiTests
     }
 
     private static JArray Nodes(ActionResult<IEnumerable<Services.ConfigurationTree.Serialization.TreeNodeDto>> result)
-        => JArray.Parse(Assert.IsType<ContentResult>(result.Result).Content!);
+        => JArray.Parse(TestHost.Content(result));
 
     private static void AssertProblem(IActionResult? result, string code)
     {
@@ -262,12 +248,12 @@ public class SettingsTreeApiTests
         Assert.Equal([code], problem.Errors.Keys);
     }
 
-    private static T Resolve<T>(IServiceScope scope, string role = SampleConfigurationTreeServiceBuilder.ConfiguratorRole)
+    private static T Resolve<T>(TestScope host, string role = SampleConfigurationTreeServiceBuilder.ConfiguratorRole)
         where T : ControllerBase
     {
-        var controller = scope.ServiceProvider.GetRequiredService<T>();
+        var controller = host.Get<T>();
         var user = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Role, role)], "test"));
-        controller.ControllerContext = new ControllerContext { HttpContext = new DefaultHttpContext { RequestServices = scope.ServiceProvider, User = user } };
+        controller.ControllerContext = new ControllerContext { HttpContext = new DefaultHttpContext { RequestServices = host.Services, User = user } };
         return controller;
     }
 
@@ -275,22 +261,16 @@ public class SettingsTreeApiTests
     /// The host's provider, plus another module's entity type that shares the simple name SampleSite.
     /// </summary>
     private static ServiceProvider BuildWithOtherSite()
-    {
-        var configuration = new ConfigurationBuilder().AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).Build();
-        var services = new ServiceCollection();
-        HostSetup.ConfigureServices(services, configuration);
-        services.AddSingleton(new ModelTypeRegistration(typeof(OtherModule.SampleSite)));
-        return services.BuildServiceProvider();
-    }
+        => TestHost.Build(configure: services => services.AddSingleton(new ModelTypeRegistration(typeof(OtherModule.SampleSite))));
 
     /// <summary>
     /// North (site) holds Sub (site) and Emb (site with an embedded flow); Sub holds Gate (station) and Main (pipe),
     /// references North's flow and has Loose (top-level station) attached; all made through createEntity but Emb.
     /// </summary>
-    private static async Task<Data> Seed(IServiceScope scope)
+    private static async Task<Data> Seed(TestScope host)
     {
-        scope.ServiceProvider.GetRequiredService<VersionsController>().CreateNewVersion("v1");
-        var api = Resolve<PublicConfigurationController>(scope);
+        host.Get<VersionsController>().CreateNewVersion("v1");
+        var api = Resolve<PublicConfigurationController>(host);
         async Task<Guid> Create(string type, string name, Guid? parent)
             => (Guid)Assert.IsType<OkObjectResult>((await api.CreateEntityAsync(type, name, parent)).Result).Value!;
         var north = await Create("FendaVia.Em2s.Sample.SampleSite", "North", null);
@@ -299,7 +279,7 @@ public class SettingsTreeApiTests
         var pipe = await Create("SamplePipe", "Main", sub);
         var loose = await Create("SampleStation", "Loose", null);
 
-        var repository = scope.ServiceProvider.GetRequiredService<IEntityRepository>();
+        var repository = host.Get<IEntityRepository>();
         var all = repository.GetEntitiesFromRepository(new EntityCriteria { Types = { typeof(EntityBase) } });
         var northFlow = (ScalarTimeSeries)all.Single(e => e is ScalarTimeSeries && e.ParentId == north);
         var subSite = (SampleSite)all.Single(e => e.Id == sub);

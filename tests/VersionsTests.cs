@@ -40,15 +40,19 @@ public class VersionsTests
     }
 
     [Fact]
-    public void CurrentIsTheOpenVersionAndNullOnceClosed()
+    public void CreatingAVersionClosesTheOpenOneAndTheCurrentIsTheOpenVersionUntilClosed()
     {
         using var host = new Host();
         Assert.Null(host.Versions.GetCurrentVersion());
-        host.Versions.CreateNewVersion("A");
-        host.Versions.CreateNewVersion("B");
+        var first = host.Versions.CreateNewVersion("A");
 
+        var second = host.Versions.CreateNewVersion("B");
+
+        Assert.Equal(first.Id, second.PreviousId);
+        Assert.NotNull(host.Versions.GetVersions().Value!.Single(v => v.Id == first.Id).EndDate);
+        Assert.Equal(second.Id, host.Versions.GetCurrentVersion()!.Id);
         Assert.Equal("B", host.Versions.GetCurrentVersion()!.Name);
-        Wait(host.Versions.CloseCurrentWaitEnd(host.Versions.CloseCurrent()));
+        TestHost.Completed(host.Versions.CloseCurrentWaitEnd(host.Versions.CloseCurrent()));
         Assert.Null(host.Versions.GetCurrentVersion());
     }
 
@@ -95,7 +99,7 @@ public class VersionsTests
         using var host = new Host();
         host.Versions.CreateNewVersion("A");
         host.Versions.CreateNewVersion("B");
-        Wait(host.Versions.CloseCurrentWaitEnd(host.Versions.CloseCurrent()));
+        TestHost.Completed(host.Versions.CloseCurrentWaitEnd(host.Versions.CloseCurrent()));
 
         var reopened = host.Versions.OpenLastVersion();
 
@@ -110,7 +114,7 @@ public class VersionsTests
         host.Versions.CreateNewVersion("A");
         host.Add(new SampleStation { Name = "S1" }, new SampleStation { Name = "S2" });
 
-        var results = Wait(host.Versions.CloseCurrentWaitEnd(host.Versions.CloseCurrent()));
+        var results = TestHost.Completed(host.Versions.CloseCurrentWaitEnd(host.Versions.CloseCurrent()));
 
         Assert.Equal((true, true, 2), (results.Succeeded, results.IsValid, results.ValidatedEntitiesCount));
         Assert.NotNull(host.Versions.GetVersions().Value!.Single().EndDate);
@@ -124,7 +128,7 @@ public class VersionsTests
         host.Versions.CreateNewVersion("A");
         host.Add(new SampleStation { Name = "S1" }, new SampleSite { Name = "No code" });
 
-        var results = Wait(host.Versions.ValidateCurrentVersionWaitEnd(host.Versions.ValidateCurrentVersion()));
+        var results = TestHost.Completed(host.Versions.ValidateCurrentVersionWaitEnd(host.Versions.ValidateCurrentVersion()));
 
         Assert.Equal((false, 2), (results.IsValid, results.ValidatedEntitiesCount));
         var failed = Assert.Single(results.EntitiesResults);
@@ -153,7 +157,7 @@ public class VersionsTests
         host.Versions.CreateNewVersion("B");
         Assert.Null(host.Instance.GetRunningVersion().Result);
 
-        Wait(host.Instance.WaitApplyVersion(host.Instance.ApplyVersion(first.Id)));
+        TestHost.Completed(host.Instance.WaitApplyVersion(host.Instance.ApplyVersion(first.Id)));
 
         var running = host.Instance.GetRunningVersion().Result;
         Assert.Equal(("A", true), (running.Name, running.IsLinkedToSimulations));
@@ -179,7 +183,7 @@ public class VersionsTests
         listener.SetMeasurementEventCallback<double>((i, _, tags, _) => measures.Enqueue((i.Name, Result(tags))));
         listener.Start();
 
-        var results = Wait(host.Instance.WaitApplyVersion(host.Instance.ApplyVersion(null)));
+        var results = TestHost.Completed(host.Instance.WaitApplyVersion(host.Instance.ApplyVersion(null)));
 
         Assert.Equal((false, 2), (results.Succeeded, results.FailuresCount));
         Assert.Equal(
@@ -220,19 +224,6 @@ public class VersionsTests
         Assert.Equal(("Version 3", (string?)null), (created.Name, created.Description));
     }
 
-    [Fact]
-    public void CreatingAVersionClosesTheOpenOne()
-    {
-        using var host = new Host();
-        var first = host.Versions.CreateNewVersion("A");
-
-        var second = host.Versions.CreateNewVersion("B");
-
-        Assert.Equal(first.Id, second.PreviousId);
-        Assert.NotNull(host.Versions.GetVersions().Value!.Single(v => v.Id == first.Id).EndDate);
-        Assert.Equal(second.Id, host.Versions.GetCurrentVersion()!.Id);
-    }
-
     [Theory]
     [InlineData(0)]
     [InlineData(2)]
@@ -253,18 +244,11 @@ public class VersionsTests
         using var host = new Host();
         host.Versions.CreateNewVersion("A");
         host.Versions.CreateNewVersion("B");
-        Wait(host.Instance.WaitApplyVersion(host.Instance.ApplyVersion(null)));
-        Wait(host.Versions.CloseCurrentWaitEnd(host.Versions.CloseCurrent()));
+        TestHost.Completed(host.Instance.WaitApplyVersion(host.Instance.ApplyVersion(null)));
+        TestHost.Completed(host.Versions.CloseCurrentWaitEnd(host.Versions.CloseCurrent()));
 
         Assert.Equal(ConfigurationResourcesUI.UnableOpenVersionWhichContainsSimulation, Assert.Throws<InvalidOperationException>(() => host.Versions.OpenLastVersion()).Message);
         Assert.Null(host.Versions.GetCurrentVersion());
-    }
-
-    private static ConfigurationVersionValidationResultsDto Wait(ActionResult<LongRunningJobResults<ConfigurationVersionValidationResultsDto>> waited)
-    {
-        var results = waited.Value ?? (LongRunningJobResults<ConfigurationVersionValidationResultsDto>)Assert.IsType<OkObjectResult>(waited.Result).Value!;
-        Assert.Equal(LongRunningJobStatus.Completed, results.Status);
-        return results.Results!;
     }
 
     private static string? Result(ReadOnlySpan<KeyValuePair<string, object?>> tags)
@@ -283,47 +267,23 @@ public class VersionsTests
     /// <summary>
     /// The host's provider, one request scope, its versions and instance controllers and the audit lines written.
     /// </summary>
-    private sealed class Host : IDisposable
+    private sealed class Host : TestScope
     {
-        private readonly IServiceScope scope;
         private readonly AuditSink audit = new();
 
         public Host()
+            : base(TestHost.Build())
         {
-            this.Provider = TestHost.Build();
             this.Provider.GetRequiredService<ILoggerFactory>().AddProvider(this.audit);
-            this.scope = this.Provider.CreateScope();
-            this.Versions = this.scope.ServiceProvider.GetRequiredService<VersionsController>();
-            this.Instance = this.scope.ServiceProvider.GetRequiredService<InstanceController>();
+            this.Versions = this.Get<VersionsController>();
+            this.Instance = this.Get<InstanceController>();
         }
-
-        public ServiceProvider Provider { get; }
 
         public VersionsController Versions { get; }
 
         public InstanceController Instance { get; }
 
         public IEnumerable<string> Audit => this.audit.Lines;
-
-        /// <summary>
-        /// Saves entities in the current version.
-        /// </summary>
-        public void Add(params IEntityBase[] entities)
-        {
-            using var repository = this.scope.ServiceProvider.GetRequiredService<IConfigurationRepositoriesFactory>().CreateConfigurationRepositoryFromCurrentVersion();
-            foreach (var entity in entities)
-            {
-                repository.Add(entity);
-            }
-
-            repository.SaveChanges();
-        }
-
-        public void Dispose()
-        {
-            this.scope.Dispose();
-            this.Provider.Dispose();
-        }
     }
 
     /// <summary>
