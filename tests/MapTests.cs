@@ -1,9 +1,12 @@
+using System.Text.Json;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Sample;
 using Lordetro.Em2s.Application.Map;
 using Lordetro.Em2s.Application.Web.API.Abstractions.Map;
 using Lordetro.Em2s.Application.Web.API.Abstractions.Map.Contracts;
 using Lordetro.Em2s.Configuration.Services;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Options;
 
 namespace Lordetro.Em2s.Configuration.Tests;
 
@@ -60,9 +63,15 @@ public sealed class MapTests : IDisposable
         Assert.Equal(new[] { a.Id }, stored.PreviousEntities.Select(e => e.Id));
         Assert.Equal(new[] { b.Id }, stored.NextEntities.Select(e => e.Id));
 
-        Assert.Equal(new[] { "SamplePipe", "ConnectionPoint" }, p2.Select(o => o.TypeName));
-        var location = (MapCoordinate)p2[1].GetType().GetProperty("Location")!.GetValue(p2[1])!;
-        Assert.Equal((49.0, 3.0), (location.Latitude, location.Longitude));
+        // The answer as MVC writes it: the connection point carries the pipe entity as the platform writes entities.
+        var json = JsonSerializer.Serialize<IEnumerable<MapViewObject>>(p2, this.host.Get<IOptions<JsonOptions>>().Value.JsonSerializerOptions);
+        var answer = JsonDocument.Parse(json).RootElement;
+        Assert.Equal(new[] { "SamplePipe", "ConnectionPoint" }, answer.EnumerateArray().Select(o => o.GetProperty("typeName").GetString()));
+        var point = answer[1];
+        Assert.Equal((49.0, 3.0), (point.GetProperty("location").GetProperty("latitude").GetDouble(), point.GetProperty("location").GetProperty("longitude").GetDouble()));
+        Assert.Equal((p2[0].Name + " => ", "#E43546"), (point.GetProperty("name").GetString(), point.GetProperty("color").GetString()));
+        var previous = Assert.Single(point.GetProperty("previousEdgeEntities").EnumerateArray());
+        Assert.Equal((p2[0].Id, "LINESTRING (3 48, 3 49)"), (previous.GetProperty("id").GetGuid(), previous.GetProperty("lineString").GetString()));
     }
 
     [Fact]

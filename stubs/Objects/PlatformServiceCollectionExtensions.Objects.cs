@@ -4,7 +4,9 @@ using FendaVia.Em2s.Configuration.TimeSeries;
 using FendaVia.Em2s.Geography;
 using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.TimeSeries;
+using Lordetro.Em2s.Configuration.Common;
 using Lordetro.Em2s.MathematicalExpression;
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
@@ -18,7 +20,8 @@ public static partial class PlatformServiceCollectionExtensions
 {
     /// <summary>
     /// Registers the serializer's geometry text services, the clock, the standard quantities, the
-    /// expression factory and the platform's time-series and geography model types.
+    /// expression factory, the platform's time-series and geography model types, and the web answers'
+    /// JSON options, which write entities through the entity serializer.
     /// </summary>
     static partial void AddObjectStandIns(IServiceCollection services, IConfiguration configuration)
     {
@@ -26,6 +29,8 @@ public static partial class PlatformServiceCollectionExtensions
         services.TryAddSingleton<ITimeService, TimeService>();
         services.TryAddSingleton<IStandardQuantityService, StandardQuantityService>();
         services.TryAddSingleton<IMathematicalExpressionFactory, NCalcMathematicalExpressionFactory>();
+        services.AddOptions<JsonOptions>().Configure<IModelMetadata, ITextGeometryServices>((options, modelMetadata, textGeometryServices) =>
+            options.JsonSerializerOptions.Converters.Add(new EntityJsonConverter(new Em2sEntitiesJsonSerializer(modelMetadata, textGeometryServices))));
 
         foreach (var modelType in new[]
                  {
