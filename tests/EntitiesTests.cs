@@ -2,6 +2,7 @@ using System.Configuration;
 using System.Reflection;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Configuration.TimeSeries;
+using FendaVia.Em2s.TimeSeries;
 using Lordetro.Em2s.Configuration.Common;
 using Lordetro.Em2s.Configuration.Services;
 using Microsoft.AspNetCore.Mvc;
@@ -48,12 +49,14 @@ public class EntitiesTests
         var flow = Rows(host.Entities.GetEntities(new EntityQuery { ParentId = (Guid)site["id"]! }, false, false)).Single()["entity"]!;
         Assert.Equal(flowId, (Guid)flow["id"]!);
         Assert.Equal("Flow", (string)flow["name"]!);
-        Assert.Equal(host.Get<IStandardQuantityService>().GetStandardQuantity("Flow").Id, (Guid)flow["quantity"]!["id"]!);
-        Assert.Equal(new[] { "Flow", "New site" }, Names(host.Entities.GetEntities(new EntityQuery(), false, false)));
+        // The series' quantity is the standard one that the version holds.
+        var quantity = Assert.IsType<Quantity>(host.Read((Guid)flow["quantity"]!["id"]!));
+        Assert.Equal(("Flow", "m3/h"), (quantity.Name, quantity.Unit));
+        Assert.Equal(new[] { "Flow", "Flow", "New site" }, Names(host.Entities.GetEntities(new EntityQuery(), false, false)).Order());
     }
 
     [Fact]
-    public void CreateWithoutSavingGivesStandardQuantityOrDefaultValuesAndStoresNothing()
+    public void CreateWithoutSavingGivesStandardQuantityOrDefaultValuesAndStoresOnlyTheQuantity()
     {
         using var host = Host.Start();
 
@@ -62,7 +65,7 @@ public class EntitiesTests
 
         Assert.Equal(host.Get<IStandardQuantityService>().GetStandardQuantity("Flow").Id, (Guid)series["quantity"]!["id"]!);
         Assert.Equal(0d, (double)source["defaultValue"]!);
-        Assert.Empty(Rows(host.Entities.GetEntities(new EntityQuery(), false, false)));
+        Assert.Equal(new[] { "Flow" }, Names(host.Entities.GetEntities(new EntityQuery(), false, false)));
         Assert.Throws<ArgumentException>(() => host.Entities.CreateObject(new CreateObjectInfo { DataContractFullName = Ns + "Nothing" }));
     }
 

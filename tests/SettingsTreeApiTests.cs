@@ -94,7 +94,7 @@ public class SettingsTreeApiTests
     [Theory]
     [InlineData(true, "SamplePipe", new[] { "Pipes", "Flow", "Loose" }, new[] { "Main" })]
     [InlineData(true, "SampleStation", new[] { "Pipes", "Flow", "Gate", "Loose" }, new string[0])]
-    [InlineData(false, null, new[] { "Loose", "North" }, new string[0])]
+    [InlineData(false, null, new[] { "Flow", "Loose", "North" }, new string[0])]
     public async Task FoldersComeOnlyFromTheParentsHierarchyRule(bool underSub, string? type, string[] level, string[] inFolders)
     {
         using var host = new TestScope(TestHost.Build());
@@ -205,7 +205,7 @@ public class SettingsTreeApiTests
 
         Assert.IsType<OkResult>(result);
         var left = host.Get<IEntityRepository>().GetEntitiesFromRepository(new EntityCriteria { Types = { typeof(EntityBase) } });
-        Assert.Equal([data.Loose], left.Select(e => e.Id));
+        Assert.Equal([data.Loose], left.Where(e => e is not Quantity).Select(e => e.Id));
     }
 
     [Theory]

@@ -27,7 +27,7 @@ public static partial class PlatformServiceCollectionExtensions
     {
         services.TryAddSingleton<ITextGeometryServices, WktTextGeometryServices>();
         services.TryAddSingleton<ITimeService, TimeService>();
-        services.TryAddSingleton<IStandardQuantityService, StandardQuantityService>();
+        services.TryAddScoped<IStandardQuantityService, StandardQuantityService>();
         services.TryAddSingleton<IMathematicalExpressionFactory, NCalcMathematicalExpressionFactory>();
         services.AddOptions<JsonOptions>().Configure<IModelMetadata, ITextGeometryServices>((options, modelMetadata, textGeometryServices) =>
             options.JsonSerializerOptions.Converters.Add(new EntityJsonConverter(new Em2sEntitiesJsonSerializer(modelMetadata, textGeometryServices))));

@@ -1,34 +1,29 @@
-// Stand-in for the platform: the table of standard quantities, each with a stable id.
-using System.Security.Cryptography;
-using System.Text;
+// Stand-in for the platform: the standard quantities, held in the current configuration version.
 using FendaVia.Em2s.TimeSeries;
 
 namespace FendaVia.Em2s.Configuration.TimeSeries;
 
 /// <summary>
-/// <see cref="IStandardQuantityService"/> over a fixed table of standard quantities. Each quantity
-/// keeps the same id from one call (and one run) to the next, derived from its name.
+/// <see cref="IStandardQuantityService"/> over the standard quantities that the model's <see cref="StandardQuantityAttribute"/>s
+/// name. A standard quantity is the <see cref="Quantity"/> of that name in the current configuration version, added
+/// there the first time it is asked for, so the references to it resolve.
 /// </summary>
 public sealed class StandardQuantityService : IStandardQuantityService
 {
     private static readonly IReadOnlyDictionary<string, string> UnitsByQuantity = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
     {
-        ["Dimensionless"] = string.Empty,
-        ["Temperature"] = "°C",
-        ["Pressure"] = "bar",
         ["Flow"] = "m3/h",
-        ["Volume"] = "m3",
-        ["Level"] = "m",
-        ["Length"] = "m",
-        ["Mass"] = "kg",
-        ["Power"] = "kW",
-        ["Energy"] = "kWh",
-        ["Voltage"] = "V",
-        ["Current"] = "A",
-        ["Speed"] = "m/s",
-        ["Percentage"] = "%",
-        ["Duration"] = "s",
     };
+
+    private readonly IConfigurationRepositoriesFactory repositoriesFactory;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="StandardQuantityService"/> class.
+    /// </summary>
+    public StandardQuantityService(IConfigurationRepositoriesFactory repositoriesFactory)
+    {
+        this.repositoriesFactory = repositoriesFactory ?? throw new ArgumentNullException(nameof(repositoriesFactory));
+    }
 
     /// <inheritdoc />
     public Quantity GetStandardQuantity(string name)
@@ -39,17 +34,15 @@ public sealed class StandardQuantityService : IStandardQuantityService
         }
 
         var canonicalName = UnitsByQuantity.Keys.First(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase));
-        return new Quantity
+        using var repository = this.repositoriesFactory.CreateConfigurationRepositoryFromCurrentVersion();
+        var quantity = repository.Get(new ObjectCriteria { Types = { typeof(Quantity) } }).OfType<Quantity>().FirstOrDefault(q => q.Name == canonicalName);
+        if (quantity is null)
         {
-            Id = StableId(canonicalName),
-            Name = canonicalName,
-            Unit = unit,
-        };
-    }
+            quantity = new Quantity { Name = canonicalName, Unit = unit };
+            repository.Add(quantity);
+            repository.SaveChanges();
+        }
 
-    private static Guid StableId(string name)
-    {
-        var hash = MD5.HashData(Encoding.UTF8.GetBytes("standard-quantity:" + name));
-        return new Guid(hash);
+        return quantity;
     }
 }
