@@ -127,12 +127,12 @@ public class AssetConnectorTests
     public void ProviderLogsComeBackErrorsFirst()
     {
         using var host = new TestScope(TestHost.Build());
-        var store = Seed(host, _ => $"Add;Station;;Pump C;;;;;\nUpdate;Station;{Guid.NewGuid()};Ghost;;;;;\nMove;Station;;Pump E;;;;;\nAdd;Station;;Pump F;;;91;4;\n");
+        var store = Seed(host, _ => $"Add;Station;;Pump C;;;;;\nUpdate;Station;{Guid.NewGuid()};Ghost;;;;;\nMove;Station;;Pump E;;;;;\nAdd;Station;;Pump F;;;north;4;\n");
         var controller = host.Get<AssetConnectorController>();
 
         var result = Wait(controller, controller.Synchronize(store.Connector));
 
-        Assert.Equal([Severity.Error, Severity.Error, Severity.Warning, Severity.Warning, Severity.Information], result.Logs.Select(l => l.Severity));
+        Assert.Equal([Severity.Error, Severity.Error, Severity.Warning, Severity.Information], result.Logs.Select(l => l.Severity));
         Assert.StartsWith("Line 4: Unknown action 'Move'", result.Logs.First().Message);
         Assert.False(result.CanSynchronize);
     }

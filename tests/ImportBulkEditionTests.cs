@@ -12,7 +12,8 @@ using Newtonsoft.Json.Linq;
 namespace Lordetro.Em2s.Configuration.Tests;
 
 /// <summary>
-/// Mass import (jobs 39-40) and time-series bulk edition (jobs 41-43), through the controllers the host builds.
+/// Mass import (mass-import/ routes) and time-series bulk edition (bulk-edition/time-series/ routes), through the
+/// controllers the host builds.
 /// </summary>
 public class ImportBulkEditionTests
 {
@@ -47,7 +48,7 @@ public class ImportBulkEditionTests
             field.MappedColumn = mapping.Columns.FirstOrDefault(c => c.Name == field.PropertyName);
         }
 
-        // A harmless mistake: a field naming no property of the site is skipped.
+        // A field naming no property of the site is skipped.
         var unknown = new MassImportEntityFieldMapping(env.SiteProperty("Name")) { PropertyName = "Nope", IsInput = true, MappedColumn = mapping.Columns[1] };
         mapping = new MassImportMappingConfiguration(mapping.Columns, mapping.Mapping.Append(unknown).ToArray());
         var body = env.Serializer.WriteJson(new MassImportRequest { Entity = template, StringContent = Csv, Mapping = mapping });

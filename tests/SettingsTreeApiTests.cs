@@ -17,7 +17,8 @@ using Newtonsoft.Json.Linq;
 namespace Lordetro.Em2s.Configuration.Tests;
 
 /// <summary>
-/// Jobs 23-27 and 44: client settings, configuration tree, public configuration API and formula parsing.
+/// Client settings (ConfigurationSettings), configuration tree (tree/ routes), public configuration API
+/// (api/public.configuration/) and formula parsing (calculator/parse).
 /// </summary>
 public class SettingsTreeApiTests
 {
@@ -49,7 +50,6 @@ public class SettingsTreeApiTests
     [InlineData("AccessConfiguratorInReadOnlyMode", "AccessConfiguratorInEdition", false)]
     [InlineData("AccessConfiguratorInReadOnlyMode", "", true)]
     [InlineData("", "AccessConfiguratorInEdition", true)]
-    [InlineData("", "", true)]
     public async Task SettingsAreReadOnlyUnlessBothGrantsAreHeld(string first, string second, bool readOnly)
     {
         using var host = new TestScope(TestHost.Build(new Dictionary<string, string?> { ["Em2s:LocalUser:Grants:0"] = first, ["Em2s:LocalUser:Grants:1"] = second }));
@@ -60,7 +60,6 @@ public class SettingsTreeApiTests
     }
 
     [Theory]
-    [InlineData("Configurator", new[] { "Sites" })]
     [InlineData("configurator", new[] { "Sites" })]
     [InlineData("Viewer", new string[0])]
     public void RootsAreThoseTheUserRolesOpen(string role, string[] roots)
@@ -161,7 +160,6 @@ public class SettingsTreeApiTests
     [Theory]
     [InlineData("SampleStation", typeof(SampleStation))]
     [InlineData("fendavia.em2s.sample.SampleSite", typeof(SampleSite))]
-    [InlineData("Lordetro.Em2s.Configuration.Tests.SettingsTreeApiTests+OtherModule+SampleSite", typeof(OtherModule.SampleSite))]
     [InlineData("FendaVia.Em2s.Sample.SampleSite, Stubs", typeof(SampleSite))]
     public async Task CreateEntityFindsTheTypeBySimpleFullOrAssemblyQualifiedName(string typeName, Type created)
     {

@@ -7,6 +7,7 @@ using Lordetro.Em2s.Configuration.Services.ConfigurationTree.Serialization;
 using Lordetro.Em2s.Configuration.Services.ConfigurationTree.Abstraction;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using System.Security.Claims;
 
 namespace Lordetro.Em2s.Configuration.Services.ConfigurationTree
 {
@@ -45,7 +46,7 @@ namespace Lordetro.Em2s.Configuration.Services.ConfigurationTree
         [HttpGet("roots")]
         public ActionResult<IEnumerable<TreeNodeDto>> GetRootNodes()
         {
-            var dto = TreeNodeTranslator.ToDto(configurationTreeService.GetRootNodes(this.User.FindAll(System.Security.Claims.ClaimTypes.Role).Select(c => c.Value).ToArray()));
+            var dto = TreeNodeTranslator.ToDto(configurationTreeService.GetRootNodes(this.User.FindAll(ClaimTypes.Role).Select(c => c.Value).ToArray()));
             return JsonContent(dto);
         }
 

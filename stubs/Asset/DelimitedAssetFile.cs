@@ -20,7 +20,7 @@ public static class DelimitedAssetFile
     }
 
     /// <summary>
-    /// Reads text into rows. Blank lines and lines starting with '#' are skipped; cells are trimmed;
+    /// Reads text into rows. Blank lines are skipped; cells are trimmed;
     /// column names are matched case-insensitively; missing trailing cells read as empty.
     /// </summary>
     public static IReadOnlyList<DelimitedAssetFileRow> Read(string text)
@@ -29,7 +29,7 @@ public static class DelimitedAssetFile
 
         var lines = text.Split('\n')
             .Select((line, index) => (Text: line.TrimEnd('\r'), LineNumber: index + 1))
-            .Where(l => !string.IsNullOrWhiteSpace(l.Text) && !l.Text.TrimStart().StartsWith('#'))
+            .Where(l => !string.IsNullOrWhiteSpace(l.Text))
             .ToList();
         if (lines.Count == 0)
         {

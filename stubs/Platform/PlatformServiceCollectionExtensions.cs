@@ -44,22 +44,22 @@ public static partial class PlatformServiceCollectionExtensions
     }
 
     /// <summary>
-    /// Entity model and model metadata (h1).
+    /// Entity model and model metadata.
     /// </summary>
     static partial void AddModelStandIns(IServiceCollection services, IConfiguration configuration);
 
     /// <summary>
-    /// Criteria, results, serializer, geography, time series, expressions (h2).
+    /// Criteria, results, serializer, geography, time series, expressions.
     /// </summary>
     static partial void AddObjectStandIns(IServiceCollection services, IConfiguration configuration);
 
     /// <summary>
-    /// Configuration store, versions, multi-user, long-running jobs, runtime, audit, state (h3).
+    /// Configuration store, versions, multi-user, long-running jobs, runtime, audit, state.
     /// </summary>
     static partial void AddStoreStandIns(IServiceCollection services, IConfiguration configuration);
 
     /// <summary>
-    /// Map and asset connector abstractions, sample model (h5).
+    /// Map and asset connector abstractions, sample model.
     /// </summary>
     static partial void AddMapAndAssetStandIns(IServiceCollection services, IConfiguration configuration);
 }

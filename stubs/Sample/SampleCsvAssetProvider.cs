@@ -17,7 +17,7 @@ namespace FendaVia.Em2s.Sample;
 /// the entities to add, update and delete.
 /// <para>
 /// Format: UTF-8 text, ';' separated, first line = column names (any order, case-insensitive), blank lines
-/// and lines starting with '#' skipped. Columns:
+/// skipped. Columns:
 /// <c>Action</c> (Add, Update or Delete), <c>Type</c> (Site or Station), <c>Id</c> (GUID; optional for Add),
 /// <c>Name</c>, <c>ParentId</c> (GUID, optional), <c>Code</c> (sites), <c>Latitude</c> and <c>Longitude</c>
 /// (stations, invariant culture), and the optional <c>Operator</c> column (stations: the attached
@@ -69,11 +69,6 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
         var rows = context.AssetConnectorFileContent is { Length: > 0 } file
             ? DelimitedAssetFile.Read(file)
             : DelimitedAssetFile.Read(this.Rows ?? string.Empty);
-
-        if (rows.Count == 0)
-        {
-            result.Warnings.Add(new AssetSynchronizationLog(Severity.Warning, "There is no asset row to synchronize.", null));
-        }
 
         // The repositories belong to a scope: the provider opens its own on the services it is handed.
         var services = context.ServiceProvider
@@ -234,11 +229,6 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
         {
             case SampleSite site:
                 site.Code = row[CodeColumn] ?? site.Code;
-                if (site.Code is null)
-                {
-                    Log(result.Warnings, Severity.Warning, row, $"The site '{site.Name}' has no code: it will not validate until one is set.", site.Id, site.Name);
-                }
-
                 return true;
 
             case SampleStation station:
@@ -259,20 +249,13 @@ public class SampleCsvAssetProvider : AssetConnectorProviderBase
                 var longitude = row[LongitudeColumn];
                 if (latitude is null && longitude is null)
                 {
-                    if (station.Location is null)
-                    {
-                        Log(result.Warnings, Severity.Warning, row, $"The station '{station.Name}' has no coordinates: it is not shown on the map.", station.Id, station.Name);
-                    }
-
                     return true;
                 }
 
                 if (!double.TryParse(latitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
-                    || !double.TryParse(longitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var lon)
-                    || lat is < -90 or > 90
-                    || lon is < -180 or > 180)
+                    || !double.TryParse(longitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var lon))
                 {
-                    Log(result.Errors, Severity.Error, row, $"Unreadable coordinates '{latitude}', '{longitude}' (latitude -90..90, longitude -180..180, '.' decimals).", station.Id, station.Name);
+                    Log(result.Errors, Severity.Error, row, $"Unreadable coordinates '{latitude}', '{longitude}' ('.' decimals).", station.Id, station.Name);
                     return false;
                 }
 

@@ -1,6 +1,4 @@
-// Stand-in for the platform: an entity of the configuration (named, parented, validated).
-using FendaVia.Em2s.Configuration;
-
+// Stand-in for the platform: an entity of the configuration (named, parented).
 namespace FendaVia.Em2s;
 
 /// <summary>
@@ -33,9 +31,4 @@ public interface IEntityBase : IObjectBase, IAttachableEntity
     /// Copies every data member value except the identifier from another entity.
     /// </summary>
     void ApplyDataMemberValues(IEntityBase source);
-
-    /// <summary>
-    /// Validates the entity through the DataAnnotations its members carry.
-    /// </summary>
-    ObjectValidationResults Validate(IConfigurationApplication application);
 }

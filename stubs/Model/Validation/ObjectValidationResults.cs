@@ -28,9 +28,6 @@ public sealed class ObjectValidationResults
     /// <summary>Gets the messages.</summary>
     public IReadOnlyList<ObjectValidationError> Errors { get; }
 
-    /// <summary>Gets a value indicating whether a message is a failure.</summary>
-    public bool HasErrors => this.Errors.Any(e => e.Type == ObjectValidationErrorType.Failure);
-
     /// <summary>
     /// Gets the client form of the results.
     /// </summary>

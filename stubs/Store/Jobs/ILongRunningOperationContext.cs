@@ -1,4 +1,4 @@
-// Stand-in for the platform: what a running long-running job receives (its id and progress receiver).
+// Stand-in for the platform: what a running long-running job receives (its progress receiver).
 namespace Lordetro.Em2s.Configuration.Common;
 
 /// <summary>
@@ -6,11 +6,6 @@ namespace Lordetro.Em2s.Configuration.Common;
 /// </summary>
 public interface ILongRunningOperationContext
 {
-    /// <summary>
-    /// Gets the job identifier.
-    /// </summary>
-    Guid JobId { get; }
-
     /// <summary>
     /// Gets the progress receiver (fraction from 0 to 1).
     /// </summary>

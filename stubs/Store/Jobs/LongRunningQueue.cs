@@ -5,16 +5,11 @@ using Microsoft.Extensions.Logging;
 namespace Lordetro.Em2s.Configuration.Common;
 
 /// <summary>
-/// Queue of long-running jobs. Each job runs on its own task; its results are kept for
-/// <see cref="RetentionTime"/> after it ends so that callers can wait for them.
+/// Queue of long-running jobs. Each job runs on its own task; its results are kept so that callers
+/// can wait for them.
 /// </summary>
 public class LongRunningQueue
 {
-    /// <summary>
-    /// How long the results of an ended job are kept.
-    /// </summary>
-    private static readonly TimeSpan RetentionTime = TimeSpan.FromHours(1);
-
     private readonly ConcurrentDictionary<Guid, JobEntry> jobs = new();
     private readonly ILogger<LongRunningQueue>? logger;
 
@@ -35,7 +30,6 @@ public class LongRunningQueue
     public LongRunningJob Execute<T>(Func<ILongRunningOperationContext, T> job)
     {
         ArgumentNullException.ThrowIfNull(job);
-        this.PurgeExpired();
 
         var entry = new JobEntry(Guid.NewGuid(), typeof(T), DateTime.UtcNow);
         this.jobs[entry.Id] = entry;
@@ -86,18 +80,6 @@ public class LongRunningQueue
         };
     }
 
-    private void PurgeExpired()
-    {
-        var limit = DateTime.UtcNow - RetentionTime;
-        foreach (var pair in this.jobs)
-        {
-            if (pair.Value.EndTime is { } end && end < limit)
-            {
-                this.jobs.TryRemove(pair.Key, out _);
-            }
-        }
-    }
-
     /// <summary>
     /// State of one job; also the context handed to the job body.
     /// </summary>
@@ -127,8 +109,6 @@ public class LongRunningQueue
         public DateTime? EndTime { get; private set; }
 
         public decimal LastProgress { get; private set; }
-
-        Guid ILongRunningOperationContext.JobId => this.Id;
 
         IProgress<decimal> ILongRunningOperationContext.Progress => this;
 
