@@ -29,8 +29,8 @@ public static partial class PlatformServiceCollectionExtensions
         services.TryAddSingleton<ITimeService, TimeService>();
         services.TryAddScoped<IStandardQuantityService, StandardQuantityService>();
         services.TryAddSingleton<IMathematicalExpressionFactory, NCalcMathematicalExpressionFactory>();
-        services.AddOptions<JsonOptions>().Configure<IModelMetadata, ITextGeometryServices>((options, modelMetadata, textGeometryServices) =>
-            options.JsonSerializerOptions.Converters.Add(new EntityJsonConverter(new Em2sEntitiesJsonSerializer(modelMetadata, textGeometryServices))));
+        services.AddOptions<JsonOptions>().Configure<Em2sEntitiesJsonSerializer>((options, serializer) =>
+            options.JsonSerializerOptions.Converters.Add(new EntityJsonConverter(serializer)));
 
         foreach (var modelType in new[]
                  {
