@@ -134,7 +134,7 @@ internal class ConfigurationVersionService : IConfigurationVersionService
         // Throws when the version is new; an unknown Id throws earlier in GetVersion.
         if (version?.IsNew ?? true)
         {
-            throw new InvalidProgramException(ConfigurationResourcesUI.CannotUpdateVersionNotSaved);
+            throw new InvalidOperationException(ConfigurationResourcesUI.CannotUpdateVersionNotSaved);
         }
 
         // Empty or whitespace values leave the stored name and description unchanged.

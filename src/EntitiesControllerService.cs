@@ -51,24 +51,23 @@ public class EntitiesControllerService : IMassEditEntitiesControllerService, IEn
     }
 
     /// <summary>
-    /// Saving always goes through the repository first; the workspace step below runs only after
-    /// the save has returned its results.
+    /// A workspace save is refused outside stateless mode before anything is saved; otherwise the
+    /// workspace step below runs only after the save has returned its results.
     /// </summary>
     public string SaveEntities(string jsonBody, bool fromWorkspace = false, bool validateEntities = true)
     {
         ValidationHelper.IsNotNullOrWhiteSpace(jsonBody, null);
         FendaVia.Em2s.EntityBase[] entities = serializer.ReadJson<FendaVia.Em2s.EntityBase[]>(jsonBody);
+        // Workspace edits are refused outside stateless mode, before the entities are saved.
+        if (fromWorkspace && !featureManager.IsStatelessFeatureEnabled())
+        {
+            throw new System.Configuration.ConfigurationErrorsException("You are not supposed to modify workspace entities without being in stateless mode...");
+        }
+
         EntityResult[] result = entityRepository.SaveEntities(entities, validateEntities);
 
         if (fromWorkspace)
         { 
-            // Workspace edits are refused outside stateless mode, but the entities have already
-            // been saved by this point, so the exception does not undo that save.
-            if (!featureManager.IsStatelessFeatureEnabled())
-            {
-                throw new System.Configuration.ConfigurationErrorsException("You are not supposed to modify workspace entities without being in stateless mode...");
-            }
-
             // The version is applied only when no saved entity has validation errors; any error
             // discards the current configuration version instead.
             if (result.All(r => !r.ValidationResults.HasErrors))

@@ -72,9 +72,16 @@ public sealed class EntityHelper
             {
                 foreach (var item in enumerable)
                 {
-                    // References found in collections are skipped. Only non-reference items are
-                    // walked for nested properties.
-                    if (item is not null && item is not IEntityReference)
+                    // Embedded references found in collections are re-identified and walked like
+                    // single ones; other references are skipped, and other items are walked.
+                    if (item is IEntityReference { IsEmbedded: true, Instance: not null } itemReference)
+                    {
+                        var oldId = itemReference.Instance.Id;
+                        itemReference.Instance.Id = Guid.NewGuid();
+                        embeddedEntityClonedDelegate?.Invoke(oldId, itemReference.Instance.Id, itemReference.Instance);
+                        UpdateEmbeddedEntitiesIds(itemReference.Instance, visited, embeddedEntityClonedDelegate);
+                    }
+                    else if (item is not null && item is not IEntityReference)
                         UpdateEmbeddedEntitiesIds(item!, visited, embeddedEntityClonedDelegate);
                 }
             }

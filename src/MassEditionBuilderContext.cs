@@ -40,8 +40,8 @@ internal class MassEditionBuilderContext : IMassEditionBuilderContext
     {
         var type = modelMetaData.GetTypeMetadata(typeof(T));
         var fqn = type.DataContractFullName;
-        // Lower-cased for lookup only. The new view stores the raw filterType and
-        // rowConverterName.
+        // Lower-cased for lookup only, and compared with the stored names lower-cased. The new
+        // view stores the raw filterType and rowConverterName.
         var filterName = filterType?.ToString().ToLowerInvariant();
         var rowConverter = rowConverterName?.ToLowerInvariant();
         
@@ -92,7 +92,7 @@ internal class MassEditionBuilderContext : IMassEditionBuilderContext
     {
         if (tableMetadata.FirstOrDefault(p => p.ViewType.Equals(viewType) && p.TypeName.Equals(typeName)
                                                                           && (string.IsNullOrEmpty(filterType) || (p.FilterTypeName?.Equals(filterType) ?? false))
-                                                                          && (string.IsNullOrEmpty(rowConverterName) || (p.RowConverterName?.Equals(rowConverterName) ?? false))) is MassEditViewMetadata<T> item) return item;
+                                                                          && (string.IsNullOrEmpty(rowConverterName) || (p.RowConverterName?.ToLowerInvariant().Equals(rowConverterName) ?? false))) is MassEditViewMetadata<T> item) return item;
 
         return null;
     }

@@ -157,6 +157,21 @@ namespace Lordetro.Em2s.Configuration.Services
             {
                 return this.ParseWithCultures<byte>(byte.TryParse, columnValue);
             }
+            else if (type == typeof(decimal))
+            {
+                return this.ParseWithCultures<decimal>(decimal.TryParse, columnValue);
+            }
+            else if (type == typeof(DateTime))
+            {
+                if (DateTime.TryParse(columnValue, CultureInfo.CurrentCulture, DateTimeStyles.None, out var dateTime))
+                {
+                    return dateTime;
+                }
+                if (DateTime.TryParse(columnValue, CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTime))
+                {
+                    return dateTime;
+                }
+            }
             else if (type == typeof(TimeSpan))
             {
                 if (TimeSpan.TryParse(columnValue, CultureInfo.CurrentCulture, out var timeSpan))

@@ -59,7 +59,7 @@ namespace Lordetro.Em2s.Configuration.Services
             {
                 var instance = property.GetValue(value);
 
-                // Primitive, string and TimeSpan properties become input leaves whatever their
+                // Primitive, string, TimeSpan, decimal and DateTime properties become input leaves whatever their
                 // current value.
                 if (Checker.IsBindableProperty(this.ExtractTypeToCheck(property)))
                 {
@@ -134,7 +134,7 @@ namespace Lordetro.Em2s.Configuration.Services
         private static class Checker
         {
             /// <summary>
-            /// Decimal and DateTime are not primitive, so they count as non-bindable here.
+            /// Decimal and DateTime are not primitive, so they are named here.
             /// </summary>
             public static bool IsBindableProperty(Type type)
             {
@@ -146,7 +146,7 @@ namespace Lordetro.Em2s.Configuration.Services
                 {
                     return true;
                 }
-                if (type == typeof(TimeSpan))
+                if (type == typeof(TimeSpan) || type == typeof(decimal) || type == typeof(DateTime))
                 {
                     return true;
                 }
@@ -178,7 +178,7 @@ namespace Lordetro.Em2s.Configuration.Services
                 {
                     elementType = type.GetElementType();
                 }
-                else if (typeof(IEnumerable<>).IsAssignableFrom(type))
+                else if (type.IsGenericType && typeof(IEnumerable<>).MakeGenericType(type.GetGenericArguments().First()).IsAssignableFrom(type))
                 {
                     elementType = type.GetGenericArguments().First();
                 }

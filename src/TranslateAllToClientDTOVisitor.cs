@@ -28,8 +28,7 @@ internal class TranslateAllToClientDTOVisitor : ITranslateToClientDTOVisitor
 
     void ITranslateToClientDTOVisitor.Visit(FormMetadataField item)
     {
-        // Name is dereferenced directly, so a field with a null Name throws here. Unlike the
-        // all-but-tabs visitor, IsDropdownList is not copied.
+        // Name is dereferenced directly, so a field with a null Name throws here.
         ClientsItems.Add(new ClientFormMetadataField(item.Order, item.DisplayName ?? LocalizableString.FromString(item.Name), item.Name.ToCamelCase())
         {
             IsHidden = !item.IsVisible,
@@ -40,6 +39,7 @@ internal class TranslateAllToClientDTOVisitor : ITranslateToClientDTOVisitor
             DisplayFormat = item.DisplayFormat,
             IsRequired = item.IsRequired,
             FieldClrTypeFullName = item.ClrTypeFullName,
+            IsDropdownList = item.IsDropdownList,
             Color = item.Color,
             WrapHeaderText = item.WrapHeaderText
         });

@@ -132,7 +132,8 @@ internal class VirtualMapEntityProvider : IVirtualMapEntityProvider
     }
 
     /// <summary>
-    /// Create or updates connection point based on the next object id
+    /// Create or updates connection point based on the next object id, or finds the point the edge
+    /// already leads to
     /// </summary>
     private ConnectionPoint CreateOrUpdateConnectionPoint(IEdgeEntity edgeEntity, CancellationToken cancellationToken)
     {
@@ -142,9 +143,10 @@ internal class VirtualMapEntityProvider : IVirtualMapEntityProvider
         {
             cancellationToken.ThrowIfCancellationRequested();
             
-            if (connectionPoint.NextEdgeEntities.Select(o => o.Id).Intersect(nextArrowsIds).Any())
+            var isPreviousEdge = connectionPoint.PreviousEdgeEntities.Any(o => o.Id.Equals(edgeEntity.Id));
+            if (isPreviousEdge || connectionPoint.NextEdgeEntities.Select(o => o.Id).Intersect(nextArrowsIds).Any())
             {
-                connectionPoint.PreviousEdgeEntities.Add(edgeEntity);
+                if (!isPreviousEdge) connectionPoint.PreviousEdgeEntities.Add(edgeEntity);
                 return connectionPoint;
             }
         }

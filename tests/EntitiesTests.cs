@@ -114,7 +114,7 @@ public class EntitiesTests
         Assert.Equal(outcome == "refused", error is ConfigurationErrorsException);
         Assert.Equal(outcome == "applied", running?.Id == 1);
         Assert.Equal(outcome == "discarded", current is null);
-        Assert.Equal(outcome == "discarded" ? 0 : 2, Rows(host.Entities.GetEntities(new EntityQuery(), false, false)).Count);
+        Assert.Equal(outcome == "applied" ? 2 : 0, Rows(host.Entities.GetEntities(new EntityQuery(), false, false)).Count);
     }
 
     [Fact]

@@ -90,24 +90,28 @@ public class BulkEditionEntityMetadataService
     LocalizableString? displayNameForProperty;
 
     // The display-name cache is filled in one pass for every configured type, and only while it is
-    // empty. After that first call, configuration is not read again.
-    if (!this.propertiesDisplayNameByType.Any<KeyValuePair<string, IReadOnlyCollection<BulkEditionPropertyDisplayName>>>())
+    // empty. After that first call, configuration is not read again. The fill runs under a lock, so
+    // a concurrent first call waits for the whole cache instead of reading it half filled.
+    lock (this.propertiesDisplayNameByType)
     {
-      // Views are keyed by the lower-cased view name. Within that view, only the first entry per
-      // type name supplies the custom display names.
-      Dictionary<string, IDictionary<string, LocalizableString>> dictionary = this
-        .configuration.Value.Views[
-          "TimeSeries".ToLowerInvariant()].GroupBy<MassEditViewMetadata,
-          string>((Func<MassEditViewMetadata, string>)(cc => cc.TypeName))
-        .ToDictionary<IGrouping<string, MassEditViewMetadata>, string, IDictionary<string, LocalizableString>>(
-          (Func<IGrouping<string, MassEditViewMetadata>, string>)(group => group.Key),
-          (Func<IGrouping<string, MassEditViewMetadata>, IDictionary<string, LocalizableString>>)(group =>
-            group.First<MassEditViewMetadata>().DataMemberCustomDisplayName));
-      foreach (KeyValuePair<string, IDictionary<string, LocalizableString>> current in dictionary)
+      if (!this.propertiesDisplayNameByType.Any<KeyValuePair<string, IReadOnlyCollection<BulkEditionPropertyDisplayName>>>())
       {
-        BulkEditionPropertyDisplayName[] propertyDisplayNames =
-          current.Value.Select<KeyValuePair<string, LocalizableString>, BulkEditionPropertyDisplayName>((Func<KeyValuePair<string, LocalizableString>, BulkEditionPropertyDisplayName>)(p => new BulkEditionPropertyDisplayName(p.Key, p.Value))).ToArray<BulkEditionPropertyDisplayName>();
-        this.propertiesDisplayNameByType[current.Key] = (IReadOnlyCollection<BulkEditionPropertyDisplayName>)propertyDisplayNames;
+        // Views are keyed by the lower-cased view name. Within that view, only the first entry per
+        // type name supplies the custom display names.
+        Dictionary<string, IDictionary<string, LocalizableString>> dictionary = this
+          .configuration.Value.Views[
+            "TimeSeries".ToLowerInvariant()].GroupBy<MassEditViewMetadata,
+            string>((Func<MassEditViewMetadata, string>)(cc => cc.TypeName))
+          .ToDictionary<IGrouping<string, MassEditViewMetadata>, string, IDictionary<string, LocalizableString>>(
+            (Func<IGrouping<string, MassEditViewMetadata>, string>)(group => group.Key),
+            (Func<IGrouping<string, MassEditViewMetadata>, IDictionary<string, LocalizableString>>)(group =>
+              group.First<MassEditViewMetadata>().DataMemberCustomDisplayName));
+        foreach (KeyValuePair<string, IDictionary<string, LocalizableString>> current in dictionary)
+        {
+          BulkEditionPropertyDisplayName[] propertyDisplayNames =
+            current.Value.Select<KeyValuePair<string, LocalizableString>, BulkEditionPropertyDisplayName>((Func<KeyValuePair<string, LocalizableString>, BulkEditionPropertyDisplayName>)(p => new BulkEditionPropertyDisplayName(p.Key, p.Value))).ToArray<BulkEditionPropertyDisplayName>();
+          this.propertiesDisplayNameByType[current.Key] = (IReadOnlyCollection<BulkEditionPropertyDisplayName>)propertyDisplayNames;
+        }
       }
     }
     // Try the entity's own type first, then its base types. The most derived type that has a
@@ -127,7 +131,7 @@ public class BulkEditionEntityMetadataService
     bool TryGetDisplayNameForProperty(TypeMetadata typeMetadata, out LocalizableString? displayName)
     {
       displayName = (LocalizableString)null;
-      if (!this.propertiesDisplayNameByType.TryGetValue(typeMetadata.DataContractFullName, out IReadOnlyCollection<BulkEditionPropertyDisplayName>? displayNames))
+      if (typeMetadata.DataContractFullName == null || !this.propertiesDisplayNameByType.TryGetValue(typeMetadata.DataContractFullName, out IReadOnlyCollection<BulkEditionPropertyDisplayName>? displayNames))
         return false;
       BulkEditionPropertyDisplayName propertyDisplayName = displayNames.FirstOrDefault<BulkEditionPropertyDisplayName>(i => i.PropertyName.Equals(referenceMetadata.PropertyPath, StringComparison.InvariantCultureIgnoreCase));
       displayName = propertyDisplayName.DataMemberCustomDisplayName;
@@ -163,7 +167,7 @@ public class BulkEditionEntityMetadataService
   {
     ValidationHelper.IsNotNull<TypeMetadata>(typeMetadata, nameof (typeMetadata));
     IReadOnlyCollection<MassEditMetadataBase.MassEditMetadataMember> metadataMember;
-    if (this.metadataMembersByType.TryGetValue(typeMetadata.DataContractFullName, out metadataMember))
+    if (typeMetadata.DataContractFullName != null && this.metadataMembersByType.TryGetValue(typeMetadata.DataContractFullName, out metadataMember))
       return (IReadOnlyCollection<MassEditMetadataBase.MassEditMetadataMember>)metadataMember;
     // Push the type and then each base type, so popping walks from the root base type down to the
     // requested type. A derived type's converter then overwrites a base member of the same name.
@@ -192,18 +196,25 @@ public class BulkEditionEntityMetadataService
           dictionary1[member.MemberName] = member;
       }
     }
-    // The result is cached by data contract name, so it is computed once per type name. Member
-    // order follows dictionary insertion order, not the order of the type hierarchy.
+    // The result is cached by data contract name, so it is computed once per type name; a type
+    // without one is not cached. Member order follows dictionary insertion order, not the order of
+    // the type hierarchy.
     metadataMember = (IReadOnlyCollection<MassEditMetadataBase.MassEditMetadataMember>)dictionary1.Values.ToArray<MassEditMetadataBase.MassEditMetadataMember>();
-    this.metadataMembersByType[typeMetadata.DataContractFullName] = metadataMember;
+    if (typeMetadata.DataContractFullName != null)
+      this.metadataMembersByType[typeMetadata.DataContractFullName] = metadataMember;
     return metadataMember;
   }
 
-  private IReadOnlyCollection<BulkEditionProperty> ExtractObjectProperties(Type mappingType)
+  private IReadOnlyCollection<BulkEditionProperty> ExtractObjectProperties(Type mappingType, ISet<Type>? typesBeingExtracted = null)
   {
     IReadOnlyCollection<BulkEditionProperty> bulkEditionPropertyList;
     if (this.propertyByType.TryGetValue(mappingType, out bulkEditionPropertyList))
       return bulkEditionPropertyList;
+    // A type already being extracted further up this call (a member of its own type, or a cycle of
+    // such types) produces no columns there.
+    typesBeingExtracted ??= new HashSet<Type>();
+    if (!typesBeingExtracted.Add(mappingType))
+      return (IReadOnlyCollection<BulkEditionProperty>)Array.Empty<BulkEditionProperty>();
     // Types unknown to the model metadata produce no columns and are not cached.
     MetadataBase? typeMetadata = this.modelMetadata.GetTypeMetadata(mappingType);
     if (!(typeMetadata is TypeMetadata typeMetadata1))
@@ -230,11 +241,11 @@ public class BulkEditionEntityMetadataService
         if (this.TryCreateArrayBulkEditionProperty(member, propertyInfo, out BulkEditionProperty bulkEditionProperty))
           bulkEditionPropertyList1.Add(bulkEditionProperty);
       }
-      else if (this.TryCreateObjectBulkEditionProperty(member, propertyInfo, out BulkEditionProperty bulkEditionProperty))
+      else if (this.TryCreateObjectBulkEditionProperty(member, propertyInfo, typesBeingExtracted, out BulkEditionProperty bulkEditionProperty))
         bulkEditionPropertyList1.Add(bulkEditionProperty);
     }
     // The cache is written only after all members are built. A nested type is therefore looked up
-    // again while its parent type is still being extracted.
+    // again while its parent type is still being extracted, and stops at the types being extracted.
     this.propertyByType[mappingType] = (IReadOnlyCollection<BulkEditionProperty>)bulkEditionPropertyList1;
     return (IReadOnlyCollection<BulkEditionProperty>)bulkEditionPropertyList1;
   }
@@ -298,8 +309,16 @@ public class BulkEditionEntityMetadataService
         return;
       EntityReference entityReference = dataMemberName.GetValue(instance) as EntityReference;
       BulkEditionEntityReferenceValue valueModel = System.Text.Json.JsonSerializer.Deserialize<BulkEditionEntityReferenceValue>(json, JsonSerializerOptionsDefault);
+      // An unset reference is created when a value is given for it.
+      if (entityReference == null)
+      {
+        if (valueModel?.Value == null)
+          return;
+        entityReference = (EntityReference)Activator.CreateInstance(dataMemberName.PropertyType);
+        dataMemberName.SetValue(instance, entityReference);
+      }
       // Only the id is written. The reference's name is not changed by this setter.
-      entityReference.Id = valueModel.Value;
+      entityReference.Id = valueModel?.Value;
     }));
     return true;
   }
@@ -334,9 +353,10 @@ public class BulkEditionEntityMetadataService
   private bool TryCreateObjectBulkEditionProperty(
     MassEditMetadataBase.MassEditMetadataMember member,
     PropertyInfo propertyInfo,
+    ISet<Type> typesBeingExtracted,
     out BulkEditionProperty bulkEditionProperty)
   {
-    List<BulkEditionProperty> properties = this.ExtractObjectProperties(propertyInfo.PropertyType).ToList<BulkEditionProperty>();
+    List<BulkEditionProperty> properties = this.ExtractObjectProperties(propertyInfo.PropertyType, typesBeingExtracted).ToList<BulkEditionProperty>();
     if (!properties.Any<BulkEditionProperty>())
     {
       bulkEditionProperty = new BulkEditionProperty();
@@ -352,7 +372,8 @@ public class BulkEditionEntityMetadataService
       return BulkEditionEntityMetadataService.CreateObjectValueJson(properties, instance1);
     }), (Action<object, JsonElement>)((instance, json) =>
     {
-      if (member.ReadOnly)
+      // A JSON null, like an absent key, leaves the nested object as it is.
+      if (member.ReadOnly || json.ValueKind == JsonValueKind.Null)
         return;
       // When the nested object is missing, it is created only if the JSON carries a real value.
       // This avoids materializing empty sub-objects on every save.
@@ -400,8 +421,9 @@ public class BulkEditionEntityMetadataService
     }, (instance, json) =>
     {
       // The setter writes only into an attached property that already exists on the entity. It
-      // never creates one, so values for an absent attached property are discarded.
-      if (!(instance is EntityBase entityBase) || !entityBase.TryGetAttachedProperty(attachedPropertyType, out AttachedProperty? attachedProperty))
+      // never creates one, so values for an absent attached property are discarded, and a JSON null
+      // changes nothing.
+      if (json.ValueKind == JsonValueKind.Null || !(instance is EntityBase entityBase) || !entityBase.TryGetAttachedProperty(attachedPropertyType, out AttachedProperty? attachedProperty))
         return;
       foreach (BulkEditionProperty bulkEditionProperty in valuesList)
       {

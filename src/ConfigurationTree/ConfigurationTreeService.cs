@@ -389,7 +389,7 @@ public class ConfigurationTreeService : IConfigurationTreeService
                 if (this.IsAnInnerReference(referencePropertyInfo.EntityReferenceValue))
                 {
                     var ownerEntity = this.SearchEntityById(referencePropertyInfo.EntityReferenceValue.OwnerId!.Value);
-                    var innerEntity = this.SearchInEntityReferences(ownerEntity, referencePropertyInfo.EntityReferenceValue.Id!.Value);
+                    var innerEntity = ownerEntity is null ? null : this.SearchInEntityReferences(ownerEntity, referencePropertyInfo.EntityReferenceValue.Id!.Value);
                     if (innerEntity is not null)
                     {
                         context.EntityInfoSet.WithReferenceEntities(innerEntity, referencePropertyInfo.Name!);
@@ -397,8 +397,12 @@ public class ConfigurationTreeService : IConfigurationTreeService
                 }
                 else
                 {
+                    // A reference whose target is no longer stored gives no node.
                     var referenceEntity = this.SearchEntityById(referencePropertyInfo.EntityReferenceValue.Id!.Value);
-                    context.EntityInfoSet.WithReferenceEntities(referenceEntity, referencePropertyInfo.Name!);
+                    if (referenceEntity is not null)
+                    {
+                        context.EntityInfoSet.WithReferenceEntities(referenceEntity, referencePropertyInfo.Name!);
+                    }
                 }
             }
         }
@@ -409,15 +413,16 @@ public class ConfigurationTreeService : IConfigurationTreeService
         return entityReference.OwnerId.HasValue;
     }
 
-    private EntityBase SearchEntityById(Guid id)
+    private EntityBase? SearchEntityById(Guid id)
     {
         var criteria = new EntityCriteria { EntityId = id };
 
         var referenceEntity = this.entityRepository.GetEntitiesFromRepository(criteria).SingleOrDefault();
 
-        // The recursion stops once Parent is already set. Otherwise the ParentReference chain is
-        // followed up to an entity with no parent id, loading each ancestor in turn.
-        if (referenceEntity.Parent is not null)
+        // The recursion stops once Parent is already set, or at an id that is not stored. Otherwise
+        // the ParentReference chain is followed up to an entity with no parent id, loading each
+        // ancestor in turn.
+        if (referenceEntity?.Parent is not null || referenceEntity is null)
         {
             return referenceEntity;
         }

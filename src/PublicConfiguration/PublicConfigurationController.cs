@@ -142,6 +142,13 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
             return;
         }
 
+        // Only the types getTypeNames lists can be created.
+        if (!typeMetadata.ClrType.IsAssignableTo(typeof(EntityBase)) || typeMetadata.ClrType.IsAbstract)
+        {
+            ModelState.AddModelError("ENTITY_TYPE_NOT_FOUND", $"Type '{typeName}' is not an entity type that can be created");
+            return;
+        }
+
         if (string.IsNullOrEmpty(entityName))
         {
             ModelState.AddModelError("ENTITY_NAME_MISSING", "Name is mandatory");
