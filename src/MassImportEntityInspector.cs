@@ -178,7 +178,7 @@ namespace Lordetro.Em2s.Configuration.Services
                 {
                     elementType = type.GetElementType();
                 }
-                else if (type.IsGenericType && typeof(IEnumerable<>).MakeGenericType(type.GetGenericArguments().First()).IsAssignableFrom(type))
+                else if (typeof(IEnumerable<>).IsAssignableFrom(type))
                 {
                     elementType = type.GetGenericArguments().First();
                 }

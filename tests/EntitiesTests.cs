@@ -1,6 +1,9 @@
 using System.Configuration;
 using System.Reflection;
+using System.Runtime.Serialization;
+using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
+using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.Configuration.TimeSeries;
 using FendaVia.Em2s.TimeSeries;
 using Lordetro.Em2s.Configuration.Common;
@@ -235,6 +238,23 @@ public class EntitiesTests
     }
 
     [Fact]
+    public void DuplicateGivesEmbeddedEntitiesInACollectionNewIds()
+    {
+        using var host = new Host(TestHost.Build(configure: services => services.AddSingleton(new ModelTypeRegistration(typeof(Bundle)))));
+        var (id, first, second) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        string Embedded(Guid seriesId) => $$$"""{"isEmbedded":true,"instance":{"$type":"http://schemas.fendavia.com/em2s/1.0.0/ScalarTimeSeries","id":"{{{seriesId}}}","name":"s"}}""";
+        host.MassEdit.SaveEntities(Json(Entity("Bundle", id, "B", null, $",\"series\":[{Embedded(first)},{Embedded(second)}]")));
+
+        host.Entities.DuplicateEntityTree(new DuplicationQuery { Id = id });
+
+        var copy = Rows(host.Entities.GetEntities(new EntityQuery(), false, false)).Select(r => r["entity"]!).Single(e => (Guid)e["id"]! != id);
+        var ids = copy["series"]!.Select(r => (Guid)r["instance"]!["id"]!).ToArray();
+        Assert.Equal(2, ids.Distinct().Count());
+        Assert.DoesNotContain(first, ids);
+        Assert.DoesNotContain(second, ids);
+    }
+
+    [Fact]
     public void DependenciesReportOnlyReferencesFromOutsideTheSubtree()
     {
         using var host = Host.Start();
@@ -268,6 +288,16 @@ public class EntitiesTests
     private static string[] Names(IConvertToActionResult result) => Rows(result).Select(r => (string)r["entity"]!["name"]!).ToArray();
 
     private sealed record Tree(Guid R, Guid A, Guid A1, Guid P, Guid O);
+
+    /// <summary>
+    /// An entity holding embedded series in a collection.
+    /// </summary>
+    [DataContract(Name = "Bundle", Namespace = Ns)]
+    public sealed class Bundle : EntityBase
+    {
+        [DataMember]
+        public List<EntityReference<ScalarTimeSeries>> Series { get; set; } = new();
+    }
 
     /// <summary>
     /// The host's provider (multi-user and stateless flags set), a scope and a first version; optionally records

@@ -1,12 +1,15 @@
 using System.Globalization;
+using System.Runtime.Serialization;
 using System.Text.Json;
 using FendaVia.Em2s;
+using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.Sample;
 using FendaVia.Em2s.TimeSeries;
 using Lordetro.Em2s.Configuration.Common;
 using Lordetro.Em2s.Configuration.Services;
 using Lordetro.Em2s.Configuration.Services.BulkEdition;
 using Lordetro.Em2s.Configuration.Services.BulkEdition.Models;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 
 namespace Lordetro.Em2s.Configuration.Tests;
@@ -20,6 +23,8 @@ public class ImportBulkEditionTests
     private const string Site = "http://schemas.fendavia.com/em2s/sample/1.0.0/SampleSite";
     private const string Series = "http://schemas.fendavia.com/em2s/1.0.0/ScalarTimeSeries";
     private const string NoneSource = "http://schemas.fendavia.com/em2s/1.0.0/NoneDataConnectorSource";
+    private const string ProbeNs = "http://schemas.example/probe/1.0.0/";
+    private static readonly Type[] BulkProbes = { typeof(ProbeSource), typeof(ProbeSettings), typeof(ProbeBase), typeof(ProbeSite) };
     private const string Csv = "Name,Code,Description\nS1,C1,d1\n\"S,2\",C2,\"say \"\"hi\"\"\"\nS3,,d3\n";
 
     [Fact]
@@ -64,6 +69,26 @@ public class ImportBulkEditionTests
     }
 
     [Fact]
+    public void MappingAndImportTakeDecimalAndDateTimeMembers()
+    {
+        using var env = new Env(typeof(ProbeAsset));
+        var template = new ProbeAsset { Name = "template" };
+        string Body(MassImportMappingConfiguration? mapping)
+            => env.Serializer.WriteJson(new MassImportRequest { Entity = template, StringContent = "Price,Since\n1.5,2024-05-01\n", Mapping = mapping });
+
+        var mapping = env.Serializer.ReadJson<MassImportMappingConfiguration>(TestHost.Content(env.Get<MassImportController>().GetImportConfiguration(Body(null))));
+        foreach (var field in mapping.Mapping)
+        {
+            field.MappedColumn = mapping.Columns.FirstOrDefault(c => c.Name == field.PropertyName);
+        }
+
+        Assert.Equal(2, mapping.Mapping.Count(m => m.PropertyName is "Price" or "Since" && m.IsInput));
+        var result = JObject.Parse(TestHost.Content(env.Get<MassImportController>().ImportEntities(false, Body(mapping))));
+        var asset = Assert.Single(env.Serializer.ReadJson<ProbeAsset[]>(result["addedEntities"]!.ToString()));
+        Assert.Equal((1.5m, new DateTime(2024, 5, 1)), (asset.Price, asset.Since));
+    }
+
+    [Fact]
     public async Task MetadataListsTheParentTypesAndTheColumnsOfEachSeriesAndSourceType()
     {
         using var env = new Env();
@@ -91,6 +116,44 @@ public class ImportBulkEditionTests
         Assert.All(all, r => Assert.Equal(r.ReferenceMetadata.EntityId, r.Parent.Value));
         Assert.All(all, r => Assert.Equal((SampleMassEditTableMetadataBuilder.FlowDisplayName, "Flow", "Code"), (r.ReferenceMetadata.PropertyName, r.ReferenceMetadata.PropertyPath, r.ReferenceEntityAdditionalProperties.Single().PropertyPath)));
         Assert.Equal(c.Id, Assert.Single(belowA).ReferenceMetadata.EntityId);
+    }
+
+    [Fact]
+    public async Task MetadataLeavesOutSelfTypedMembersAndMembersWithNoColumns()
+    {
+        using var env = new Env(BulkProbes);
+
+        var metadata = await env.Get<BulkEditionTimeSeriesController>().GetMetadataAsync(default);
+
+        Assert.Equal(new[] { "unitEntity" }, metadata.MetadataByTypeName[ProbeNs + "ProbeSource"].Select(c => c.MemberName));
+    }
+
+    [Fact]
+    public async Task QueryGivesARowForAParentWhoseBaseTypeHasNoContractName()
+    {
+        using var env = new Env(BulkProbes);
+        env.Add(new ProbeSite { Id = Guid.NewGuid(), Name = "Probe" });
+
+        var rows = (await env.Get<BulkEditionTimeSeriesController>().FindAsync(new BulkEditionTimeSeriesFindRequest { ParentTypeName = ProbeNs + "ProbeSite", TimeSeriesTypeName = Series }, default)).Rows;
+
+        Assert.Equal(("Probe", "Flow", null), (Assert.Single(rows).ReferenceMetadata.EntityName, rows.Single().ReferenceMetadata.PropertyPath, rows.Single().Id));
+    }
+
+    [Fact]
+    public async Task SaveSetsAReferenceCellOnAnUnsetReference()
+    {
+        using var env = new Env(BulkProbes);
+        env.CreateSite("Site A");
+        var unit = Guid.NewGuid();
+        var source = new Dictionary<string, JsonElement> { ["unitEntity"] = JsonSerializer.SerializeToElement(new { value = unit }) };
+
+        await env.Get<BulkEditionTimeSeriesController>().SaveAsync(new BulkEditionTimeSeriesSaveRequest
+        {
+            TimeSeriesTypeName = Series,
+            Updated = new[] { (await env.Find())[0] with { SourceType = ProbeNs + "ProbeSource", Source = source } },
+        }, default);
+
+        Assert.Equal(unit, (await env.Find())[0].Source["unitEntity"].GetProperty("value").GetGuid());
     }
 
     [Fact]
@@ -199,6 +262,71 @@ public class ImportBulkEditionTests
         }
     }
 
+    /// <summary>
+    /// A source whose unit entity is stored as a reference under the member's name, with a next source of its own
+    /// type and settings of a type with no data contract name.
+    /// </summary>
+    [DataContract(Name = "ProbeSource", Namespace = ProbeNs)]
+    public sealed class ProbeSource : TimeSeriesSource<double>
+    {
+        [DataMember(Name = "UnitEntity")]
+        public Quantity? Unit { get; set; }
+
+        [DataMember(Name = "Unit")]
+        public EntityReference<Quantity>? UnitReference { get; set; }
+
+        [DataMember]
+        public ProbeSource? Next { get; set; }
+
+        [DataMember]
+        public ProbeSettings? Settings { get; set; }
+    }
+
+    /// <summary>
+    /// A model type with no data contract name.
+    /// </summary>
+    public sealed class ProbeSettings
+    {
+        public int Level { get; set; }
+    }
+
+    /// <summary>
+    /// An entity base type with no data contract name.
+    /// </summary>
+    public class ProbeBase : EntityBase;
+
+    /// <summary>
+    /// A parent of a flow series, derived from <see cref="ProbeBase"/>.
+    /// </summary>
+    [DataContract(Name = "ProbeSite", Namespace = ProbeNs)]
+    public sealed class ProbeSite : ProbeBase
+    {
+        [DataMember]
+        [ConfigurationPersistable]
+        public EntityReference<ScalarTimeSeries> Flow { get; set; } = new();
+    }
+
+    /// <summary>
+    /// An entity with a decimal and a date.
+    /// </summary>
+    [DataContract(Name = "ProbeAsset", Namespace = ProbeNs)]
+    public sealed class ProbeAsset : EntityBase
+    {
+        [DataMember]
+        public decimal Price { get; set; }
+
+        [DataMember]
+        public DateTime Since { get; set; }
+    }
+
+    /// <summary>
+    /// Column converter for the probe source.
+    /// </summary>
+    public sealed class ProbeBuilder : IMassEditTableMetadataBuilder
+    {
+        public void Configure(IMassEditionBuilderContext service) => service.AddObjectColumnConverter<ProbeSource>();
+    }
+
     private static BulkEditionTimeSeriesRowKey Key(BulkEditionTimeSeriesRow row) => new() { Id = row.Id!.Value, ReferenceMetadata = row.ReferenceMetadata };
 
     private static BulkEditionTimeSeriesRow NewSeries(BulkEditionTimeSeriesRow slot, string? name)
@@ -209,8 +337,19 @@ public class ImportBulkEditionTests
     /// </summary>
     private sealed class Env : TestScope
     {
-        public Env()
-            : base(TestHost.Build(), withVersion: true)
+        public Env(params Type[] modelTypes)
+            : base(TestHost.Build(configure: services =>
+            {
+                foreach (var type in modelTypes)
+                {
+                    services.AddSingleton(new ModelTypeRegistration(type));
+                }
+
+                if (modelTypes.Contains(typeof(ProbeSource)))
+                {
+                    services.AddSingleton<IMassEditTableMetadataBuilder, ProbeBuilder>();
+                }
+            }), withVersion: true)
         {
             this.Serializer = this.Get<Em2sEntitiesJsonSerializer>();
         }

@@ -2,6 +2,7 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Security.Claims;
 using FendaVia.Em2s;
+using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.Sample;
 using FendaVia.Em2s.TimeSeries;
@@ -46,6 +47,20 @@ public class SettingsTreeApiTests
         Assert.True(settings.IsMultiUserEnabled);
     }
 
+    [Fact]
+    public async Task SettingsKeepTheDropdownFlagOfTabFieldsAndOneViewPerRowConverter()
+    {
+        using var host = new TestScope(TestHost.Build(configure: services => services
+            .AddSingleton<IFormMetadataBuilder, StationBuilders>()
+            .AddSingleton<IMassEditTableMetadataBuilder, StationBuilders>()));
+
+        var settings = await host.Get<ConfigurationSettingsController>().GetSettings();
+
+        var tab = Assert.IsType<ClientFormMetadataTabItem>(Assert.Single(Assert.Single(settings.FormMetada, f => f.TypeName == Sample + "SampleStation").Tabs));
+        Assert.True(Assert.IsType<ClientFormMetadataField>(Assert.Single(tab.Items)).IsDropdownList);
+        Assert.Single(settings.MassEditionConfiguration.Views["entity"], v => v.TypeName == Sample + "SampleStation");
+    }
+
     [Theory]
     [InlineData("AccessConfiguratorInReadOnlyMode", "AccessConfiguratorInEdition", false)]
     [InlineData("AccessConfiguratorInReadOnlyMode", "", true)]
@@ -88,6 +103,23 @@ public class SettingsTreeApiTests
         Assert.True((bool)nodes.Single(n => (Guid)n["id"]! == data.SubFlow)["canBeDeleted"]!);
         Assert.False((bool)nodes.Single(n => (Guid)n["id"]! == data.Loose)["canBeDeleted"]!);
         Assert.Equal(("Flow", data.Emb, false), ((string)embedded["name"]!, (Guid)embedded["ownerId"]!, (bool)embedded["canBeDeleted"]!));
+    }
+
+    [Fact]
+    public async Task ChildNodesLeaveOutAReferencedSeriesThatIsNoLongerStored()
+    {
+        using var host = new TestScope(TestHost.Build());
+        var data = await Seed(host);
+        using (var repository = host.Get<IConfigurationRepositoriesFactory>().CreateConfigurationRepositoryFromCurrentVersion())
+        {
+            repository.Delete(data.NorthFlow);
+            repository.SaveChanges();
+        }
+
+        var nodes = Nodes(Resolve<ConfigurationTreeController>(host).GetEntityNodes(new EntityNodeQuery { ParentId = data.Sub }));
+
+        Assert.Equal(["Pipes", "Flow", "Gate", "Loose"], nodes.Select(n => (string)n["displayName"]!));
+        Assert.DoesNotContain(nodes, n => (Guid)n["id"]! == data.NorthFlow);
     }
 
     [Theory]
@@ -299,6 +331,26 @@ public class SettingsTreeApiTests
         => (EntityReference)typeof(SampleSite).GetProperty("FlowReference", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(site)!;
 
     private sealed record Data(Guid North, Guid NorthFlow, Guid Sub, Guid SubFlow, Guid Station, Guid Pipe, Guid Loose, Guid Emb);
+
+    /// <summary>
+    /// A station form with a tab holding a drop-down field, and a station view asked for twice with a mixed-case
+    /// row converter name.
+    /// </summary>
+    public sealed class StationBuilders : IFormMetadataBuilder, IMassEditTableMetadataBuilder
+    {
+        public void Configure(IFormMetadataService service)
+        {
+            var tab = new FormMetadataTab("Main");
+            tab.Items.Add(new FormMetadataField("Name", typeof(string).FullName) { IsDropdownList = true });
+            service.ForType<SampleStation>(AllFieldsBehavior.Include).FormMetadata.Items.Add(tab);
+        }
+
+        public void Configure(IMassEditionBuilderContext service)
+        {
+            service.AddView<SampleStation>(MassEditViewType.Entity, null, rowConverterName: "StationRows");
+            service.AddView<SampleStation>(MassEditViewType.Entity, null, rowConverterName: "StationRows");
+        }
+    }
 
     /// <summary>
     /// An entity type the model metadata does not know.
