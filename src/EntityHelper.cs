@@ -60,29 +60,18 @@ public sealed class EntityHelper
             // at the entities they referred to.
             if (value is IEntityReference er)
             {
-                if(er.IsEmbedded && er.Instance is not null)
-                {
-                    var oldId = er.Instance.Id;
-                    er.Instance.Id = Guid.NewGuid();
-                    embeddedEntityClonedDelegate?.Invoke(oldId, er.Instance.Id, er.Instance);
-                    UpdateEmbeddedEntitiesIds(er.Instance, visited, embeddedEntityClonedDelegate);
-                }
+                UpdateEmbeddedEntityId(er, visited, embeddedEntityClonedDelegate);
             }
             else if (value is IEnumerable enumerable)
             {
                 foreach (var item in enumerable)
                 {
-                    // Embedded references found in collections are re-identified and walked like
-                    // single ones; other references are skipped, and other items are walked.
-                    if (item is IEntityReference { IsEmbedded: true, Instance: not null } itemReference)
-                    {
-                        var oldId = itemReference.Instance.Id;
-                        itemReference.Instance.Id = Guid.NewGuid();
-                        embeddedEntityClonedDelegate?.Invoke(oldId, itemReference.Instance.Id, itemReference.Instance);
-                        UpdateEmbeddedEntitiesIds(itemReference.Instance, visited, embeddedEntityClonedDelegate);
-                    }
-                    else if (item is not null && item is not IEntityReference)
-                        UpdateEmbeddedEntitiesIds(item!, visited, embeddedEntityClonedDelegate);
+                    // References found in collections are handled like single ones. Other items
+                    // are walked for nested properties.
+                    if (item is IEntityReference itemReference)
+                        UpdateEmbeddedEntityId(itemReference, visited, embeddedEntityClonedDelegate);
+                    else if (item is not null)
+                        UpdateEmbeddedEntitiesIds(item, visited, embeddedEntityClonedDelegate);
                 }
             }
             else
@@ -92,5 +81,19 @@ public sealed class EntityHelper
             
         }
             
+    }
+
+    /// <summary>
+    /// Gives an embedded reference's instance a fresh Guid and walks it; other references are left.
+    /// </summary>
+    private static void UpdateEmbeddedEntityId(IEntityReference er, HashSet<object> visited, OnEmbeddedEntityCloned? embeddedEntityClonedDelegate)
+    {
+        if(er.IsEmbedded && er.Instance is not null)
+        {
+            var oldId = er.Instance.Id;
+            er.Instance.Id = Guid.NewGuid();
+            embeddedEntityClonedDelegate?.Invoke(oldId, er.Instance.Id, er.Instance);
+            UpdateEmbeddedEntitiesIds(er.Instance, visited, embeddedEntityClonedDelegate);
+        }
     }
 }

@@ -59,8 +59,8 @@ namespace Lordetro.Em2s.Configuration.Services
             {
                 var instance = property.GetValue(value);
 
-                // Primitive, string, TimeSpan, decimal and DateTime properties become input leaves whatever their
-                // current value.
+                // Primitive, string, TimeSpan, decimal and DateTime properties become input leaves
+                // whatever their current value.
                 if (Checker.IsBindableProperty(this.ExtractTypeToCheck(property)))
                 {
                     yield return new MassImportEntityFieldMapping(property)

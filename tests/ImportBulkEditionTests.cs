@@ -136,7 +136,8 @@ public class ImportBulkEditionTests
 
         var rows = (await env.Get<BulkEditionTimeSeriesController>().FindAsync(new BulkEditionTimeSeriesFindRequest { ParentTypeName = ProbeNs + "ProbeSite", TimeSeriesTypeName = Series }, default)).Rows;
 
-        Assert.Equal(("Probe", "Flow", null), (Assert.Single(rows).ReferenceMetadata.EntityName, rows.Single().ReferenceMetadata.PropertyPath, rows.Single().Id));
+        var row = Assert.Single(rows);
+        Assert.Equal(("Probe", "Flow", null), (row.ReferenceMetadata.EntityName, row.ReferenceMetadata.PropertyPath, row.Id));
     }
 
     [Fact]

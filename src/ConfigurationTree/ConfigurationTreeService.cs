@@ -422,7 +422,7 @@ public class ConfigurationTreeService : IConfigurationTreeService
         // The recursion stops once Parent is already set, or at an id that is not stored. Otherwise
         // the ParentReference chain is followed up to an entity with no parent id, loading each
         // ancestor in turn.
-        if (referenceEntity?.Parent is not null || referenceEntity is null)
+        if (referenceEntity is null || referenceEntity.Parent is not null)
         {
             return referenceEntity;
         }
