@@ -19,7 +19,7 @@ namespace Lordetro.Em2s.Configuration.Services
     [Microsoft.AspNetCore.Mvc.Route("api/em2s.configuration/asset-connector")]
     [ServiceFilter(typeof(LicenseCheckerFilter))]
     [ApiExplorerSettings(
-        GroupName = "em2s.configuration.v1")]
+        GroupName = ConfigurationApiGroupNames.DefaultV1)]
     public class AssetConnectorController : ControllerBase
     {
         private readonly IAssetConnectorService assetConnectorService;

@@ -97,12 +97,12 @@ public sealed class ClientMemberMetadata
         // over IEnumerable<T>, and any generic enumerable over Nullable<T>.
         var result = new ClientMemberMetadata(memberMetadata, modelMetadata);
         var type = memberMetadata.Type.ClrType;
-        var typeMetadata = type;
+        var taggedType = type;
 
         // EntityReference
         if (memberMetadata.IsEntityReference)
         {
-            result.tags.Add(nameof(MemberMetadata.IsEntityReference));
+            result.tags.Add(ClientMemberMetadataTypeTag.IsEntityReference);
             result.MemberType = EntityReferenceTypeName;
             // When no EntityReference<T> is found in the hierarchy, DataType stays null and tags
             // are filled from the reference type itself.
@@ -111,40 +111,40 @@ public sealed class ClientMemberMetadata
             {
                 var genericArgMetadata = modelMetadata.GetTypeMetadata(genericArg);
                 result.DataType = genericArgMetadata.DataContractFullName;
-                typeMetadata = genericArg;
+                taggedType = genericArg;
             }
         }
         // Array
         else if (type.IsArray)
         {
-            result.tags.Add("IsArray");
+            result.tags.Add(ClientMemberMetadataTypeTag.IsArray);
             result.MemberType = ObjectTypeName;
             var elem = type.GetElementType();
             result.DataType = elem?.FullName;
             result.AssignTypesFromClrType(elem);
-            typeMetadata = elem;
+            taggedType = elem;
         }
         // IEnumerable<T> ...
         else if (typeof(IEnumerable).IsAssignableFrom(type) && type.IsGenericType)
         {
-            result.tags.Add("IsArray");
+            result.tags.Add(ClientMemberMetadataTypeTag.IsArray);
             var genericArg = GetFirstGenericArgumentMatching(
                 type,
                 typeof(IEnumerable<>));
             // GetFirstGenericArgumentMatching returns null when IEnumerable<T> is not implemented,
             // and AssignTypesFromClrType then receives null.
             result.AssignTypesFromClrType(genericArg);
-            typeMetadata = genericArg;
+            taggedType = genericArg;
         }
         // Nullable<T>
         else if (type.IsNullable())
         {
-            result.tags.Add("IsNullable");
+            result.tags.Add(ClientMemberMetadataTypeTag.IsNullable);
             var genericArg = GetFirstGenericArgumentMatching(
                 type,
                 typeof(Nullable<>));
             result.AssignTypesFromClrType(genericArg);
-            typeMetadata = genericArg;
+            taggedType = genericArg;
         }
         // Regular type
         else if (!String.IsNullOrWhiteSpace(memberMetadata.Type.DataContractFullName))
@@ -160,33 +160,33 @@ public sealed class ClientMemberMetadata
         }
 
         // Fill tags
-        FillTags(typeMetadata, result);
+        FillTags(taggedType, result);
         return result;
     }
 
     /// <summary>
     /// The checks are independent, so a type implementing several of these bases gets several tags.
     /// </summary>
-    private static void FillTags(Type typeClrType, ClientMemberMetadata member)
+    private static void FillTags(Type type, ClientMemberMetadata member)
     {
-        if (typeof(IDataConnectorTimeSeriesSource).IsAssignableFrom(typeClrType))
+        if (typeof(IDataConnectorTimeSeriesSource).IsAssignableFrom(type))
         {
-            member.tags.Add("IsDataConnectorSource");
+            member.tags.Add(ClientMemberMetadataTypeTag.IsDataConnectorSource);
         }
 
-        if (typeof(DataConnector).IsAssignableFrom(typeClrType))
+        if (typeof(DataConnector).IsAssignableFrom(type))
         {
-            member.tags.Add("IsDataConnector");
+            member.tags.Add(ClientMemberMetadataTypeTag.IsDataConnector);
         }
 
-        if (typeof(ComputeMethodBase).IsAssignableFrom(typeClrType))
+        if (typeof(ComputeMethodBase).IsAssignableFrom(type))
         {
-            member.tags.Add("IsComputeMethod");
+            member.tags.Add(ClientMemberMetadataTypeTag.IsComputeMethod);
         }
 
-        if (typeof(ITimeSeriesSource).IsAssignableFrom(typeClrType))
+        if (typeof(ITimeSeriesSource).IsAssignableFrom(type))
         {
-            member.tags.Add("IsTimeSeriesSource");
+            member.tags.Add(ClientMemberMetadataTypeTag.IsTimeSeriesSource);
         }
     }
 

@@ -35,6 +35,6 @@ public class ConfigurationModule : ModuleBase
         context.Features.Observability(options =>
             options.ConfigureMetrics(provider =>
                 provider.AddInstrumentation<ConfigurationToolInstrumentation>()
-                    .AddMeter("Em2s.ConfigurationTool")));
+                    .AddMeter(ConfigurationToolInstrumentation.MeterName)));
     }
 }

@@ -9,8 +9,8 @@ namespace Lordetro.Em2s.Configuration.Services;
 
 [ApiController]
 [Route("api/em2s.configuration/[controller]")]
-[ApiExplorerSettings(GroupName = "em2s.configuration.v1")]
-[Grant("AccessConfiguratorInReadOnlyMode")]
+[ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.DefaultV1)]
+[Grant(EmProfileGrant.AccessConfiguratorInReadOnlyMode)]
 public class ConfigurationSettingsController : ControllerBase
 {
     private readonly ILogger<ConfigurationSettingsController> logger;

@@ -19,8 +19,8 @@ using Lordetro.Em2s.Configuration.Common;
 [ApiController]
 [Route("api/em2s.configuration/entities")]
 [ServiceFilter(typeof(LicenseCheckerFilter))]
-[ApiExplorerSettings(GroupName = "em2s.configuration.v1")]
-[Grant("AccessConfiguratorInReadOnlyMode")]
+[ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.DefaultV1)]
+[Grant(EmProfileGrant.AccessConfiguratorInReadOnlyMode)]
 public class EntitiesController : ControllerBase
 {
     private readonly IEntitiesControllerService entitiesControllerService;
@@ -64,7 +64,7 @@ public class EntitiesController : ControllerBase
 
     [HttpPost("new")]
     [Produces(typeof(object))]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public ActionResult<object> CreateObject(CreateObjectInfo info)
     {
         ValidationHelper.IsNotNull(info, nameof(info));
@@ -77,7 +77,7 @@ public class EntitiesController : ControllerBase
         }
 
     [HttpPost("save/{fromWorkspace:bool}")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public ActionResult<EntityResult[]> SaveEntities([FromBody] string jsonBody, [FromRoute] bool fromWorkspace = false)
     {
         ValidationHelper.IsNotNull(jsonBody, nameof(jsonBody));
@@ -92,7 +92,7 @@ public class EntitiesController : ControllerBase
     }
 
     [HttpPost("validate")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public ActionResult<EntityResult[]> ValidateEntities([FromBody] string jsonBody)
     {
         ValidationHelper.IsNotNull(jsonBody, nameof(jsonBody));
@@ -101,7 +101,7 @@ public class EntitiesController : ControllerBase
     }
 
     [HttpDelete("delete")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public void DeleteEntities([FromBody] string[] ids)
     {
         ValidationHelper.IsNotNull(ids, nameof(ids));
@@ -114,7 +114,7 @@ public class EntitiesController : ControllerBase
     }
 
     [HttpPost("move")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public ActionResult MoveEntities(string parent, [FromBody] string[] ids)
     {
         ValidationHelper.IsNotNull(ids, nameof(ids));
@@ -139,7 +139,7 @@ public class EntitiesController : ControllerBase
     }
 
     [HttpGet("getCurrentUserConflicts")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public ActionResult<ICollection<EntityDifferential>> GetCurrentUserConflicts()
     {
         // When multi-user configuration is disabled or its options are absent, an empty body is
@@ -153,7 +153,7 @@ public class EntitiesController : ControllerBase
     }
 
     [HttpPost("duplicate")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public void DuplicateEntityTree([FromBody] DuplicationQuery query)
     {
         entitiesControllerService.DuplicateEntityTree(query);

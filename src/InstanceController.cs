@@ -12,7 +12,7 @@ namespace Lordetro.Em2s.Configuration.Services;
 /// </summary>
 [ApiController]
 [Route("api/em2s.configuration/instance")]
-[ApiExplorerSettings(GroupName = "em2s.configuration.v1")]
+[ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.DefaultV1)]
 public class InstanceController : ControllerBase
 {
     private readonly IConfigurationUserIdentityProvider configurationUserIdentityProvider;
@@ -53,7 +53,7 @@ public class InstanceController : ControllerBase
     }
 
     [HttpPost("applyVersion")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     [ServiceFilter(typeof(LicenseCheckerFilter))]
     public LongRunningJob ApplyVersion(int? version)
     {

@@ -9,7 +9,7 @@ namespace Lordetro.Em2s.Configuration.Services
     [ApiController]
     [Route("api/em2s.configuration/map-entities")]
     [ServiceFilter(typeof(LicenseCheckerFilter))]
-    [ApiExplorerSettings(GroupName = "em2s.configuration.v1")]
+    [ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.DefaultV1)]
     public class MapEntitiesController : ControllerBase
     {
         private readonly IMapEntitiesControllerService mapEntitiesControllerService;

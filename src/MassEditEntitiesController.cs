@@ -15,9 +15,9 @@ namespace Lordetro.Em2s.Configuration.Services;
 /// </summary>
 [ApiController]
 [Route("api/em2s.configuration/mass-edit-entities")]
-[ApiExplorerSettings(GroupName = "em2s.configuration.v1")]
+[ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.DefaultV1)]
 [ServiceFilter(typeof(LicenseCheckerFilter))]
-[Grant("AccessConfiguratorInReadOnlyMode")]
+[Grant(EmProfileGrant.AccessConfiguratorInReadOnlyMode)]
 public class MassEditEntitiesController : ControllerBase
 {
     /// <summary>
@@ -78,7 +78,7 @@ public class MassEditEntitiesController : ControllerBase
     ///     The saved version of the specified entities.
     /// </returns>
     [HttpPost("save")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public ActionResult<EntityResult[]> SaveEntities([FromBody] string jsonBody)
     {
         ValidationHelper.IsNotNull(jsonBody, nameof(jsonBody));
@@ -95,7 +95,7 @@ public class MassEditEntitiesController : ControllerBase
     ///     The saved version of the specified entities.
     /// </returns>
     [HttpPost("validate")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public ActionResult<EntityResult[]> ValidateEntities([FromBody] string jsonBody)
     {
         ValidationHelper.IsNotNull(jsonBody, nameof(jsonBody));
@@ -107,7 +107,7 @@ public class MassEditEntitiesController : ControllerBase
     /// </summary>
     /// <param name="ids">The ids.</param>
     [HttpDelete("delete")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public void DeleteEntities([FromBody] string[] ids)
     {
         ValidationHelper.IsNotNull(ids, nameof(ids));
@@ -124,7 +124,7 @@ public class MassEditEntitiesController : ControllerBase
     /// <param name="parent">The parent.</param>
     /// <param name="ids">The entities to move.</param>
     [HttpPost("move")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public ActionResult MoveEntities(
         string parent,
         [FromBody] string[] ids)
@@ -151,7 +151,7 @@ public class MassEditEntitiesController : ControllerBase
     ///     Get current user edition.
     /// </summary>
     [HttpGet("getCurrentUserConflicts")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public ActionResult<ICollection<EntityDifferential>> GetCurrentUserConflicts()
     {
         // This uses the edition grant in addition to the read-only grant on the class.

@@ -45,13 +45,13 @@ internal class MassEditionBuilderContext : IMassEditionBuilderContext
         var filterName = filterType?.ToString().ToLowerInvariant();
         var rowConverter = rowConverterName?.ToLowerInvariant();
         
-        var tableMETADATAPLITTTT = TryGetMassEditViewMetadata<T>(viewType, fqn, filterName, rowConverter);
-        if (tableMETADATAPLITTTT != null) return tableMETADATAPLITTTT;
+        var existingView = TryGetMassEditViewMetadata<T>(viewType, fqn, filterName, rowConverter);
+        if (existingView != null) return existingView;
             
-        var tableMetaData = new MassEditViewMetadata<T>(viewType, [], type, filterType, enableEntityCreation, rowConverterName); 
-        tableMetadata.Add(tableMetaData);
+        var newView = new MassEditViewMetadata<T>(viewType, [], type, filterType, enableEntityCreation, rowConverterName); 
+        tableMetadata.Add(newView);
 
-        return tableMetaData;
+        return newView;
     }
     
     public MassEditColumnConverterMetadata<T> AddObjectColumnConverter<T>() where T : class
@@ -88,10 +88,10 @@ internal class MassEditionBuilderContext : IMassEditionBuilderContext
         return metadataBuilder;
     }
 
-    private MassEditViewMetadata<T>? TryGetMassEditViewMetadata<T>(MassEditViewType viewType, string typeName, string? filterType, string? rowConverterName) where T : IEntityBase
+    private MassEditViewMetadata<T>? TryGetMassEditViewMetadata<T>(MassEditViewType viewType, string typeName, string? filterTypeName, string? rowConverterName) where T : IEntityBase
     {
         if (tableMetadata.FirstOrDefault(p => p.ViewType.Equals(viewType) && p.TypeName.Equals(typeName)
-                                                                          && (string.IsNullOrEmpty(filterType) || (p.FilterTypeName?.Equals(filterType) ?? false))
+                                                                          && (string.IsNullOrEmpty(filterTypeName) || (p.FilterTypeName?.Equals(filterTypeName) ?? false))
                                                                           && (string.IsNullOrEmpty(rowConverterName) || (p.RowConverterName?.ToLowerInvariant().Equals(rowConverterName) ?? false))) is MassEditViewMetadata<T> item) return item;
 
         return null;

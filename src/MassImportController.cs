@@ -10,9 +10,9 @@ namespace Lordetro.Em2s.Configuration.Services
     /// </summary>
     [ApiController]
     [Route("api/em2s.configuration/mass-import")]
-    [ApiExplorerSettings(GroupName = "em2s.configuration.v1")]
+    [ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.DefaultV1)]
     [ServiceFilter(typeof(LicenseCheckerFilter))]
-    [Application.Authorization.Grant("AccessConfiguratorInEdition")]
+    [Application.Authorization.Grant(Application.Authorization.EmProfileGrant.AccessConfiguratorInEdition)]
     public class MassImportController : ControllerBase
     {
         private readonly IMassImportControllerService massImportControllerService;

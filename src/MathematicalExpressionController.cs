@@ -12,8 +12,8 @@ namespace Lordetro.Em2s.Configuration.Services;
 [ApiController]
 [Route("api/em2s.configuration/calculator")]
 [ServiceFilter(typeof(LicenseCheckerFilter))]
-[ApiExplorerSettings(GroupName = "em2s.configuration.v1")]
-[Grant("AccessConfiguratorInReadOnlyMode")]
+[ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.DefaultV1)]
+[Grant(EmProfileGrant.AccessConfiguratorInReadOnlyMode)]
 public class MathematicalExpressionCalculatorController
 {
     private readonly IMathematicalExpressionFactory mathematicalExpressionFactory;

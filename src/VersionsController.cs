@@ -14,7 +14,7 @@ namespace Lordetro.Em2s.Configuration.Services
     /// </summary>
     [ApiController]
     [Route("api/em2s.configuration/versions")]
-    [ApiExplorerSettings(GroupName = "em2s.configuration.v1")]
+    [ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.DefaultV1)]
     public class VersionsController : ControllerBase
     {
         /// <summary>
@@ -35,7 +35,7 @@ namespace Lordetro.Em2s.Configuration.Services
         /// Cloture du travail de la version actuelle de la configuration.
         /// </summary>
         [HttpPost("closecurrent")]
-        [Grant("AccessConfiguratorInEdition")]
+        [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
         [ServiceFilter(typeof(LicenseCheckerFilter))]
         public LongRunningJob CloseCurrent()
         {
@@ -79,7 +79,7 @@ namespace Lordetro.Em2s.Configuration.Services
         /// <param name="versionDescription">Description de la nouvelle version.</param>
         [HttpPost("createnew")]
         [ServiceFilter(typeof(LicenseCheckerFilter))]
-        [Grant("AccessConfiguratorInEdition")]
+        [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
         public ConfigurationVersionDto CreateNewVersion(
             string versionName = "",
             string versionDescription = "")
@@ -95,7 +95,7 @@ namespace Lordetro.Em2s.Configuration.Services
         /// </summary>
         [HttpDelete("deletecurrent")]
         [ServiceFilter(typeof(LicenseCheckerFilter))]
-        [Grant("AccessConfiguratorInEdition")]
+        [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
         public void DeleteCurrentVersion()
         {
             configurationVersionService.DeleteCurrentVersion();
@@ -121,7 +121,7 @@ namespace Lordetro.Em2s.Configuration.Services
         [HttpGet()]
         [Produces(typeof(ConfigurationVersionDto[]))]
         [ServiceFilter(typeof(LicenseCheckerFilter))]
-        [Grant("AccessConfiguratorInReadOnlyMode")]
+        [Grant(EmProfileGrant.AccessConfiguratorInReadOnlyMode)]
         public ActionResult<ConfigurationVersionDto[]> GetVersions()
         {
             // Materialized to an array so the response is fully built before serialization.
@@ -134,7 +134,7 @@ namespace Lordetro.Em2s.Configuration.Services
         /// </summary>
         [HttpPost("openlast")]
         [ServiceFilter(typeof(LicenseCheckerFilter))]
-        [Grant("AccessConfiguratorInReadOnlyMode")]
+        [Grant(EmProfileGrant.AccessConfiguratorInReadOnlyMode)]
         public ConfigurationVersionDto OpenLastVersion()
         {
             return new ConfigurationVersionDto(configurationVersionService.OpenLastVersion());
@@ -148,7 +148,7 @@ namespace Lordetro.Em2s.Configuration.Services
         /// <param name="versionId">Identifiant de la version.</param>
         [HttpPost("update")]
         [ServiceFilter(typeof(LicenseCheckerFilter))]
-        [Grant("AccessConfiguratorInEdition")]
+        [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
         public void UpdateVersion(
             string versionName = "",
             string versionDescription = "",
@@ -164,7 +164,7 @@ namespace Lordetro.Em2s.Configuration.Services
         /// </summary>
         [HttpPost("validateCurrent")]
         [ServiceFilter(typeof(LicenseCheckerFilter))]
-        [Grant("AccessConfiguratorInEdition")]
+        [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
         public LongRunningJob ValidateCurrentVersion()
         {
             // Starts validation as a long-running job; results are only available through

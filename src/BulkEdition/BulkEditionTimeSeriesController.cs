@@ -14,7 +14,7 @@ namespace Lordetro.Em2s.Configuration.Services.BulkEdition;
 /// </summary>
 [ApiController]
 [Route("api/em2s.configuration/bulk-edition/time-series")]
-[ApiExplorerSettings(GroupName = "em2s.configuration.v1")]
+[ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.DefaultV1)]
 [ServiceFilter(typeof(LicenseCheckerFilter))]
 public class BulkEditionTimeSeriesController : ControllerBase
 {
@@ -43,7 +43,7 @@ public class BulkEditionTimeSeriesController : ControllerBase
     /// <param name="cancellationToken"></param>
     /// <returns>Les métadonnées du bulk edition.</returns>
     [HttpPost("metadata")]
-    [Grant("AccessConfiguratorInReadOnlyMode")]
+    [Grant(EmProfileGrant.AccessConfiguratorInReadOnlyMode)]
     public Task<BulkEditionTimeSeriesMetadataResponse> GetMetadataAsync(CancellationToken cancellationToken)
     {
         // Metadata is fetched with POST rather than GET, so clients must post to this route. The
@@ -58,7 +58,7 @@ public class BulkEditionTimeSeriesController : ControllerBase
     /// <param name="cancellationToken"></param>
     /// <returns>Les données trouvées.</returns>
     [HttpPost("query")]
-    [Grant("AccessConfiguratorInReadOnlyMode")]
+    [Grant(EmProfileGrant.AccessConfiguratorInReadOnlyMode)]
     public Task<BulkEditionTimeSeriesFindResponse> FindAsync([FromBody] BulkEditionTimeSeriesFindRequest query, CancellationToken cancellationToken)
     {
         return service.FindAsync(query, cancellationToken);
@@ -71,7 +71,7 @@ public class BulkEditionTimeSeriesController : ControllerBase
     /// <param name="cancellationToken"></param>
     /// <returns>Le résultat de l'enregistrement.</returns>
     [HttpPost("save")]
-    [Grant("AccessConfiguratorInEdition")]
+    [Grant(EmProfileGrant.AccessConfiguratorInEdition)]
     public Task<BulkEditionTimeSeriesSaveResponse> SaveAsync(BulkEditionTimeSeriesSaveRequest request, CancellationToken cancellationToken)
     {
         // Without [FromBody], [ApiController] still binds this complex type from the request body.

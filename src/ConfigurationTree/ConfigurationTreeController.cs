@@ -18,8 +18,8 @@ namespace Lordetro.Em2s.Configuration.Services.ConfigurationTree
     [ApiController]
     [Route("api/em2s.configuration/tree")]
     [ServiceFilter(typeof(LicenseCheckerFilter))]
-    [ApiExplorerSettings(GroupName = "em2s.configuration.v1")]
-    [Grant("AccessConfiguratorInReadOnlyMode")]
+    [ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.DefaultV1)]
+    [Grant(EmProfileGrant.AccessConfiguratorInReadOnlyMode)]
     public class ConfigurationTreeController : ConfigurationControllerBase
     {
         private readonly IConfigurationTreeService configurationTreeService;

@@ -22,8 +22,8 @@ namespace Lordetro.Em2s.Configuration.Services.PublicConfiguration;
 [Route("api/public.configuration")]
 [ServiceFilter(typeof(LicenseCheckerFilter))]
 [PublicApiController]
-[ApiExplorerSettings(GroupName = "public.configuration.v1")]
-[Grant("AccessConfiguratorInEdition")]
+[ApiExplorerSettings(GroupName = ConfigurationApiGroupNames.PublicApiV1)]
+[Grant(EmProfileGrant.AccessConfiguratorInEdition)]
 public class PublicConfigurationController(IModelMetadata modelMetadata,
                                            IEntityRepository entityRepository,
                                            IConfigurationTreeService configurationTreeService)
@@ -133,7 +133,7 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
         typeMetadata = null!;
         if (string.IsNullOrEmpty(typeName))
         {
-            ModelState.AddModelError("ENTITY_TYPE_MISSING", "Entity type is mandatory");
+            ModelState.AddModelError(PublicConfigurationApiErrorCode.EntityTypeMissing, "Entity type is mandatory");
             return;
         }
 
@@ -145,13 +145,13 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
         // Only the types getTypeNames lists can be created.
         if (!typeMetadata.ClrType.IsAssignableTo(typeof(EntityBase)) || typeMetadata.ClrType.IsAbstract)
         {
-            ModelState.AddModelError("ENTITY_TYPE_NOT_FOUND", $"Type '{typeName}' is not an entity type that can be created");
+            ModelState.AddModelError(PublicConfigurationApiErrorCode.EntityTypeNotFound, $"Type '{typeName}' is not an entity type that can be created");
             return;
         }
 
         if (string.IsNullOrEmpty(entityName))
         {
-            ModelState.AddModelError("ENTITY_NAME_MISSING", "Name is mandatory");
+            ModelState.AddModelError(PublicConfigurationApiErrorCode.EntityNameMissing, "Name is mandatory");
             return;
         }
 
@@ -166,7 +166,7 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
 
         if (parentEntityResult == null)
         {
-            ModelState.AddModelError("PARENT_NOT_FOUND", $"Parent with id {parentId.Value} not found");
+            ModelState.AddModelError(PublicConfigurationApiErrorCode.ParentNotFound, $"Parent with id {parentId.Value} not found");
             return;
         }
 
@@ -174,7 +174,7 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
         // be asked for.
         if (modelMetadata.GetTypeMetadata(parentEntityResult.Entity.GetType()) == null)
         {
-            ModelState.AddModelError("PARENT_TYPE_NOT_FOUND", "Parent type not found in model metadata");
+            ModelState.AddModelError(PublicConfigurationApiErrorCode.ParentTypeNotFound, "Parent type not found in model metadata");
             return;
         }
 
@@ -186,7 +186,7 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
         // Exact type equality: a subtype of an allowed child type is refused unless listed itself.
         if (allowedChildrenTypes.All(it => it != entityType))
         {
-            ModelState.AddModelError("INVALID_PARENT", $"Cannot create entity of type '{typeName}' under this parent");
+            ModelState.AddModelError(PublicConfigurationApiErrorCode.InvalidParent, $"Cannot create entity of type '{typeName}' under this parent");
         }
     }
 
@@ -196,7 +196,7 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
         // rejected before any lookup.
         if (entityId == Guid.Empty)
         {
-            ModelState.AddModelError("INVALID_ENTITY_ID", $"Invalid entity Id {entityId}");
+            ModelState.AddModelError(PublicConfigurationApiErrorCode.InvalidEntityId, $"Invalid entity Id {entityId}");
             return;
         }
 
@@ -205,7 +205,7 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
 
         if (res == null)
         {
-            ModelState.AddModelError("ENTITY_NOT_FOUND", $"Entity with id {entityId} not found");
+            ModelState.AddModelError(PublicConfigurationApiErrorCode.EntityNotFound, $"Entity with id {entityId} not found");
             return;
         }
 
@@ -222,7 +222,7 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
         foreach (string dependentEntity in dependencies.Select(dependency =>
                      $"{dependency.Id} : [{string.Join(", ", dependency.Entities.Concat(dependency.Others).Select(d => d.Id))}]"))
         {
-            ModelState.AddModelError("DEPENDENT_ENTITIES_PREVENT_DELETION", dependentEntity);
+            ModelState.AddModelError(PublicConfigurationApiErrorCode.DependentEntitiesPreventDeletion, dependentEntity);
         }
     }
 
@@ -240,7 +240,7 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
             // Ambiguity stops the search instead of falling through, so a collision on the simple
             // name is never settled by a longer form that also matches.
             case > 1:
-                ModelState.AddModelError("ENTITY_TYPE_NAME_COLLISION",
+                ModelState.AddModelError(PublicConfigurationApiErrorCode.EntityTypeNameCollision,
                     "Many types can be found with this name, so please use the full name");
                 return false;
             case 0:
@@ -252,7 +252,7 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
         switch (types.Length)
         {
             case > 1:
-                ModelState.AddModelError("ENTITY_TYPE_NAME_COLLISION",
+                ModelState.AddModelError(PublicConfigurationApiErrorCode.EntityTypeNameCollision,
                     "Many types can be found with this name, so please use the assembly qualified name");
                 return false;
             case 0:
@@ -264,7 +264,7 @@ public class PublicConfigurationController(IModelMetadata modelMetadata,
         // Reached with an empty array only after all three name forms failed.
         if (types.Length == 0)
         {
-            ModelState.AddModelError("ENTITY_TYPE_NOT_FOUND", "Entity type not found in model metadata");
+            ModelState.AddModelError(PublicConfigurationApiErrorCode.EntityTypeNotFound, "Entity type not found in model metadata");
             return false;
         }
 
