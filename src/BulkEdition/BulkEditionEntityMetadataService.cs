@@ -46,8 +46,8 @@ public class BulkEditionEntityMetadataService
     this.propertyByType = new ConcurrentDictionary<Type, IReadOnlyCollection<BulkEditionProperty>>();
     // Configuration is fetched on first use, not in the constructor, and then reused for the
     // lifetime of this service.
-    this.configuration = new Lazy<MassEditConfiguration>(new Func<MassEditConfiguration>(
-      () => massEditionBuilderContext.GetConfiguration()));
+    this.configuration = new Lazy<MassEditConfiguration>(
+      () => massEditionBuilderContext.GetConfiguration());
     this.propertiesDisplayNameByType =
       new ConcurrentDictionary<string, IReadOnlyCollection<BulkEditionPropertyDisplayName>>();
     this.additionalPropertiesByType = new ConcurrentDictionary<string, IReadOnlyCollection<PropertyMetadata>>();
@@ -59,20 +59,20 @@ public class BulkEditionEntityMetadataService
   /// </summary>
   public IReadOnlyCollection<BulkEditionProperty> GetColumnsMetadata(TypeMetadata targetType)
   {
-    List<BulkEditionProperty> bulkEditionPropertyList = new List<BulkEditionProperty>();
+    List<BulkEditionProperty> columns = new List<BulkEditionProperty>();
     IReadOnlyCollection<BulkEditionProperty> objectProperties = this.ExtractObjectProperties(targetType.ClrType);
-    bulkEditionPropertyList.AddRange((IEnumerable<BulkEditionProperty>)objectProperties);
+    columns.AddRange(objectProperties);
     if (typeof(EntityBase).IsAssignableFrom(targetType.ClrType))
     {
       foreach (Type attachedPropertiesType in this.entityExtensionService.GetAttachedPropertiesTypes(targetType.ClrType))
       {
         if (this.TryCreateAttachedPropertyBulkEditionProperty(attachedPropertiesType,
               out BulkEditionProperty attachedPropertyBulkEditionProperty))
-          bulkEditionPropertyList.Add(attachedPropertyBulkEditionProperty);
+          columns.Add(attachedPropertyBulkEditionProperty);
       }
     }
 
-    return (IReadOnlyCollection<BulkEditionProperty>)bulkEditionPropertyList;
+    return columns;
   }
 
   /// <summary>
@@ -83,10 +83,10 @@ public class BulkEditionEntityMetadataService
     BulkEditionTimeSeriesReferenceMetadata referenceMetadata,
     TypeMetadata entityTypeMetadata)
   {
-    if (referenceMetadata == (BulkEditionTimeSeriesReferenceMetadata)null)
-      return (LocalizableString)null;
+    if (referenceMetadata == null)
+      return null;
     if (entityTypeMetadata?.DataContractFullName == null)
-      return (LocalizableString)null;
+      return null;
     LocalizableString? displayNameForProperty;
 
     // The display-name cache is filled in one pass for every configured type, and only while it is
@@ -94,23 +94,21 @@ public class BulkEditionEntityMetadataService
     // a concurrent first call waits for the whole cache instead of reading it half filled.
     lock (this.propertiesDisplayNameByType)
     {
-      if (!this.propertiesDisplayNameByType.Any<KeyValuePair<string, IReadOnlyCollection<BulkEditionPropertyDisplayName>>>())
+      if (!this.propertiesDisplayNameByType.Any())
       {
         // Views are keyed by the lower-cased view name. Within that view, only the first entry per
         // type name supplies the custom display names.
-        Dictionary<string, IDictionary<string, LocalizableString>> dictionary = this
+        Dictionary<string, IDictionary<string, LocalizableString>> displayNamesByTypeName = this
           .configuration.Value.Views[
-            "TimeSeries".ToLowerInvariant()].GroupBy<MassEditViewMetadata,
-            string>((Func<MassEditViewMetadata, string>)(cc => cc.TypeName))
-          .ToDictionary<IGrouping<string, MassEditViewMetadata>, string, IDictionary<string, LocalizableString>>(
-            (Func<IGrouping<string, MassEditViewMetadata>, string>)(group => group.Key),
-            (Func<IGrouping<string, MassEditViewMetadata>, IDictionary<string, LocalizableString>>)(group =>
-              group.First<MassEditViewMetadata>().DataMemberCustomDisplayName));
-        foreach (KeyValuePair<string, IDictionary<string, LocalizableString>> current in dictionary)
+            "TimeSeries".ToLowerInvariant()].GroupBy(cc => cc.TypeName)
+          .ToDictionary(
+            group => group.Key,
+            group => group.First().DataMemberCustomDisplayName);
+        foreach (KeyValuePair<string, IDictionary<string, LocalizableString>> current in displayNamesByTypeName)
         {
           BulkEditionPropertyDisplayName[] propertyDisplayNames =
-            current.Value.Select<KeyValuePair<string, LocalizableString>, BulkEditionPropertyDisplayName>((Func<KeyValuePair<string, LocalizableString>, BulkEditionPropertyDisplayName>)(p => new BulkEditionPropertyDisplayName(p.Key, p.Value))).ToArray<BulkEditionPropertyDisplayName>();
-          this.propertiesDisplayNameByType[current.Key] = (IReadOnlyCollection<BulkEditionPropertyDisplayName>)propertyDisplayNames;
+            current.Value.Select(p => new BulkEditionPropertyDisplayName(p.Key, p.Value)).ToArray();
+          this.propertiesDisplayNameByType[current.Key] = propertyDisplayNames;
         }
       }
     }
@@ -118,22 +116,22 @@ public class BulkEditionEntityMetadataService
     // configured entry wins.
     if (TryGetDisplayNameForProperty(entityTypeMetadata, out displayNameForProperty))
       return displayNameForProperty;
-    foreach (TypeMetadata allBaseType in entityTypeMetadata.GetAllBaseTypes())
+    foreach (TypeMetadata baseType in entityTypeMetadata.GetAllBaseTypes())
     {
-      if (TryGetDisplayNameForProperty(allBaseType, out displayNameForProperty))
+      if (TryGetDisplayNameForProperty(baseType, out displayNameForProperty))
         return displayNameForProperty;
     }
-    return (LocalizableString)null;
+    return null;
 
     // This returns true as soon as the type has an entry, even if no property path matches. In
     // that case the search stops and the display name is taken from a default entry. Property
     // paths are compared ignoring case.
     bool TryGetDisplayNameForProperty(TypeMetadata typeMetadata, out LocalizableString? displayName)
     {
-      displayName = (LocalizableString)null;
+      displayName = null;
       if (typeMetadata.DataContractFullName == null || !this.propertiesDisplayNameByType.TryGetValue(typeMetadata.DataContractFullName, out IReadOnlyCollection<BulkEditionPropertyDisplayName>? displayNames))
         return false;
-      BulkEditionPropertyDisplayName propertyDisplayName = displayNames.FirstOrDefault<BulkEditionPropertyDisplayName>(i => i.PropertyName.Equals(referenceMetadata.PropertyPath, StringComparison.InvariantCultureIgnoreCase));
+      BulkEditionPropertyDisplayName propertyDisplayName = displayNames.FirstOrDefault(i => i.PropertyName.Equals(referenceMetadata.PropertyPath, StringComparison.InvariantCultureIgnoreCase));
       displayName = propertyDisplayName.DataMemberCustomDisplayName;
       return true;
     }
@@ -142,7 +140,7 @@ public class BulkEditionEntityMetadataService
   internal IReadOnlyCollection<PropertyMetadata> GetEntityAdditionalProperties(TypeMetadata? typeMetadata)
   {
     if (typeMetadata == null || string.IsNullOrWhiteSpace(typeMetadata.DataContractFullName))
-      return (IReadOnlyCollection<PropertyMetadata>)Array.Empty<PropertyMetadata>();
+      return Array.Empty<PropertyMetadata>();
     // Only successful lookups are cached. A type with no configured view is recomputed on every
     // call and returns an empty array.
     if (additionalPropertiesByType.TryGetValue(typeMetadata.DataContractFullName, out var additionalProperties))
@@ -150,13 +148,13 @@ public class BulkEditionEntityMetadataService
     // Additional property paths are resolved against this type's own Properties by name, ignoring
     // case, in the configured order.
     if (!this.configuration.Value.Views["TimeSeries".ToLowerInvariant()]
-          .GroupBy<MassEditViewMetadata, string>((Func<MassEditViewMetadata, string>)(cc => cc.TypeName))
-          .ToDictionary<IGrouping<string, MassEditViewMetadata>, string, PropertyMetadata[]>((Func<IGrouping<string, MassEditViewMetadata>, string>)(group => group.Key),
-            (Func<IGrouping<string, MassEditViewMetadata>, PropertyMetadata[]>)(group => group.First<MassEditViewMetadata>().ReferenceEntityAdditionalProperties.Select<string, PropertyMetadata>((Func<string, PropertyMetadata>)(propertyPath => typeMetadata.Properties.FirstOrDefault<PropertyMetadata>((Func<PropertyMetadata, bool>)(i => i.Name.Equals(propertyPath, StringComparison.InvariantCultureIgnoreCase))))).ToArray<PropertyMetadata>()))
+          .GroupBy(cc => cc.TypeName)
+          .ToDictionary(group => group.Key,
+            group => group.First().ReferenceEntityAdditionalProperties.Select(propertyPath => typeMetadata.Properties.FirstOrDefault(i => i.Name.Equals(propertyPath, StringComparison.InvariantCultureIgnoreCase))).ToArray())
           .TryGetValue(typeMetadata.DataContractFullName, out PropertyMetadata[] propertyMetadataArray))
-      return (IReadOnlyCollection<PropertyMetadata>)Array.Empty<PropertyMetadata>();
-    this.additionalPropertiesByType[typeMetadata.DataContractFullName] = (IReadOnlyCollection<PropertyMetadata>)propertyMetadataArray;
-    return (IReadOnlyCollection<PropertyMetadata>)propertyMetadataArray;
+      return Array.Empty<PropertyMetadata>();
+    this.additionalPropertiesByType[typeMetadata.DataContractFullName] = propertyMetadataArray;
+    return propertyMetadataArray;
   }
 
   /// <summary>
@@ -165,10 +163,10 @@ public class BulkEditionEntityMetadataService
   /// </summary>
   private IReadOnlyCollection<MassEditMetadataBase.MassEditMetadataMember>? GetColumnConverterMetadata(TypeMetadata typeMetadata)
   {
-    ValidationHelper.IsNotNull<TypeMetadata>(typeMetadata, nameof (typeMetadata));
-    IReadOnlyCollection<MassEditMetadataBase.MassEditMetadataMember> metadataMember;
-    if (typeMetadata.DataContractFullName != null && this.metadataMembersByType.TryGetValue(typeMetadata.DataContractFullName, out metadataMember))
-      return (IReadOnlyCollection<MassEditMetadataBase.MassEditMetadataMember>)metadataMember;
+    ValidationHelper.IsNotNull(typeMetadata, nameof (typeMetadata));
+    IReadOnlyCollection<MassEditMetadataBase.MassEditMetadataMember> members;
+    if (typeMetadata.DataContractFullName != null && this.metadataMembersByType.TryGetValue(typeMetadata.DataContractFullName, out members))
+      return members;
     // Push the type and then each base type, so popping walks from the root base type down to the
     // requested type. A derived type's converter then overwrites a base member of the same name.
     // For example, if Base defines A and B and Derived redefines B, the result is Base.A plus
@@ -179,48 +177,48 @@ public class BulkEditionEntityMetadataService
       stack.Push(baseType);
     // When several converters share a type name, only the first one in configuration order is
     // used.
-    Dictionary<string, MassEditColumnConverterMetadata> dictionary = this.configuration
-      .Value.ColumnConverters.GroupBy<MassEditColumnConverterMetadata, string>((Func<MassEditColumnConverterMetadata, string>)(cc => cc.TypeName))
-      .ToDictionary<IGrouping<string, MassEditColumnConverterMetadata>, string, MassEditColumnConverterMetadata>((Func<IGrouping<string, MassEditColumnConverterMetadata>, string>)(group => group.Key),
-        (Func<IGrouping<string, MassEditColumnConverterMetadata>, MassEditColumnConverterMetadata>)(group => group.First<MassEditColumnConverterMetadata>()));
-    Dictionary<string, MassEditMetadataBase.MassEditMetadataMember> dictionary1 = new Dictionary<string, MassEditMetadataBase.MassEditMetadataMember>();
+    Dictionary<string, MassEditColumnConverterMetadata> convertersByTypeName = this.configuration
+      .Value.ColumnConverters.GroupBy(cc => cc.TypeName)
+      .ToDictionary(group => group.Key,
+        group => group.First());
+    Dictionary<string, MassEditMetadataBase.MassEditMetadataMember> membersByName = new Dictionary<string, MassEditMetadataBase.MassEditMetadataMember>();
     while (stack.Count > 0)
     {
       TypeMetadata currentType = stack.Pop();
       MassEditColumnConverterMetadata columnConverterMetadata;
       // Types without a data contract name, or without a converter, add no members. Their members
       // are still inherited from any base type that has a converter.
-      if (currentType.DataContractFullName != null && dictionary.TryGetValue(currentType.DataContractFullName, out columnConverterMetadata))
+      if (currentType.DataContractFullName != null && convertersByTypeName.TryGetValue(currentType.DataContractFullName, out columnConverterMetadata))
       {
         foreach (MassEditMetadataBase.MassEditMetadataMember member in columnConverterMetadata.GetMembers())
-          dictionary1[member.MemberName] = member;
+          membersByName[member.MemberName] = member;
       }
     }
     // The result is cached by data contract name, so it is computed once per type name; a type
     // without one is not cached. Member order follows dictionary insertion order, not the order of
     // the type hierarchy.
-    metadataMember = (IReadOnlyCollection<MassEditMetadataBase.MassEditMetadataMember>)dictionary1.Values.ToArray<MassEditMetadataBase.MassEditMetadataMember>();
+    members = membersByName.Values.ToArray();
     if (typeMetadata.DataContractFullName != null)
-      this.metadataMembersByType[typeMetadata.DataContractFullName] = metadataMember;
-    return metadataMember;
+      this.metadataMembersByType[typeMetadata.DataContractFullName] = members;
+    return members;
   }
 
   private IReadOnlyCollection<BulkEditionProperty> ExtractObjectProperties(Type mappingType, ISet<Type>? typesBeingExtracted = null)
   {
-    IReadOnlyCollection<BulkEditionProperty> bulkEditionPropertyList;
-    if (this.propertyByType.TryGetValue(mappingType, out bulkEditionPropertyList))
-      return bulkEditionPropertyList;
+    IReadOnlyCollection<BulkEditionProperty> cachedProperties;
+    if (this.propertyByType.TryGetValue(mappingType, out cachedProperties))
+      return cachedProperties;
     // A type already being extracted further up this call (a member of its own type, or a cycle of
     // such types) produces no columns there.
     typesBeingExtracted ??= new HashSet<Type>();
     if (!typesBeingExtracted.Add(mappingType))
-      return (IReadOnlyCollection<BulkEditionProperty>)Array.Empty<BulkEditionProperty>();
+      return Array.Empty<BulkEditionProperty>();
     // Types unknown to the model metadata produce no columns and are not cached.
-    MetadataBase? typeMetadata = this.modelMetadata.GetTypeMetadata(mappingType);
-    if (!(typeMetadata is TypeMetadata typeMetadata1))
-      return (IReadOnlyCollection<BulkEditionProperty>)Array.Empty<BulkEditionProperty>();
-    List<BulkEditionProperty> bulkEditionPropertyList1 = new List<BulkEditionProperty>();
-    foreach (MassEditMetadataBase.MassEditMetadataMember member in this.GetColumnConverterMetadata(typeMetadata1))
+    MetadataBase? metadata = this.modelMetadata.GetTypeMetadata(mappingType);
+    if (!(metadata is TypeMetadata typeMetadata))
+      return Array.Empty<BulkEditionProperty>();
+    List<BulkEditionProperty> properties = new List<BulkEditionProperty>();
+    foreach (MassEditMetadataBase.MassEditMetadataMember member in this.GetColumnConverterMetadata(typeMetadata))
     {
       PropertyInfo propertyInfo = member.PropertyInfo;
       Type propertyType = propertyInfo.PropertyType;
@@ -229,25 +227,25 @@ public class BulkEditionEntityMetadataService
       if (propertyType.IsValueType || propertyType == typeof (string))
       {
         if (this.TryCreateSimpleBulkEditionProperty(member, propertyInfo, out BulkEditionProperty bulkEditionProperty))
-          bulkEditionPropertyList1.Add(bulkEditionProperty);
+          properties.Add(bulkEditionProperty);
       }
       else if (propertyInfo.PropertyType.IsAssignableTo(typeof (IEntityBase)))
       {
         if (this.TryCreateReferenceBulkEditionProperty(member, propertyInfo, mappingType, out BulkEditionProperty bulkEditionProperty))
-          bulkEditionPropertyList1.Add(bulkEditionProperty);
+          properties.Add(bulkEditionProperty);
       }
       else if (propertyInfo.PropertyType.IsAssignableTo(typeof (IEnumerable)))
       {
         if (this.TryCreateArrayBulkEditionProperty(member, propertyInfo, out BulkEditionProperty bulkEditionProperty))
-          bulkEditionPropertyList1.Add(bulkEditionProperty);
+          properties.Add(bulkEditionProperty);
       }
       else if (this.TryCreateObjectBulkEditionProperty(member, propertyInfo, typesBeingExtracted, out BulkEditionProperty bulkEditionProperty))
-        bulkEditionPropertyList1.Add(bulkEditionProperty);
+        properties.Add(bulkEditionProperty);
     }
     // The cache is written only after all members are built. A nested type is therefore looked up
     // again while its parent type is still being extracted, and stops at the types being extracted.
-    this.propertyByType[mappingType] = (IReadOnlyCollection<BulkEditionProperty>)bulkEditionPropertyList1;
-    return (IReadOnlyCollection<BulkEditionProperty>)bulkEditionPropertyList1;
+    this.propertyByType[mappingType] = properties;
+    return properties;
   }
 
   private bool TryCreateSimpleBulkEditionProperty(
@@ -257,11 +255,11 @@ public class BulkEditionEntityMetadataService
   {
     // The getter tolerates a null instance and yields a JSON null. This lets object and
     // attached-property getters emit every member even when the owning object is absent.
-    bulkEditionProperty = new BulkEditionProperty(CreateMemberMetadata(member), (Func<object, JsonElement>)(instance =>
+    bulkEditionProperty = new BulkEditionProperty(CreateMemberMetadata(member), instance =>
     {
-      object obj = instance != null ? propertyInfo.GetValue(instance) : (object)null;
-      return System.Text.Json.JsonSerializer.SerializeToElement(obj, JsonSerializerOptionsDefault);
-    }), (Action<object, JsonElement>)((instance, json) =>
+      object value = instance != null ? propertyInfo.GetValue(instance) : null;
+      return System.Text.Json.JsonSerializer.SerializeToElement(value, JsonSerializerOptionsDefault);
+    }, (instance, json) =>
     {
       // Read-only members ignore incoming values and never throw.
       if (member.ReadOnly)
@@ -271,13 +269,13 @@ public class BulkEditionEntityMetadataService
       // reference and nullable targets receive null directly.
       if (json.ValueKind == JsonValueKind.Null)
       {
-        propertyInfo.SetValue(instance, (object)null);
+        propertyInfo.SetValue(instance, null);
         return;
       }
 
-      object? obj = System.Text.Json.JsonSerializer.Deserialize(json, propertyInfo.PropertyType, JsonSerializerOptionsDefault);
-      propertyInfo.SetValue(instance, obj);
-    }));
+      object? value = System.Text.Json.JsonSerializer.Deserialize(json, propertyInfo.PropertyType, JsonSerializerOptionsDefault);
+      propertyInfo.SetValue(instance, value);
+    });
     return true;
   }
 
@@ -290,36 +288,36 @@ public class BulkEditionEntityMetadataService
     // The reference is read through the property found by data member name on the mapping type,
     // which can differ from the converter's PropertyInfo. If no such property exists, the column
     // is omitted.
-    PropertyInfo dataMemberName = ReflectionHelper.GetPropertyFromDataMemberName(mappingType, propertyInfo.Name);
-    if (dataMemberName == (PropertyInfo)null)
+    PropertyInfo dataMemberProperty = ReflectionHelper.GetPropertyFromDataMemberName(mappingType, propertyInfo.Name);
+    if (dataMemberProperty == null)
     {
       bulkEditionProperty = new BulkEditionProperty();
       return false;
     }
-    bulkEditionProperty = new BulkEditionProperty(CreateMemberMetadata(member), (Func<object, JsonElement>)(instance =>
+    bulkEditionProperty = new BulkEditionProperty(CreateMemberMetadata(member), instance =>
     {
       // The reference is serialized through the BulkEditionObjectValue base type, so polymorphic
       // type information for that hierarchy applies. A missing reference becomes id null and name
       // null.
-      EntityReference entityReference = instance != null ? dataMemberName.GetValue(instance) as EntityReference : (EntityReference)null;
-      return JsonSerializer.SerializeToElement<BulkEditionObjectValue>((BulkEditionObjectValue)new BulkEditionEntityReferenceValue(entityReference != null ? entityReference.Id : (Guid?)null, entityReference != null ? entityReference.Name : (string)null), JsonSerializerOptionsDefault);
-    }), (Action<object, JsonElement>) ((instance, json) =>
+      EntityReference entityReference = instance != null ? dataMemberProperty.GetValue(instance) as EntityReference : null;
+      return JsonSerializer.SerializeToElement<BulkEditionObjectValue>(new BulkEditionEntityReferenceValue(entityReference != null ? entityReference.Id : null, entityReference != null ? entityReference.Name : null), JsonSerializerOptionsDefault);
+    }, (instance, json) =>
     {
       if (member.ReadOnly)
         return;
-      EntityReference entityReference = dataMemberName.GetValue(instance) as EntityReference;
+      EntityReference entityReference = dataMemberProperty.GetValue(instance) as EntityReference;
       BulkEditionEntityReferenceValue valueModel = System.Text.Json.JsonSerializer.Deserialize<BulkEditionEntityReferenceValue>(json, JsonSerializerOptionsDefault);
       // An unset reference is created when a value is given for it.
       if (entityReference == null)
       {
         if (valueModel?.Value == null)
           return;
-        entityReference = (EntityReference)Activator.CreateInstance(dataMemberName.PropertyType);
-        dataMemberName.SetValue(instance, entityReference);
+        entityReference = (EntityReference)Activator.CreateInstance(dataMemberProperty.PropertyType);
+        dataMemberProperty.SetValue(instance, entityReference);
       }
       // Only the id is written. The reference's name is not changed by this setter.
       entityReference.Id = valueModel?.Value;
-    }));
+    });
     return true;
   }
 
@@ -342,11 +340,11 @@ public class BulkEditionEntityMetadataService
       bulkEditionProperty = new BulkEditionProperty();
       return false;
     }
-    bulkEditionProperty = new BulkEditionProperty(CreateMemberMetadata(member), (Func<object, JsonElement>) (instance =>
+    bulkEditionProperty = new BulkEditionProperty(CreateMemberMetadata(member), instance =>
     {
-      object obj = instance != null ? propertyInfo.GetValue(instance) : (object)null;
-      return JsonSerializer.SerializeToElement(obj, JsonSerializerOptionsDefault);
-    }), (Action<object, JsonElement>) ((instance, json) => {}));
+      object value = instance != null ? propertyInfo.GetValue(instance) : null;
+      return JsonSerializer.SerializeToElement(value, JsonSerializerOptionsDefault);
+    }, (instance, json) => {});
     return true;
   }
 
@@ -356,8 +354,8 @@ public class BulkEditionEntityMetadataService
     ISet<Type> typesBeingExtracted,
     out BulkEditionProperty bulkEditionProperty)
   {
-    List<BulkEditionProperty> properties = this.ExtractObjectProperties(propertyInfo.PropertyType, typesBeingExtracted).ToList<BulkEditionProperty>();
-    if (!properties.Any<BulkEditionProperty>())
+    List<BulkEditionProperty> properties = this.ExtractObjectProperties(propertyInfo.PropertyType, typesBeingExtracted).ToList();
+    if (!properties.Any())
     {
       bulkEditionProperty = new BulkEditionProperty();
       return false;
@@ -366,11 +364,11 @@ public class BulkEditionEntityMetadataService
     Type propertyType = propertyInfo.PropertyType;
     // The object column carries its child columns and its data contract name, so the client can
     // render the nested structure.
-    bulkEditionProperty = new BulkEditionProperty(CreateMemberMetadata(member, MetadataHelper.GetDataContractFullName(propertyType), properties.ConvertAll<BulkEditionColumnMetadata>((Converter<BulkEditionProperty, BulkEditionColumnMetadata>)(p => p.Metadata))), (Func<object, JsonElement>)(instance =>
+    bulkEditionProperty = new BulkEditionProperty(CreateMemberMetadata(member, MetadataHelper.GetDataContractFullName(propertyType), properties.ConvertAll(p => p.Metadata)), instance =>
     {
-      object instance1 = instance != null ? propertyInfo.GetValue(instance) : (object)null;
-      return BulkEditionEntityMetadataService.CreateObjectValueJson(properties, instance1);
-    }), (Action<object, JsonElement>)((instance, json) =>
+      object nestedObject = instance != null ? propertyInfo.GetValue(instance) : null;
+      return BulkEditionEntityMetadataService.CreateObjectValueJson(properties, nestedObject);
+    }, (instance, json) =>
     {
       // A JSON null, like an absent key, leaves the nested object as it is.
       if (member.ReadOnly || json.ValueKind == JsonValueKind.Null)
@@ -394,7 +392,7 @@ public class BulkEditionEntityMetadataService
         if (json.TryGetProperty(bulkEditionProperty.Metadata.MemberName, out JsonElement property))
           bulkEditionProperty.ValueSetter(target, property);
       }
-    }));
+    });
     return true;
   }
 
@@ -402,22 +400,22 @@ public class BulkEditionEntityMetadataService
     Type attachedPropertyType,
     out BulkEditionProperty bulkEditionProperty)
   {
-    IReadOnlyCollection<BulkEditionProperty> valuesList = this.ExtractObjectProperties(attachedPropertyType);
-    if (!valuesList.Any<BulkEditionProperty>())
+    IReadOnlyCollection<BulkEditionProperty> properties = this.ExtractObjectProperties(attachedPropertyType);
+    if (!properties.Any())
     {
       bulkEditionProperty = new BulkEditionProperty();
       return false;
     }
     // The column name is the attached property type's simple name with an "ap:" prefix, which
     // keeps it apart from ordinary member names. The column is never required and never read-only.
-    BulkEditionColumnMetadata member = new BulkEditionColumnMetadata("ap:" + attachedPropertyType.Name, false, false,
-      (LocalizableString)null, MetadataHelper.GetDataContractFullName(attachedPropertyType),
-      (IReadOnlyCollection<BulkEditionColumnMetadata>)valuesList.Select(p => p.Metadata).ToList());
-    bulkEditionProperty = new BulkEditionProperty(member, instance =>
+    BulkEditionColumnMetadata columnMetadata = new BulkEditionColumnMetadata("ap:" + attachedPropertyType.Name, false, false,
+      null, MetadataHelper.GetDataContractFullName(attachedPropertyType),
+      properties.Select(p => p.Metadata).ToList());
+    bulkEditionProperty = new BulkEditionProperty(columnMetadata, instance =>
     {
       // A missing attached property still yields an object with every member, each set to null.
       // The column shape therefore stays the same for every row.
-      return instance is EntityBase entityBase && entityBase.TryGetAttachedProperty(attachedPropertyType, out AttachedProperty? attachedProperty) ? BulkEditionEntityMetadataService.CreateObjectValueJson((IReadOnlyCollection<BulkEditionProperty>) valuesList, (object) attachedProperty) : BulkEditionEntityMetadataService.CreateObjectValueJson((IReadOnlyCollection<BulkEditionProperty>) valuesList, (object) null);
+      return instance is EntityBase entityBase && entityBase.TryGetAttachedProperty(attachedPropertyType, out AttachedProperty? attachedProperty) ? BulkEditionEntityMetadataService.CreateObjectValueJson(properties, attachedProperty) : BulkEditionEntityMetadataService.CreateObjectValueJson(properties, null);
     }, (instance, json) =>
     {
       // The setter writes only into an attached property that already exists on the entity. It
@@ -425,10 +423,10 @@ public class BulkEditionEntityMetadataService
       // changes nothing.
       if (json.ValueKind == JsonValueKind.Null || !(instance is EntityBase entityBase) || !entityBase.TryGetAttachedProperty(attachedPropertyType, out AttachedProperty? attachedProperty))
         return;
-      foreach (BulkEditionProperty bulkEditionProperty in valuesList)
+      foreach (BulkEditionProperty bulkEditionProperty in properties)
       {
         if (json.TryGetProperty(bulkEditionProperty.Metadata.MemberName, out JsonElement property))
-          bulkEditionProperty.ValueSetter((object)attachedProperty, property);
+          bulkEditionProperty.ValueSetter(attachedProperty, property);
       }
     });
     return true;
@@ -447,12 +445,12 @@ public class BulkEditionEntityMetadataService
       dictionary.Add(bulkEditionProperty.Metadata.MemberName, bulkEditionProperty.ValueGetter(instance));
     // The value is serialized as BulkEditionObjectValue, so it is written through that base type
     // rather than as a plain dictionary.
-    return System.Text.Json.JsonSerializer.SerializeToElement((BulkEditionObjectValue)new BulkEditionDictionaryValue((IDictionary<string, JsonElement>)dictionary), JsonSerializerOptionsDefault);
+    return System.Text.Json.JsonSerializer.SerializeToElement((BulkEditionObjectValue)new BulkEditionDictionaryValue(dictionary), JsonSerializerOptionsDefault);
   }
 
   private static BulkEditionColumnMetadata CreateMemberMetadata(
     MassEditMetadataBase.MassEditMetadataMember member,
-    string? objectType = default (string),
+    string? objectType = null,
     IReadOnlyCollection<BulkEditionColumnMetadata>? members = null)
   {
     return new BulkEditionColumnMetadata(member.MemberName, member.Required, member.ReadOnly, member.DisplayName, objectType, members);
