@@ -19,20 +19,20 @@ public class BulkEditionTimeSeriesControllerService
 	private readonly BulkEditionTimeSeriesMapper timeSeriesMapper;
 	private readonly BulkEditionTimeSeriesMetadataService timeSeriesMetadataService;
 	private readonly IEntityRepository entityRepository;
-	private readonly BulkEditionHierarchyEntityProvider bulkEditionTimeSeriesRepository;
+	private readonly BulkEditionHierarchyEntityProvider hierarchyEntityProvider;
 
 	public BulkEditionTimeSeriesControllerService(
 		IModelMetadata modelMetadata,
 		BulkEditionTimeSeriesMapper timeSeriesMapper,
 		BulkEditionTimeSeriesMetadataService timeSeriesMetadataService,
 		IEntityRepository entityRepository,
-		BulkEditionHierarchyEntityProvider bulkEditionTimeSeriesRepository)
+		BulkEditionHierarchyEntityProvider hierarchyEntityProvider)
 	{
 		this.modelMetadata = modelMetadata;
 		this.timeSeriesMapper = timeSeriesMapper;
 		this.timeSeriesMetadataService = timeSeriesMetadataService;
 		this.entityRepository = entityRepository;
-		this.bulkEditionTimeSeriesRepository = bulkEditionTimeSeriesRepository;
+		this.hierarchyEntityProvider = hierarchyEntityProvider;
 	}
 
 	public Task<BulkEditionTimeSeriesMetadataResponse> GetMetadataAsync(CancellationToken cancellationToken)
@@ -66,7 +66,7 @@ public class BulkEditionTimeSeriesControllerService
 		// Standalone series come first, then every parent entity loaded through the shared cache
 		// by detach or upsert, so changed reference slots are saved with the new series in one
 		// SaveEntities call.
-		var toSave = UpsertTimeSeries(request.Updated, timeSeriesType, entityDescriptorsById).Cast<IEntityBase>().Concat(entityDescriptorsById.Select(entityDescriptor => entityDescriptor.Item1)).ToArray();
+		var toSave = UpsertTimeSeries(request.Updated, timeSeriesType, entityDescriptorsById).Cast<IEntityBase>().Concat(entityDescriptorsById.Select(entityDescriptor => entityDescriptor.Entity)).ToArray();
 
 		if (toSave.Any())
 		{
@@ -80,21 +80,7 @@ public class BulkEditionTimeSeriesControllerService
 	{
 		var results = new ConcurrentBag<ScalarTimeSeriesSearchResult>();
 
-		var entityCriteria = new EntityCriteria
-		{
-			Types = { query.ParentTypeName },
-			IncludeEntityReferencesInformation = true
-		};
-
-		if (query.HierarchyNodeId.HasValue)
-		{
-			entityCriteria.ParentCriteria = new EntityParentCriteria
-			{
-				ParentId = query.HierarchyNodeId.Value
-			};
-		}
-
-		var entities = await bulkEditionTimeSeriesRepository.GetAllDescendentEntitiesAsync(query.ParentTypeName, query.HierarchyNodeId, cancellationToken);
+		var entities = await hierarchyEntityProvider.GetAllDescendentEntitiesAsync(query.ParentTypeName, query.HierarchyNodeId, cancellationToken);
 		var timeSeriesType = GetTimeSeriesTypeMetadata(query.TimeSeriesTypeName);
 		// Reference types for the requested series type and all its derived types are matched, so
 		// a slot typed with a subclass still yields a row.
@@ -103,9 +89,9 @@ public class BulkEditionTimeSeriesControllerService
 		timeSeriesReferenceTypes.AddRange(timeSeriesType.DerivedTypes.Select(timeSeriesDerivedType => typeof(EntityReference<>).MakeGenericType(timeSeriesDerivedType.ClrType)));
 		// The chunk size is ceil(n / 15) with a floor of 25. For 1000 entities that is 67 per
 		// chunk, so 15 chunks; for 100 entities it is 25 per chunk, so 4 chunks.
-		Parallel.ForEach(entities.Chunk(Math.Max((int)Math.Ceiling(entities.Length / (double)15), 25)), chunkedEntity =>
+		Parallel.ForEach(entities.Chunk(Math.Max((int)Math.Ceiling(entities.Length / 15.0), 25)), chunk =>
 		{
-			foreach (var entity in chunkedEntity)
+			foreach (var entity in chunk)
 			{
 
 				var entityProperties = timeSeriesMapper.GetEntitiesAdditionalProperties(entity);
@@ -135,11 +121,11 @@ public class BulkEditionTimeSeriesControllerService
 
 		// Children keyed by Id are the stored series whose parent is this entity; embedded series
 		// are not among them and are read from the reference instead.
-		var childs = entityRepository.GetEntitiesFromRepository(entityCriteria).ToDictionary(entity => entity.Id);
+		var childrenById = entityRepository.GetEntitiesFromRepository(entityCriteria).ToDictionary(entity => entity.Id);
 
 		var entityReferences = ExtractEntityReferences(parentEntity);
 		var parentEntityType = GetParentEntityTypeMetadata(parentEntity.GetType());
-		var timeSerieIds = new HashSet<Guid>();
+		var referencedSeriesIds = new HashSet<Guid>();
 
 		foreach (var entityReference in entityReferences)
 		{
@@ -167,9 +153,9 @@ public class BulkEditionTimeSeriesControllerService
 
 					// Referenced ids are recorded so the second loop does not return the same
 					// series twice.
-					timeSerieIds.Add(entityReferenceId);
+					referencedSeriesIds.Add(entityReferenceId);
 
-					if (childs.TryGetValue(entityReferenceId, out var child))
+					if (childrenById.TryGetValue(entityReferenceId, out var child))
 					{
 						yield return new ScalarTimeSeriesSearchResult((TimeSeriesBase<double>)child, referenceMetadata, parentEntityType, entityProperties);
 					}
@@ -196,10 +182,10 @@ public class BulkEditionTimeSeriesControllerService
 			}
 		}
 		// Retrieve time series that do not have a row
-		foreach (var child in childs.Values)
+		foreach (var child in childrenById.Values)
 		{
 			// if the rows already exist
-			if (timeSerieIds.Contains(child.Id))
+			if (referencedSeriesIds.Contains(child.Id))
 			{
 				continue;
 			}
@@ -324,7 +310,7 @@ public class BulkEditionTimeSeriesControllerService
 		if (entityDescriptorsById.Cache.Any())
 		{
 			// Save modified entities
-			var entities = entityDescriptorsById.Select(entityDescriptor => entityDescriptor.Item1).ToArray();
+			var entities = entityDescriptorsById.Select(entityDescriptor => entityDescriptor.Entity).ToArray();
 
 			entityRepository.SaveEntities(entities, true);
 		}
@@ -377,10 +363,10 @@ public class BulkEditionTimeSeriesControllerService
 				if (timeSeriesRow.ReferenceMetadata?.IsEmbedded != true)
 				{
 					// First throws if no series with this Id and type exists.
-					var timeserieEntity = entityRepository.GetEntitiesFromRepository(new EntityCriteria { EntityId = timeSeriesRow.Id, Types = { timeSeriesType.DataContractFullName }, IncludeEntityReferencesInformation = true }).First() as TimeSeriesBase<double>;
+					var timeSeriesEntity = entityRepository.GetEntitiesFromRepository(new EntityCriteria { EntityId = timeSeriesRow.Id, Types = { timeSeriesType.DataContractFullName }, IncludeEntityReferencesInformation = true }).First() as TimeSeriesBase<double>;
 
-					timeSeriesMapper.UpdateFromRow(timeserieEntity, timeSeriesRow);
-					upserted.Add(timeserieEntity);
+					timeSeriesMapper.UpdateFromRow(timeSeriesEntity, timeSeriesRow);
+					upserted.Add(timeSeriesEntity);
 				}
 				// Manage embedded timeseries
 				else
@@ -397,12 +383,12 @@ public class BulkEditionTimeSeriesControllerService
 						throw new ArgumentException($"The entity reference is already associated. [{timeSeriesRow.ReferenceMetadata.EntityId}] => [{timeSeriesRow.ReferenceMetadata.PropertyPath}] => [{entityReferenceDescriptor.EntityReference.Id}]");
 					}
 
-					var timeserieEntity = entityReferenceDescriptor.EntityReference.Instance as TimeSeriesBase<double>;
+					var timeSeriesEntity = entityReferenceDescriptor.EntityReference.Instance as TimeSeriesBase<double>;
 					// Parent is cleared because an embedded series belongs to the entity that
 					// holds it and has no parent of its own.
-					var timeSeriesRow2 = timeSeriesRow with { Parent = new BulkEditionEntityReferenceValue(null, null) };
+					var rowWithoutParent = timeSeriesRow with { Parent = new BulkEditionEntityReferenceValue(null, null) };
 
-					timeSeriesMapper.UpdateFromRow(timeserieEntity, timeSeriesRow2);
+					timeSeriesMapper.UpdateFromRow(timeSeriesEntity, rowWithoutParent);
 				}
 			}
 			// timeseries to add
@@ -427,32 +413,32 @@ public class BulkEditionTimeSeriesControllerService
 					SaveEntityAfterCreate = false
 				};
 
-				if (entityRepository.CreateObject(createObjectInfo) is TimeSeriesBase<double> timeserieEntity)
+				if (entityRepository.CreateObject(createObjectInfo) is TimeSeriesBase<double> timeSeriesEntity)
 				{
-					var timeSeriesRow2 = timeSeriesRow with
+					var completedRow = timeSeriesRow with
 					{
 						Name = string.IsNullOrEmpty(timeSeriesRow.Name) ? entityReferenceDescriptor.PropertyMetadata.DisplayName : timeSeriesRow.Name,
 						Parent = new BulkEditionEntityReferenceValue(entityReferenceDescriptor.EntityReference.IsEmbedded ? null : (timeSeriesRow.Parent.Value ?? createObjectInfo.ParentId), null),
-						Quantity = new BulkEditionEntityReferenceValue(timeSeriesRow.Quantity.Value ?? timeserieEntity.QuantityId, null),
+						Quantity = new BulkEditionEntityReferenceValue(timeSeriesRow.Quantity.Value ?? timeSeriesEntity.QuantityId, null),
 					};
 
-					timeSeriesMapper.UpdateFromRow(timeserieEntity, timeSeriesRow2);
+					timeSeriesMapper.UpdateFromRow(timeSeriesEntity, completedRow);
 
 					// if timeseries is in database then save it
 					if (!entityReferenceDescriptor.EntityReference.IsEmbedded)
 					{
 						// Assign newly created TimeSeries entity to its parent
-						entityReferenceDescriptor.EntityReference.Id = timeserieEntity.Id;
+						entityReferenceDescriptor.EntityReference.Id = timeSeriesEntity.Id;
 
 						// Save new (timeseries) entity
-						upserted.Add(timeserieEntity);
+						upserted.Add(timeSeriesEntity);
 					}
 					// if the timeseries is embedded then the attachement is trigerred from the parent entity modification...
 					else
 					{
 						// The embedded series is stored through its parent, so it is not added to
 						// the upserted list.
-						entityReferenceDescriptor.EntityReference.Instance = timeserieEntity;
+						entityReferenceDescriptor.EntityReference.Instance = timeSeriesEntity;
 					}
 				}
 			}
@@ -476,7 +462,7 @@ public class BulkEditionTimeSeriesControllerService
 		}
 
 		// First throws if the parent has no reference at this property path.
-		return entityDescriptor.Item2.First(r => r.PropertyPath == referenceMetadata.PropertyPath);
+		return entityDescriptor.References.First(r => r.PropertyPath == referenceMetadata.PropertyPath);
 	}
 
 	private record struct EntityReferenceDescriptor(TypeMetadataBase TypeMetadata, PropertyMetadata PropertyMetadata, IEntityReference EntityReference, string PropertyPath)
@@ -505,11 +491,11 @@ public class BulkEditionTimeSeriesControllerService
 	/// Enumerating the cache returns each loaded entity with its references, and SaveAsync uses
 	/// this to collect the parents to save.
 	/// </summary>
-	private class EntityDescriptorsByIdCache : IEnumerable<(IEntityBase, IReadOnlyCollection<EntityReferenceDescriptor>)>
+	private class EntityDescriptorsByIdCache : IEnumerable<(IEntityBase Entity, IReadOnlyCollection<EntityReferenceDescriptor> References)>
 	{
-		public Dictionary<Guid, (IEntityBase, IReadOnlyCollection<EntityReferenceDescriptor>)> Cache { get; } = [];
+		public Dictionary<Guid, (IEntityBase Entity, IReadOnlyCollection<EntityReferenceDescriptor> References)> Cache { get; } = [];
 
-		public IEnumerator<(IEntityBase, IReadOnlyCollection<EntityReferenceDescriptor>)> GetEnumerator()
+		public IEnumerator<(IEntityBase Entity, IReadOnlyCollection<EntityReferenceDescriptor> References)> GetEnumerator()
 		{
 			return Cache.Values.GetEnumerator();
 		}
