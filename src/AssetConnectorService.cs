@@ -74,7 +74,7 @@ public partial class AssetConnectorService(
 	LongRunningJob IAssetConnectorService.Synchronize(AssetConnectorContext context)
 	{
 		return asynchronousManager.Execute(runnerOperationContext =>
-			rootServiceProvider.RunUnderServiceScope(repository => Synchronize(context, runnerOperationContext, repository))
+			rootServiceProvider.RunUnderServiceScope(repositoryFactory => Synchronize(context, runnerOperationContext, repositoryFactory))
 		);
 	}
 
@@ -86,9 +86,9 @@ public partial class AssetConnectorService(
 	LongRunningJob IAssetConnectorService.ConfirmSynchronization(SynchronizationConfirmationContext context)
 	{
 		return asynchronousManager.Execute(runnerOperationContext =>
-			rootServiceProvider.RunUnderServiceScope(repository =>
+			rootServiceProvider.RunUnderServiceScope(repositoryFactory =>
 			{
-				return ConfirmSynchronization(context, runnerOperationContext, repository);
+				return ConfirmSynchronization(context, runnerOperationContext, repositoryFactory);
 			})
 		);
 	}
@@ -127,7 +127,7 @@ public partial class AssetConnectorService(
 	/// <param name="additionalFieldsProvider">Service de traitement des champs additionnels dynamiques.</param>
 	/// <param name="entities">Entités à retourner.</param>
 	/// <returns>Liste des entités au format pour l'affichage.</returns>
-	private IReadOnlyCollection<AssetSynchronizedEntity> CreateAssetSynchronizedEntity(
+	private IReadOnlyCollection<AssetSynchronizedEntity> CreateAssetSynchronizedEntities(
 		IAssetAdditionalFieldsProvider additionalFieldsProvider,
 		IEnumerable<IEntityBase> entities
 	)
@@ -136,12 +136,12 @@ public partial class AssetConnectorService(
 		[
 			.. entities.Select(e =>
 			{
-				var additionnalFieldsValue = additionalFieldsProvider.GetAdditionalEntityFieldsValues(e);
+				var additionalFieldValues = additionalFieldsProvider.GetAdditionalEntityFieldsValues(e);
 				return new AssetSynchronizedEntity(
 					e.Id,
 					modelMetadata.GetDisplayName(e.GetType())!,
 					e.Name,
-					additionnalFieldsValue
+					additionalFieldValues
 				);
 			}),
 		];
@@ -153,7 +153,7 @@ public partial class AssetConnectorService(
 	/// <param name="additionalFieldsProvider">Service de traitement des champs additionnels dynamiques.</param>
 	/// <param name="entities">Entités à retourner.</param>
 	/// <returns>Liste des entités au format pour l'affichage.</returns>
-	private IReadOnlyCollection<AssetSynchronizedEntityWithUpdatedProperties> CreateAssetSynchronizedEntity(
+	private IReadOnlyCollection<AssetSynchronizedEntityWithUpdatedProperties> CreateAssetSynchronizedEntities(
 		IAssetAdditionalFieldsProvider additionalFieldsProvider,
 		IEnumerable<EntityWithUpdatedInfos> entities
 	)
@@ -162,12 +162,12 @@ public partial class AssetConnectorService(
 		[
 			.. entities.Select(e =>
 			{
-				var additionnalFieldsValue = additionalFieldsProvider.GetAdditionalEntityFieldsValues(e.Entity);
+				var additionalFieldValues = additionalFieldsProvider.GetAdditionalEntityFieldsValues(e.Entity);
 				return new AssetSynchronizedEntityWithUpdatedProperties(
 					e.Entity.Id,
 					modelMetadata.GetDisplayName(e.Entity.GetType())!,
 					e.Entity.Name,
-					additionnalFieldsValue,
+					additionalFieldValues,
 					e.Changes
 				);
 			}),
@@ -288,9 +288,9 @@ public partial class AssetConnectorService(
 			addedEntities,
 			deletedEntities,
 			[.. updatedEntities.Select(x => x.Entity)],
-			CreateAssetSynchronizedEntity(assets.AdditionalFieldsProvider, addedEntities),
-			CreateAssetSynchronizedEntity(assets.AdditionalFieldsProvider, deletedEntities),
-			CreateAssetSynchronizedEntity(assets.AdditionalFieldsProvider, updatedEntities),
+			CreateAssetSynchronizedEntities(assets.AdditionalFieldsProvider, addedEntities),
+			CreateAssetSynchronizedEntities(assets.AdditionalFieldsProvider, deletedEntities),
+			CreateAssetSynchronizedEntities(assets.AdditionalFieldsProvider, updatedEntities),
 			assets.AdditionalFieldsProvider.GetAdditionalEntityFieldsDescriptors(),
 			assets.AdditionalFieldsProvider.GetAdditionalLogFieldsDescriptors()
 		);
@@ -324,8 +324,8 @@ public partial class AssetConnectorService(
 			}
 
 			// On identifie les properties modifiées (delta) à partir d'un DeepClone de l'entité historique.
-			var clo = EntityCloner.DeepCloneByPreservingReferences(updated);
-			var propertyChanges = (clo as IEntityBase).GetEntityPropertiesChanges(updatedAsset);
+			var storedSnapshot = EntityCloner.DeepCloneByPreservingReferences(updated);
+			var propertyChanges = storedSnapshot.GetEntityPropertiesChanges(updatedAsset);
 			updatedEntities.Add(new EntityWithUpdatedInfos(updated, [.. propertyChanges]));
 
 			// On applique les modifs aux DMs
@@ -354,14 +354,14 @@ public partial class AssetConnectorService(
 	)
 	{
 		var deletedEntities = new List<IEntityBase>();
-		foreach (var deletedEntity in assets.DeletedEntities)
+		foreach (var deletedEntityId in assets.DeletedEntities)
 		{
 			// Deletions are resolved to stored entities so the preview can show their names and
 			// types; unknown ids are skipped.
-			var entity = repo.Get(deletedEntity);
+			var entity = repo.Get(deletedEntityId);
 			if (entity == null)
 			{
-				logger.LogError("Entity with id '{EntityId}' specified for delete doesn't exists.", deletedEntity);
+				logger.LogError("Entity with id '{EntityId}' specified for delete doesn't exists.", deletedEntityId);
 				continue;
 			}
 			deletedEntities.Add(entity);
@@ -369,7 +369,7 @@ public partial class AssetConnectorService(
 				"Entity to delete: '{EntityName}' of '{EntityType}' type (id: '{EntityId}').",
 				entity.Name,
 				entity.GetType().FullName,
-				deletedEntity
+				deletedEntityId
 			);
 		}
 
@@ -475,7 +475,7 @@ public partial class AssetConnectorService(
 		// On charge le résultat de la synchronisation
 		var isFound = applicationStateStore.TryGetValue(CacheRegionKey, context.TransactionId, out AssetSynchronizationResult? assetResult);
 
-		using var synchroProviderOperation = logger
+		using var confirmOperation = logger
 			.CreatedTimedOperation(
 				$"confirm asset synchronization transaction with id ({context.TransactionId})",
 				"asset-connector.confirm-synchronization"
@@ -607,7 +607,7 @@ public partial class AssetConnectorService(
 		{
 			// The entity is reloaded from the current version, so updates are applied to the
 			// stored state at confirmation time and not to the instance held in the cache.
-			if (configurationRepository.Get(updatedAsset.EntityID) is not EntityBase updated)
+			if (configurationRepository.Get(updatedAsset.EntityID) is not EntityBase storedEntity)
 			{
 				logger.LogError(
 					"Entity with id '{EntityId}' specified for update doesn't exists.",
@@ -618,7 +618,7 @@ public partial class AssetConnectorService(
 
 			// The cached entity already carries the provider values; it is the source the selected
 			// properties are copied from.
-			if (assetResult.UpdatedEntities.FirstOrDefault(p => p.Id.Equals(updatedAsset.EntityID)) is not IEntityBase updateEntity)
+			if (assetResult.UpdatedEntities.FirstOrDefault(p => p.Id.Equals(updatedAsset.EntityID)) is not IEntityBase cachedEntity)
 			{
 				logger.LogError(
 					"Entity with id '{EntityId}' specified for update doesn't exists in cache.",
@@ -630,7 +630,7 @@ public partial class AssetConnectorService(
 			// On applique les modifs aux DMs
 			foreach (var propertyToUpdate in updatedAsset.PropertiesToUpdate)
 			{
-				var memberPath = MemberPath.FromString(propertyToUpdate, updateEntity.GetType());
+				var memberPath = MemberPath.FromString(propertyToUpdate, cachedEntity.GetType());
 				// Paths that name an attached property are handled separately, because the member
 				// path has to be resolved on the attached property's type and not on the entity's
 				// type.
@@ -650,16 +650,16 @@ public partial class AssetConnectorService(
 						// Only the first bracketed index in the path is used; the sub-path is what
 						// remains after removing the "AttachedProperties[n]." prefix, and it is
 						// resolved against the attached property's own type.
-						var attProperty = (updateEntity as EntityBase)?.AttachedProperties[index];
-						if (attProperty != null)
+						var cachedAttachedProperty = (cachedEntity as EntityBase)?.AttachedProperties[index];
+						if (cachedAttachedProperty != null)
 						{
-							var attPath = MemberPath.FromString(subPath, attProperty.GetType());
-							var value = attPath.GetValue(attProperty);
+							var attPath = MemberPath.FromString(subPath, cachedAttachedProperty.GetType());
+							var value = attPath.GetValue(cachedAttachedProperty);
 							// The value is read from the cached entity and written into the
 							// matching attached property of the entity freshly loaded from the
 							// repository, so only the properties the user selected are changed.
-							var attachedProperty = updated.AttachedProperties[index];
-							attPath.SetValue(attachedProperty, value);
+							var storedAttachedProperty = storedEntity.AttachedProperties[index];
+							attPath.SetValue(storedAttachedProperty, value);
 						}
 					}
 				}
@@ -667,10 +667,10 @@ public partial class AssetConnectorService(
 				{
 					// For ordinary properties the value is copied from the cached entity into the
 					// freshly loaded one along the same member path.
-					memberPath.SetValue(updated, memberPath.GetValue(updateEntity));
+					memberPath.SetValue(storedEntity, memberPath.GetValue(cachedEntity));
 				}
 			}
-			entities.Add(updated);
+			entities.Add(storedEntity);
 		}
 
 		return entities;
