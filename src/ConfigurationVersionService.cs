@@ -16,18 +16,18 @@ internal class ConfigurationVersionService : IConfigurationVersionService
     private readonly IAuditLogService auditLogService;
     private readonly IRootServiceProvider rootServiceProvider;
     private readonly IConfigurationVersionManager configurationVersionManager;
-    private readonly LongRunningQueue configurationVersionValidationLongRunningManager;
+    private readonly LongRunningQueue longRunningQueue;
 
     public ConfigurationVersionService(
         IAuditLogService auditLogService,
         IRootServiceProvider rootServiceProvider,
         IConfigurationVersionManager configurationVersionManager,
-        LongRunningQueue longRunningOperationManager)
+        LongRunningQueue longRunningQueue)
     {
         this.auditLogService = auditLogService;
         this.rootServiceProvider = rootServiceProvider;
         this.configurationVersionManager = configurationVersionManager;
-        this.configurationVersionValidationLongRunningManager = longRunningOperationManager;
+        this.longRunningQueue = longRunningQueue;
     }
 
     /// <summary>
@@ -39,7 +39,7 @@ internal class ConfigurationVersionService : IConfigurationVersionService
         var current = GetCurrentVersion(true);
 
         // The job runs in its own service scope because it outlives the request that started it.
-        var operation = configurationVersionValidationLongRunningManager.Execute(context => rootServiceProvider.RunUnderServiceScope<IConfigurationVersionManager, ConfigurationVersionValidationResultsDto>(
+        var operation = longRunningQueue.Execute(context => rootServiceProvider.RunUnderServiceScope<IConfigurationVersionManager, ConfigurationVersionValidationResultsDto>(
             versionManager =>
             versionManager.CloseCurrent(new()
             {
@@ -78,8 +78,7 @@ internal class ConfigurationVersionService : IConfigurationVersionService
         // new one is created.
         if (lastVersion is not null && GetCurrentVersion() is not null)
         {
-            var options = new ConfigurationVersionClosingOptions();
-            configurationVersionManager.CloseCurrent(options);
+            configurationVersionManager.CloseCurrent(new ConfigurationVersionClosingOptions());
         }
 
         configurationVersionManager.Create(newVersion);
@@ -124,8 +123,7 @@ internal class ConfigurationVersionService : IConfigurationVersionService
             throw new InvalidOperationException(ConfigurationResourcesUI.UnableOpenVersionWhichContainsSimulation);
         }
 
-        var version = configurationVersionManager.OpenLast();
-        return version;
+        return configurationVersionManager.OpenLast();
     }
 
     public void UpdateVersion(string versionName = "", string versionDescription = "", int versionId = 0)
@@ -154,23 +152,22 @@ internal class ConfigurationVersionService : IConfigurationVersionService
     public LongRunningJob ValidateCurrentVersion()
     {
         // Called only to throw when there is no current version; the value is not used.
-        var current = GetCurrentVersion(true);
+        GetCurrentVersion(true);
 
-        var operation = configurationVersionValidationLongRunningManager.Execute(context => rootServiceProvider.RunUnderServiceScope<IConfigurationVersionManager, ConfigurationVersionValidationResultsDto>(
+        return longRunningQueue.Execute(context => rootServiceProvider.RunUnderServiceScope<IConfigurationVersionManager, ConfigurationVersionValidationResultsDto>(
             versionManager =>
             versionManager.ValidateCurrent(new()
             {
                 Progress = context.Progress,
                 Force = true,
             }).ToDto()));
-        return operation;
     }
 
     public LongRunningJobResults<ConfigurationVersionValidationResultsDto> WaitEnd(LongRunningJob operation)
     {
         ValidationHelper.IsNotNull(operation);
         // Blocks the caller until the queued job ends and returns its typed results.
-        return configurationVersionValidationLongRunningManager.Wait<ConfigurationVersionValidationResultsDto>(operation.Id);
+        return longRunningQueue.Wait<ConfigurationVersionValidationResultsDto>(operation.Id);
     }
 
     /// <summary>

@@ -33,11 +33,11 @@ public class CsvReader
 
             // Lazy, so each line is read as the sequence is enumerated. Quoted fields cannot span
             // several lines.
-            yield return ParseColumn(line);
+            yield return ParseLine(line);
         }
     }
 
-    private string[] ParseColumn(string line)
+    private string[] ParseLine(string line)
     {
         var columns = new List<string>();
         var insideQuote = false;

@@ -100,9 +100,9 @@ public class EntitiesControllerService : IMassEditEntitiesControllerService, IEn
 
     public string GetCurrentUserConflicts()
     {
-        ICollection<EntityDifferential> entityVersions = entityRepository.GetCurrentUserConflicts();
+        ICollection<EntityDifferential> conflicts = entityRepository.GetCurrentUserConflicts();
 
-        return serializer.WriteJson(entityVersions);
+        return serializer.WriteJson(conflicts);
     }
 
     public void DeleteEntities(Guid[] ids)

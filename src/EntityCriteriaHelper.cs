@@ -25,12 +25,12 @@ internal static class EntityCriteriaHelper
 		};
 
 		TypeMetadataBase typeMetadata = null;
-		foreach (string type in entityCriteria.Types)
+		foreach (string dataContractName in entityCriteria.Types)
 		{
-			typeMetadata = model.GetTypeMetadata(type);
+			typeMetadata = model.GetTypeMetadata(dataContractName);
 
 			if (typeMetadata == null)
-				throw new ArgumentException($"{type} type metadata not found.");
+				throw new ArgumentException($"{dataContractName} type metadata not found.");
 
 			// Only concrete TypeMetadata adds its own CLR type; for other metadata only concrete
 			// derived types are searched.
@@ -98,9 +98,9 @@ internal static class EntityCriteriaHelper
             else
             {
                 StringBuilder errorMessage = new StringBuilder();
-                foreach (var type in entityCriteria.Types)
+                foreach (var dataContractName in entityCriteria.Types)
                 {
-                    TypeMetadataBase typeMetadata = model.GetTypeMetadata(type);
+                    TypeMetadataBase typeMetadata = model.GetTypeMetadata(dataContractName);
                     ValidationHelper.IsNotNull(typeMetadata, nameof(typeMetadata));
 
                     foreach (EntityPropertyCriteria propertyCriteria in entityCriteria.Properties)

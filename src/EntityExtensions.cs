@@ -53,7 +53,7 @@ internal static class EntityExtensions
             }
         }
 
-        // Handle ObjectObject (but not entity and not collection/arrays)
+        // Handle plain objects (but not entity and not collection/arrays)
         foreach (var pi in dataMemberPropertyInfos.Where(p =>
                      !p.PropertyType.IsEntity() && !p.PropertyType.IsCollectionOrArray() &&
                      !p.PropertyType.IsEntityCollection() && !p.PropertyType.IsReference()))
@@ -110,9 +110,9 @@ internal static class EntityExtensions
                     // still matches its series property.
                     var memberName = property.GetCustomAttribute<DataMemberAttribute>()?.Name ?? property.Name;
                     if (!value.IsEmbedded && typeof(ScalarTimeSeries).IsAssignableFrom(value.Type) &&
-                        scalarTimeSeriesProperties.TryGetValue(memberName, out var pi))
+                        scalarTimeSeriesProperties.TryGetValue(memberName, out var seriesProperty))
                     {
-                        var ci = new CreateObjectInfo
+                        var createObjectInfo = new CreateObjectInfo
                         {
                             EntityName = property.GetDisplayName(),
                             MemberName = memberName,
@@ -121,7 +121,7 @@ internal static class EntityExtensions
                             SaveEntityAfterCreate = true,
                             OwnerDataContractFullName = typeMetadata.DataContractFullName
                         };
-                        yield return new RequiredObjectCreationMetadata(ci, pi);
+                        yield return new RequiredObjectCreationMetadata(createObjectInfo, seriesProperty);
                     }
                 }
             }

@@ -58,9 +58,9 @@ public sealed class EntityHelper
 
             // Only embedded references are re-identified and walked. Plain references still point
             // at the entities they referred to.
-            if (value is IEntityReference er)
+            if (value is IEntityReference reference)
             {
-                UpdateEmbeddedEntityId(er, visited, embeddedEntityClonedDelegate);
+                UpdateEmbeddedEntityId(reference, visited, embeddedEntityClonedDelegate);
             }
             else if (value is IEnumerable enumerable)
             {
@@ -86,14 +86,14 @@ public sealed class EntityHelper
     /// <summary>
     /// Gives an embedded reference's instance a fresh Guid and walks it; other references are left.
     /// </summary>
-    private static void UpdateEmbeddedEntityId(IEntityReference er, HashSet<object> visited, OnEmbeddedEntityCloned? embeddedEntityClonedDelegate)
+    private static void UpdateEmbeddedEntityId(IEntityReference reference, HashSet<object> visited, OnEmbeddedEntityCloned? embeddedEntityClonedDelegate)
     {
-        if(er.IsEmbedded && er.Instance is not null)
+        if(reference.IsEmbedded && reference.Instance is not null)
         {
-            var oldId = er.Instance.Id;
-            er.Instance.Id = Guid.NewGuid();
-            embeddedEntityClonedDelegate?.Invoke(oldId, er.Instance.Id, er.Instance);
-            UpdateEmbeddedEntitiesIds(er.Instance, visited, embeddedEntityClonedDelegate);
+            var oldId = reference.Instance.Id;
+            reference.Instance.Id = Guid.NewGuid();
+            embeddedEntityClonedDelegate?.Invoke(oldId, reference.Instance.Id, reference.Instance);
+            UpdateEmbeddedEntitiesIds(reference.Instance, visited, embeddedEntityClonedDelegate);
         }
     }
 }

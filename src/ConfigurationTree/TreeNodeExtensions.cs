@@ -18,7 +18,7 @@ public static class TreeNodeExtensions
     {
         ValidationHelper.IsNotNull(node, "node");
         // Null entries are refused. An empty role list is allowed but always yields false.
-        ValidationHelper.IsTrue<ArgumentException>(userRoles.All(us => us != null), null);
+        ValidationHelper.IsTrue<ArgumentException>(userRoles.All(role => role != null), null);
         // Role names are compared ignoring case. A node with no required roles cannot be opened by
         // anyone. One shared role is enough.
         return node.AccessRequiredRoles.Intersect(userRoles, StringComparer.InvariantCultureIgnoreCase).Any();
