@@ -39,9 +39,9 @@ public class ClientTypeMetadataBase : ClientObjectType
 
         // Only leaf AttachedProperty types whose single generic argument accepts this type are
         // listed; a property over a base class applies to all its subclasses.
-        var attachedExpressionMetadataRoot = modelMetadata.GetTypeMetadata(typeof(AttachedProperty));
+        var attachedPropertyMetadataRoot = modelMetadata.GetTypeMetadata(typeof(AttachedProperty));
         this.AttachedProperties =
-            attachedExpressionMetadataRoot
+            attachedPropertyMetadataRoot
                 .GetAllDerivedTypes()
                 .Where(t => !t.DerivedTypes.Any())
                 .Where(t => t.ClrType.BaseType.GenericTypeArguments.Length == 1 && t.ClrType.BaseType.GenericTypeArguments[0].IsAssignableFrom(typeMetadata.ClrType))

@@ -109,7 +109,7 @@ public class ConfigurationTreeService : IConfigurationTreeService
             var parentCriteria = new EntityCriteria { EntityId = parentId, VersionId = query.VersionId };
             // First throws when the parent id matches no entity in the given version.
             var parentEntity = this.entityRepository.GetEntitiesFromRepository(parentCriteria).First();
-            var hierachyMetadata = this.GetHierarchyMetadata(parentEntity.GetType());
+            var hierarchyMetadata = this.GetHierarchyMetadata(parentEntity.GetType());
 
             var context = new EntityInfoSetContext(parentEntity);
             this.EnrichWithChildEntities(context, entities);
@@ -118,7 +118,7 @@ public class ConfigurationTreeService : IConfigurationTreeService
             this.EnrichWithReferenceTimeSeries(context);
             // Rule-driven folders are built only for the parent-scoped query. The unscoped query
             // below lists entities flat.
-            return BuildTreeNodes(context.EntityInfoSet, criteria.VersionId, hierachyMetadata).ToArray();
+            return BuildTreeNodes(context.EntityInfoSet, criteria.VersionId, hierarchyMetadata).ToArray();
         }
         else
         {
@@ -178,7 +178,7 @@ public class ConfigurationTreeService : IConfigurationTreeService
             {
                 // Embedded parts of a found entity become read-only leaf children that cannot be
                 // deleted. They take their draggability from the found node.
-                var subNodes = this.GetEmbeddedEntityNodes(entity)
+                var subNodes = this.GetEmbeddedEntities(entity)
                 .Select(ee => entityNodeConverter.ToEntityNode(ee, isReadOnly: true)
                         .WithOwnerId(entity.Id)
                         .WithLoadOnDemandChildren(false)
@@ -207,9 +207,9 @@ public class ConfigurationTreeService : IConfigurationTreeService
     {
         json.IsNotNull(nameof(json));
 
-        var converter = new Common.Em2sEntitiesJsonSerializer(this.modelMetadata, textGeometryServices, true);
+        var serializer = new Common.Em2sEntitiesJsonSerializer(this.modelMetadata, textGeometryServices, true);
 
-        var dto = JsonConvert.DeserializeObject<TreeNodeDto[]>(json, converter.GetJsonSerializerSettings()!);
+        var dto = JsonConvert.DeserializeObject<TreeNodeDto[]>(json, serializer.GetJsonSerializerSettings()!);
         this.RootNodes.AddRange(TreeNodeTranslator.ToPoco(dto));
         // LoadJson appends to RootNodes rather than replacing it. The cache is then rebuilt from
         // the whole tree, so nodes from earlier loads stay reachable.
@@ -321,18 +321,18 @@ public class ConfigurationTreeService : IConfigurationTreeService
         // Only rule items that have a FolderDisplayName become virtual folders. The others place
         // nothing.
         return hierarchyMetadata.Items
-            .Where(hmc => hmc.FolderDisplayName is not null)
-            .Select(hmc =>
+            .Where(childType => childType.FolderDisplayName is not null)
+            .Select(childType =>
             {
-                var hmcNode = new EntityContainerNodeBuilder()
-                    .WithEntityType(hmc.Type)
-                    .WithName(hmc.Type.ToString())
-                    .WithDisplayName(hmc.FolderDisplayName!)
+                var folderNode = new EntityContainerNodeBuilder()
+                    .WithEntityType(childType.Type)
+                    .WithName(childType.Type.ToString())
+                    .WithDisplayName(childType.FolderDisplayName!)
                     .WithLoadOnDemandChildren(false)
                     .WithIsDraggable(false)
                     .WithCanBeDeleted(false)
                     .Build();
-                return (hmc, hmcNode);
+                return (childType, folderNode);
             })
             .ToList();
     }
@@ -348,20 +348,18 @@ public class ConfigurationTreeService : IConfigurationTreeService
         var attachedEntitiesMapping = this.entityRepository.GetEntitiesFromRepository(criteria)
             .OfType<AttachedEntityMapping>();
         var entities = new List<EntityBase>();
-        var attachedEntitiesMappingWhithAttachedEntityId = attachedEntitiesMapping
+        var mappingsWithAttachedEntityId = attachedEntitiesMapping
             .Where(ae => ae.AttachedEntityId.HasValue);
-        foreach (var element in attachedEntitiesMappingWhithAttachedEntityId)
+        foreach (var mapping in mappingsWithAttachedEntityId)
         {
             var entityCriteria = new EntityCriteria();
-            entityCriteria.EntityId = element.AttachedEntityId;
+            entityCriteria.EntityId = mapping.AttachedEntityId;
             // criteria.VersionId is never set above, so attached entities are fetched without a
             // version filter.
             entityCriteria.VersionId = criteria.VersionId;
             entityCriteria.IncludeEntityReferencesInformation = true;
             entityCriteria.Types.Add(typeof(EntityBase));
-            var entity = this.entityRepository.GetEntitiesFromRepository(entityCriteria);
-
-            entities.AddRange(entity);
+            entities.AddRange(this.entityRepository.GetEntitiesFromRepository(entityCriteria));
         }
 
         return entities;
@@ -427,14 +425,14 @@ public class ConfigurationTreeService : IConfigurationTreeService
             return referenceEntity;
         }
 
-        var referenceEntityPropertiesInfo = ReflectionHelper.GetProperties(referenceEntity.GetType())
+        var parentReferences = ReflectionHelper.GetProperties(referenceEntity.GetType())
                                                           .Where(p => p.IsDataMember())
                                                           .Where(property => property.Name == "ParentReference")
                                                           .Select(property => (IEntityReference)property.GetValue(referenceEntity));
 
         // SingleOrDefault throws if a type exposes more than one data-member property named
         // ParentReference.
-        var entityReference = referenceEntityPropertiesInfo.SingleOrDefault();
+        var entityReference = parentReferences.SingleOrDefault();
 
         if (entityReference is not null)
         {
@@ -478,7 +476,7 @@ public class ConfigurationTreeService : IConfigurationTreeService
         }
     }
 
-    private IEnumerable<IEntityBase> GetEmbeddedEntityNodes(IEntityBase entity)
+    private IEnumerable<IEntityBase> GetEmbeddedEntities(IEntityBase entity)
     {
         entity.IsNotNull(nameof(entity));
 
@@ -504,8 +502,8 @@ public class ConfigurationTreeService : IConfigurationTreeService
         {
             result.AddRange(
                 virtualFolders
-                    .Select(hmcTuple => hmcTuple.TreeNode)
-                    .OrderBy(hmcNode => hmcNode.DisplayName.Value)!);
+                    .Select(folder => folder.TreeNode)
+                    .OrderBy(folderNode => folderNode.DisplayName.Value)!);
         }
 
         // Technical entities are hidden. Time series come first, then entries are sorted by
@@ -551,7 +549,7 @@ public class ConfigurationTreeService : IConfigurationTreeService
             // tuples returns a default tuple whose TreeNode is null when no folder type matches
             // the entity.
             var hierarchyFolder = virtualFolders?
-                .FirstOrDefault(hmcTuple => hmcTuple.ChildType.Type.IsInstanceOfType(entity));
+                .FirstOrDefault(folder => folder.ChildType.Type.IsInstanceOfType(entity));
             if (hierarchyFolder?.TreeNode is not null)
             {
                 _ = hierarchyFolder
@@ -649,15 +647,15 @@ public class ConfigurationTreeService : IConfigurationTreeService
 
                 yield return container;
             }
-            else if (node is EntityContainerNode entity)
+            else if (node is EntityContainerNode entityContainer)
             {
-                entity = entity.Clone().Build();
+                entityContainer = entityContainer.Clone().Build();
                 if (parentNode is not null)
                 {
-                    entity.AddCommandIdentifiers(parentNode.ChildrenCommandIdentifiers!);
+                    entityContainer.AddCommandIdentifiers(parentNode.ChildrenCommandIdentifiers!);
                 }
 
-                yield return entity;
+                yield return entityContainer;
             }
         }
     }

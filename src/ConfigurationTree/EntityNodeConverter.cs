@@ -48,7 +48,7 @@ public class EntityNodeConverter : IEntityNodeConverter
         // The read-only flag turns off deletion, dragging, creating and deleting entities
         // together, so a read-only version gets a node that cannot be changed. Children are always
         // loaded on demand.
-        EntityNodeBuilder entityNodeBuilder = (EntityNodeBuilder)EntityNode.Create()
+        EntityNodeBuilder entityNodeBuilder = EntityNode.Create()
             .WithTypeName(modelMetaData.GetTypeMetadata(entity.GetType()).DataContractFullName)
             .WithId(entity.Id)
             .WithName(entity.Name)
