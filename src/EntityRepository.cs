@@ -428,11 +428,11 @@ namespace Lordetro.Em2s.Configuration.Services
             // Clone calls this for each embedded entity it re-identifies. The mapping then covers
             // embedded ids as well as tree nodes. Dictionary.Add throws if a source id is mapped
             // twice.
-            void GetNewId(Guid srcId, Guid dstId, IEntityBase embeddedEntity) => mapping.Add(srcId, dstId);
+            void RecordNewId(Guid srcId, Guid dstId, IEntityBase embeddedEntity) => mapping.Add(srcId, dstId);
 
             foreach (ConfigurationRepositoryExtensions.EntityTreeNode node in entityTree.GetAllNodes())
             {
-                EntityBase clone = EntityHelper.Clone<EntityBase>((node.Entity as EntityBase)!, this.modelMetadata, GetNewId);
+                EntityBase clone = EntityHelper.Clone<EntityBase>((node.Entity as EntityBase)!, this.modelMetadata, RecordNewId);
 
                 if (node.Entity.Id == query.Id)
                 {
@@ -520,7 +520,7 @@ namespace Lordetro.Em2s.Configuration.Services
                 }
 
                 EntityDependencyResult entityDependencyResult = new(referenceId, ConfigurationServicesResources.EntityBeingDeleted, referenceElements, Array.Empty<EntityDependencyAdditionalResult>());
-                results.AddRange(new[] { entityDependencyResult });
+                results.Add(entityDependencyResult);
             }
             return new EntityDependenciesResult(results);
         }
@@ -740,9 +740,7 @@ namespace Lordetro.Em2s.Configuration.Services
             EntityCriteria criteria = new();
             criteria.ReferenceId = referenceId;
 
-            var referencingEntitiesResult = this.GetEntitiesFromRepository(criteria).ToList();
-
-            return referencingEntitiesResult;
+            return this.GetEntitiesFromRepository(criteria).ToList();
         }
 
         /// <summary>

@@ -7,12 +7,12 @@ namespace Lordetro.Em2s.Configuration.Services
     /// </summary>
     internal static class FindEntityQueryExtension
     {
-        public static EntityCriteria? ToCriteriaByEntityId(this FindEntityQuery findEntityQuery, Guid guid)
+        public static EntityCriteria? ToCriteriaByEntityId(this FindEntityQuery findEntityQuery, Guid entityId)
         {
             // Returns null when the query is null, and the next line then throws; callers must
             // pass a query.
             var criteria = InitializeBaseCriteria(findEntityQuery);
-            criteria.EntityId = guid;
+            criteria.EntityId = entityId;
             return criteria;
         }
 

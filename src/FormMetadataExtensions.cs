@@ -31,21 +31,19 @@ public static class FormMetadataExtensions
     internal static List<ClientFormMetadata> ToClient(this IEnumerable<FormMetadata>? formMetadataList,
         IModelMetadata modelMetadata)
     {
-        var list = new List<ClientFormMetadata>();
         // A null or empty input yields a new empty list rather than null.
         return formMetadataList is not null && formMetadataList.Any()
             ? formMetadataList.Select(f => ToClient(f, modelMetadata)).ToList()
-            : list;
+            : new List<ClientFormMetadata>();
     }
 
     internal static List<ClientFormMetadataField> ExportRequiredMetadata(this IEnumerable<FormMetadata>? formMetadataList)
     {
-        var list = new List<ClientFormMetadataField>();
         // A null or empty input yields an empty list; results from all forms are flattened into
         // one list.
         return formMetadataList is not null && formMetadataList.Any()
             ? formMetadataList.SelectMany(f => f.ExportRequiredMetadata()).ToList()
-            : list;
+            : new List<ClientFormMetadataField>();
     }
 
     internal static ClientFormMetadata ToClient(this FormMetadata formMetadata, IModelMetadata modelMetadata)

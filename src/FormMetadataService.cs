@@ -114,11 +114,11 @@ internal class FormMetadataService : IFormMetadataService
     [ExcludeFromCodeCoverage]
     internal static IFormMetadataService Factory(IServiceProvider services)
     {
-        var context = new FormMetadataService(services.GetRequiredService<IModelMetadata>());
+        var service = new FormMetadataService(services.GetRequiredService<IModelMetadata>());
         foreach (var builder in services.GetRequiredService<IEnumerable<IFormMetadataBuilder>>())
-            builder.Configure(context);
+            builder.Configure(service);
 
-        return context;
+        return service;
     }
 
     private FormMetadata GetFormMetadata(Type type, AllFieldsBehavior allFieldsBehavior)

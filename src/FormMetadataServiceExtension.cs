@@ -24,18 +24,18 @@ public static class FormMetadataServiceExtension
         ValidationHelper.IsNotNull(modelMetadata);
 
         // This is the set of CLR full names of every field marked required in any form.
-        var requiredFieldsType = service.ExportRequiredMetadata().Select(p => p.FieldClrTypeFullName);
+        var requiredFieldTypeNames = service.ExportRequiredMetadata().Select(p => p.FieldClrTypeFullName);
 
         // Absence of objects creation rules may generate runtime exceptions potentially early in the versioning process
-        var hasNoCreationRule = modelMetadata.Types
+        var typesWithoutCreationRule = modelMetadata.Types
             .Where(p => p.ClrType.IsAbstract && (p.DerivedTypes == null || p.DerivedTypes.Count == 0))
             .Select(p => p.ClrType.FullName!)
             .ToList()
-            .Where(p => requiredFieldsType.Contains(p)).ToList();
+            .Where(p => requiredFieldTypeNames.Contains(p)).ToList();
 
         // All offending type names are reported together in one exception.
-        if (hasNoCreationRule.Count > 0)
+        if (typesWithoutCreationRule.Count > 0)
             throw new InvalidOperationException("This version does not have a registered object for the abstract implementation : " +
-                                                string.Join(", ", hasNoCreationRule));
+                                                string.Join(", ", typesWithoutCreationRule));
     }
 }

@@ -17,7 +17,7 @@ public class InstanceController : ControllerBase
 {
     private readonly IConfigurationUserIdentityProvider configurationUserIdentityProvider;
     private readonly IConfigurationUserScope configurationUserScope;
-    private readonly IEm2sRuntime em2SRuntime;
+    private readonly IEm2sRuntime em2sRuntime;
     private readonly IExecutionVersionManager executionVersionManager;
     private readonly LongRunningQueue longRunningQueue;
     private readonly IRootServiceProvider rootServiceProvider;
@@ -31,7 +31,7 @@ public class InstanceController : ControllerBase
         IRootServiceProvider rootServiceProvider)
     {
         this.longRunningQueue = longRunningQueue;
-        em2SRuntime = em2sRuntime;
+        this.em2sRuntime = em2sRuntime;
         this.configurationUserIdentityProvider = configurationUserIdentityProvider;
         this.configurationUserScope = configurationUserScope;
         this.rootServiceProvider = rootServiceProvider;
@@ -42,7 +42,7 @@ public class InstanceController : ControllerBase
     public async Task<ConfigurationVersionDto> GetRunningVersion()
     {
         // A stopped runtime has no running version, so the client receives null instead of a DTO.
-        if (em2SRuntime.Status == RuntimeStatus.Stopped)
+        if (em2sRuntime.Status == RuntimeStatus.Stopped)
         {
             return null;
         }

@@ -137,8 +137,8 @@ namespace Lordetro.Em2s.Configuration.Services
             var edgeEntity = entityRepository.GetRequiredEntity<IEdgeEntity>(edgeId);
 
             // Projection works in geometry space, so the point is built as (longitude, latitude).
-            var entityCoordinates = NetTopologySuite.Geometries.GeometryFactory.Default.CreatePoint(new NetTopologySuite.Geometries.Coordinate(localizableEntity.Location.Longitude, localizableEntity.Location.Latitude));
-            var (updatedEdgeLineString, createdEdgeLineString) = SplitLineStringIntoTwoParts(edgeEntity.LineString, entityCoordinates);
+            var entityPoint = NetTopologySuite.Geometries.GeometryFactory.Default.CreatePoint(new NetTopologySuite.Geometries.Coordinate(localizableEntity.Location.Longitude, localizableEntity.Location.Latitude));
+            var (updatedEdgeLineString, createdEdgeLineString) = SplitLineStringIntoTwoParts(edgeEntity.LineString, entityPoint);
 
             // This must run before AdjustEdgeMapEntity, which clears the NextEntities copied here.
             var newEdgeMapEntity = GenerateEdgeMapEntity(localizableEntity, edgeEntity, createdEdgeLineString);
@@ -155,10 +155,10 @@ namespace Lordetro.Em2s.Configuration.Services
         /// Returns the part from the start to the projected point, then from that point to the end;
         /// both share the projected coordinate.
         /// </summary>
-        private static (LineString, LineString) SplitLineStringIntoTwoParts(LineString lineString, Point entityCoordinates)
+        private static (LineString, LineString) SplitLineStringIntoTwoParts(LineString lineString, Point entityPoint)
         {
             var startEdgeLinearLocation = new LinearLocation(0, 0.0);
-            var localizableEntityLinearLocationOnEdge = ComputeLinearLocationOfTheEntityCoordinateOnLineString(lineString, entityCoordinates);
+            var localizableEntityLinearLocationOnEdge = ComputeLinearLocationOfTheEntityCoordinateOnLineString(lineString, entityPoint);
             var endEdgeLinearLocation = LinearLocation.GetEndLocation(lineString);
 
             var updatedEdgeLineString = ExtractLineStringFromLinearLocation(lineString, startEdgeLinearLocation, localizableEntityLinearLocationOnEdge);
@@ -167,16 +167,14 @@ namespace Lordetro.Em2s.Configuration.Services
             return (updatedEdgeLineString, createdEdgeLineString);
         }
 
-        private static LinearLocation ComputeLinearLocationOfTheEntityCoordinateOnLineString(LineString lineString, Point entityCoordinates)
+        private static LinearLocation ComputeLinearLocationOfTheEntityCoordinateOnLineString(LineString lineString, Point entityPoint)
         {
             var lengthLocationMap = new LengthLocationMap(lineString);
             var lengthIndexedLine = new LengthIndexedLine(lineString);
             // A point off the line is projected to its nearest position on it, so the split point
             // may differ from the entity's stored location.
-            var indexOfLocalizableEntityOnLine = lengthIndexedLine.Project(entityCoordinates.Coordinate);
-            var startLinearLocation = lengthLocationMap.GetLocation(indexOfLocalizableEntityOnLine);
-
-            return startLinearLocation;
+            var indexOfLocalizableEntityOnLine = lengthIndexedLine.Project(entityPoint.Coordinate);
+            return lengthLocationMap.GetLocation(indexOfLocalizableEntityOnLine);
         }
 
         private static LineString ExtractLineStringFromLinearLocation(LineString lineString, LinearLocation startLinearLocation, LinearLocation endLinearLocation)
@@ -203,8 +201,8 @@ namespace Lordetro.Em2s.Configuration.Services
         private EdgeMapEntity GenerateEdgeMapEntity(LocalizableMapEntity localizableEntity, IEdgeEntity edgeEntity, LineString createdEdgeLineString)
         {
             // Single throws unless exactly one metadata entry matches the edge's runtime type.
-            var entityNameMetadata = modelMetadata.Types.Single(o => o.ClrType == edgeEntity.GetType());
-            var dataContractFullName = entityNameMetadata.DataContractFullName;
+            var edgeTypeMetadata = modelMetadata.Types.Single(o => o.ClrType == edgeEntity.GetType());
+            var dataContractFullName = edgeTypeMetadata.DataContractFullName;
             var entityDisplayName = modelMetadata.GetDisplayName(edgeEntity.GetType());
 
             var lineStringCoordinates = createdEdgeLineString.Coordinates.Select(p => new MapCoordinate(p.X, p.Y)).ToArray();

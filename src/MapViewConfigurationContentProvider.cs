@@ -19,18 +19,18 @@ namespace Lordetro.Em2s.Configuration.Services
         private readonly FendaVia.Em2s.Metadata.IModelMetadata modelMetadata;
         private readonly IEntityRepository entityRepository;
         private readonly IEntitiesIconCssClassContainer entitiesIconCssClassContainer;
-        private readonly IEnumerable<IMapViewConfigurationAdditionalMapLayersProvider> mapViewConfigurationAdditionalMapMarkerLayersProvider;
+        private readonly IEnumerable<IMapViewConfigurationAdditionalMapLayersProvider> additionalMapLayersProviders;
 
         public MapViewConfigurationContentProvider(
             FendaVia.Em2s.Metadata.IModelMetadata modelMetadata,
             IEntityRepository entityRepository,
             IEntitiesIconCssClassContainer entitiesIconCssClassContainer,
-            IEnumerable<IMapViewConfigurationAdditionalMapLayersProvider> mapViewConfigurationAdditionalMapMarkerLayersProvider)
+            IEnumerable<IMapViewConfigurationAdditionalMapLayersProvider> additionalMapLayersProviders)
         {
             this.modelMetadata = modelMetadata;
             this.entityRepository = entityRepository;
             this.entitiesIconCssClassContainer = entitiesIconCssClassContainer;
-            this.mapViewConfigurationAdditionalMapMarkerLayersProvider = mapViewConfigurationAdditionalMapMarkerLayersProvider;
+            this.additionalMapLayersProviders = additionalMapLayersProviders;
         }
 
         /// <summary>
@@ -56,12 +56,12 @@ namespace Lordetro.Em2s.Configuration.Services
             // provider layers in registration order.
             result.Layers.AddRange(GetMapLayersForLocalizableEntities(query, cancellationToken));
             result.Layers.AddRange(GetMapLayersForEdgeEntities(query, cancellationToken));
-            foreach (var mapViewConfigurationAdditionalMapMarkerLayersProvider in mapViewConfigurationAdditionalMapMarkerLayersProvider)
+            foreach (var additionalMapLayersProvider in additionalMapLayersProviders)
             {
                 // Cancellation is checked before each additional provider, so a cancelled request
                 // stops between providers.
                 cancellationToken.ThrowIfCancellationRequested();
-                result.Layers.AddRange(mapViewConfigurationAdditionalMapMarkerLayersProvider.Get(query, cancellationToken));
+                result.Layers.AddRange(additionalMapLayersProvider.Get(query, cancellationToken));
             }
 
             return Task.FromResult(result);
@@ -97,8 +97,8 @@ namespace Lordetro.Em2s.Configuration.Services
                                                   .FilterTypeMetadataByMapContentQuery(query)
                                                   .ToArray();
 
-            var entities = entityRepository.GetTypedEntity<FendaVia.Em2s.ILocalizableEntity>(typeMetadata);
-            var layerNameMapping = CreateLayerDictionaryByType<MapMarkerLayer>(typeMetadata);
+            var entities = entityRepository.GetTypedEntities<FendaVia.Em2s.ILocalizableEntity>(typeMetadata);
+            var layersByType = CreateLayerDictionaryByType<MapMarkerLayer>(typeMetadata);
 
             foreach (var entity in entities)
             {
@@ -113,7 +113,7 @@ namespace Lordetro.Em2s.Configuration.Services
                 var type = entity.GetType();
                 // Only the exact runtime type is looked up, so an entity whose runtime type
                 // differs from the metadata CLR type is dropped.
-                if (layerNameMapping.TryGetValue(type, out var layer))
+                if (layersByType.TryGetValue(type, out var layer))
                 {
                     var marker = new EntityMapMarker
                     {
@@ -130,7 +130,7 @@ namespace Lordetro.Em2s.Configuration.Services
 
             // Empty layers are omitted so filters and legends show only types with visible
             // content.
-            return layerNameMapping.Values.Where(v => v.Markers.Count > 0);
+            return layersByType.Values.Where(v => v.Markers.Count > 0);
         }
 
         /// <summary>
@@ -144,8 +144,8 @@ namespace Lordetro.Em2s.Configuration.Services
                                                   .FilterTypeMetadataByMapContentQuery(query)
                                                   .ToArray();
 
-            var entities = entityRepository.GetTypedEntity<FendaVia.Em2s.IEdgeEntity>(typeMetadata);
-            var layerNameMapping = CreateLayerDictionaryByType<MapGeometryLayer>(typeMetadata);
+            var entities = entityRepository.GetTypedEntities<FendaVia.Em2s.IEdgeEntity>(typeMetadata);
+            var layersByType = CreateLayerDictionaryByType<MapGeometryLayer>(typeMetadata);
 
             foreach (var entity in entities)
             {
@@ -158,14 +158,14 @@ namespace Lordetro.Em2s.Configuration.Services
                 }
 
                 var type = entity.GetType();
-                if (layerNameMapping.TryGetValue(type, out var layer))
+                if (layersByType.TryGetValue(type, out var layer))
                 {
                     var geometry = new MapGeometry
                     {
                         Id = entity.Id,
                         Name = entity.Name,
                         Geometry = entity.LineString,
-                        VisualOptions = (MapLinearGeometryVisualOptions)ConvertLineStringVisualOptions(entity.LineStringVisualOptions),
+                        VisualOptions = ConvertLineStringVisualOptions(entity.LineStringVisualOptions),
                         IsReadOnly = false
                     };
 
@@ -173,7 +173,7 @@ namespace Lordetro.Em2s.Configuration.Services
                 }
             }
 
-            return layerNameMapping.Values.Where(v => v.Geometries.Count > 0);
+            return layersByType.Values.Where(v => v.Geometries.Count > 0);
         }
 
         /// <summary>

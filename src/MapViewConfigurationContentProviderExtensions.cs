@@ -35,7 +35,7 @@ namespace Lordetro.Em2s.Configuration.Services
                     .Join(
                         query.Filter.LayerIds,
                         typeMeta => typeMeta.ClrType.Name,
-                        filterType => filterType,
+                        layerId => layerId,
                         (typeMeta, _) => typeMeta)
                     .ToList();
             }
@@ -47,7 +47,7 @@ namespace Lordetro.Em2s.Configuration.Services
         /// Loads entities of the given data contracts and keeps those implementing TEntity; others
         /// are silently dropped.
         /// </summary>
-        internal static IEnumerable<TEntity?> GetTypedEntity<TEntity>(this IEntityRepository entityRepository, IEnumerable<TypeMetadataBase> typeMetadata)
+        internal static IEnumerable<TEntity?> GetTypedEntities<TEntity>(this IEntityRepository entityRepository, IEnumerable<TypeMetadataBase> typeMetadata)
         {
             var query = new EntityQuery
             {

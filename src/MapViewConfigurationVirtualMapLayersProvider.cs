@@ -39,7 +39,7 @@ namespace Lordetro.Em2s.Configuration.Services
             // either kind also affects which edges are loaded.
             typeMetadata = typeMetadata.FilterTypeMetadataByMapContentQuery(query).ToList();
 
-            var edgeEntities = entityRepository.GetTypedEntity<IEdgeEntity>(typeMetadata);
+            var edgeEntities = entityRepository.GetTypedEntities<IEdgeEntity>(typeMetadata);
 
             // GetService returns null when no provider is registered, and the following call then
             // throws.
@@ -63,19 +63,19 @@ namespace Lordetro.Em2s.Configuration.Services
             return layers.Where(p => p != null);
         }
 
-        private static MapLayerBase? BuildConnectionPointMapLayer(IEnumerable<ConnectionPoint> virtualMapEntities, CancellationToken cancellationToken)
+        private static MapLayerBase? BuildConnectionPointMapLayer(IEnumerable<ConnectionPoint> connectionPoints, CancellationToken cancellationToken)
         {
             var markers = new List<ConnectionPointMapMarker>();
-            foreach (var virtualEdge in virtualMapEntities)
+            foreach (var connectionPoint in connectionPoints)
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 markers.Add(new ConnectionPointMapMarker()
                 {
                     Id = Guid.Empty,
-                    Name = virtualEdge.Name,
-                    Location = new GeoLocation(virtualEdge.Location?.Latitude, virtualEdge.Location?.Longitude),
+                    Name = connectionPoint.Name,
+                    Location = new GeoLocation(connectionPoint.Location?.Latitude, connectionPoint.Location?.Longitude),
                     MarkerType = ConnectionPointMarkerType,
-                    Color = virtualEdge.Color,
+                    Color = connectionPoint.Color,
                 });
             }
 
@@ -104,7 +104,7 @@ namespace Lordetro.Em2s.Configuration.Services
                 {
                     Id = Guid.Empty,
                     Name = virtualEdge.Name,
-                    Geometry = virtualEdge.LineString as Geometry,
+                    Geometry = virtualEdge.LineString,
                     VisualOptions = new MapLinearGeometryVisualOptions
                     {
                         LineStyle = LineStyle.MorseDotted

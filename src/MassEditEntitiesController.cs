@@ -113,9 +113,9 @@ public class MassEditEntitiesController : ControllerBase
         ValidationHelper.IsNotNull(ids, nameof(ids));
         // Every id is parsed before anything is deleted, so one malformed id rejects the whole
         // request.
-        var idsVal = ids.Select(id => ValidationHelper.IsValidGuid(id, nameof(ids))).ToArray();
+        var entityIds = ids.Select(id => ValidationHelper.IsValidGuid(id, nameof(ids))).ToArray();
 
-        entitiesControllerService.DeleteEntities(idsVal);
+        entitiesControllerService.DeleteEntities(entityIds);
     }
 
     /// <summary>
@@ -140,9 +140,9 @@ public class MassEditEntitiesController : ControllerBase
             : null;
         // All ids are parsed before the move begins, so a bad id fails the request before any
         // entity moves.
-        var idsVal = ids.Select(id => ValidationHelper.IsValidGuid(id, nameof(ids))).ToArray();
+        var entityIds = ids.Select(id => ValidationHelper.IsValidGuid(id, nameof(ids))).ToArray();
 
-        entitiesControllerService.MoveEntities(parentId, idsVal);
+        entitiesControllerService.MoveEntities(parentId, entityIds);
 
         return Ok();
     }

@@ -66,9 +66,9 @@ namespace FendaVia.Em2s.Configuration
         {
             var typeMetadata = this.modelMetadata.GetTypeMetadata(dataContractFullName);
 
-            var list = new List<Type>();
+            var types = new List<Type>();
 
-            // An unknown type name fails here rather than querying with an empty type list.
+            // An unknown type name fails here rather than querying with an empty type types.
             if (typeMetadata == null)
             {
                 throw new ArgumentException(dataContractFullName + " type metadata not found.");
@@ -78,12 +78,12 @@ namespace FendaVia.Em2s.Configuration
             // types are filtered the same way, so other metadata kinds add no type.
             if (typeMetadata is Metadata.TypeMetadata)
             {
-                list.Add(typeMetadata.ClrType); // root node
+                types.Add(typeMetadata.ClrType); // root node
             }
 
-            list.AddRange(typeMetadata.GetAllDerivedTypes().OfType<Metadata.TypeMetadata>().Select(t => t.ClrType));
+            types.AddRange(typeMetadata.GetAllDerivedTypes().OfType<Metadata.TypeMetadata>().Select(t => t.ClrType));
 
-            return list;
+            return types;
         }
     }
 }
