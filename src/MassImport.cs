@@ -55,7 +55,7 @@ namespace Lordetro.Em2s.Configuration.Services
             this.errors.Clear();
 
             var rows = this.fileReader.GetRows(fileContent);
-            var _entities = new List<IEntityBase>();
+            var entities = new List<IEntityBase>();
             foreach (var row in rows)
             {
                 // A fresh clone per row keeps values from one row out of the next; writing into
@@ -65,7 +65,7 @@ namespace Lordetro.Em2s.Configuration.Services
 
                 // The entity is added before validation, so invalid entities are still returned
                 // (and saved when persisting).
-                _entities.Add(entity);
+                entities.Add(entity);
 
                 var entityErrors = entity.Validate(this.application)
                     .Errors.Where(e => e.Type == ObjectValidationErrorType.Failure)
@@ -73,7 +73,7 @@ namespace Lordetro.Em2s.Configuration.Services
                 this.errors.AddRange(entityErrors);
             }
 
-            return new MassImportResult(this.modelMetadata, _entities, this.errors);
+            return new MassImportResult(this.modelMetadata, entities, this.errors);
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace Lordetro.Em2s.Configuration.Services
 
             if (type == typeof(string))
             {
-                return columnValue.ToString(CultureInfo.InvariantCulture);
+                return columnValue;
             }
             else if (type == typeof(double))
             {
@@ -199,13 +199,13 @@ namespace Lordetro.Em2s.Configuration.Services
         /// comma-decimal culture. NumberStyles.Any also allows thousands separators and currency
         /// symbols.
         /// </summary>
-        private object? ParseWithCultures<TValue>(TryParseDelegate<TValue> action, string columnValue)
+        private object? ParseWithCultures<TValue>(TryParseDelegate<TValue> tryParse, string columnValue)
         {
-            if (action.Invoke(columnValue, NumberStyles.Any, CultureInfo.CurrentCulture, out var result))
+            if (tryParse.Invoke(columnValue, NumberStyles.Any, CultureInfo.CurrentCulture, out var result))
             {
                 return result;
             }
-            if (action.Invoke(columnValue, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
+            if (tryParse.Invoke(columnValue, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
             {
                 return result;
             }

@@ -84,19 +84,19 @@ namespace Lordetro.Em2s.Configuration.Services
                             };
                         }
                     }
-                    else if (Checker.IsArray(instance.GetType()))
+                    else if (Checker.IsCollection(instance.GetType()))
                     {
                         if (Checker.IsSupportedArrayType(instance.GetType()))
                         {
                             // The counter advances for null items too, so ArrayIndex keeps the
                             // item's real position.
                             var i = 0;
-                            var values = new List<MassImportEntityFieldMapping>();
+                            var itemMappings = new List<MassImportEntityFieldMapping>();
                             foreach (var item in (IEnumerable)instance)
                             {
                                 if (item is { })
                                 {
-                                    values.Add(new MassImportEntityFieldMapping(property, i)
+                                    itemMappings.Add(new MassImportEntityFieldMapping(property, i)
                                     {
                                         IsInput = false,
                                         Children = this.Visit(item).ToArray()
@@ -109,7 +109,7 @@ namespace Lordetro.Em2s.Configuration.Services
                             yield return new MassImportEntityFieldMapping(property)
                             {
                                 IsInput = false,
-                                Children = values.ToArray()
+                                Children = itemMappings.ToArray()
                             };
                         }
                     }
@@ -153,7 +153,7 @@ namespace Lordetro.Em2s.Configuration.Services
                 return false;
             }
 
-            public static bool IsArray(Type type)
+            public static bool IsCollection(Type type)
             {
                 if (type.IsArray)
                 {

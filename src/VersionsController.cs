@@ -108,10 +108,10 @@ namespace Lordetro.Em2s.Configuration.Services
         [HttpGet("currentVersion")]
         public ConfigurationVersionDto? GetCurrentVersion()
         {
-            var v = configurationVersionService.GetCurrentVersion();
+            var currentVersion = configurationVersionService.GetCurrentVersion();
             // Null means no version is being edited; this is the only endpoint here that returns
             // null instead of throwing or wrapping.
-            return v == null ? null : new ConfigurationVersionDto(v);
+            return currentVersion == null ? null : new ConfigurationVersionDto(currentVersion);
         }
 
         /// <summary>

@@ -18,10 +18,10 @@ internal class VirtualMapEntityProvider : IVirtualMapEntityProvider
         IEnumerable<IEdgeEntity> edgeEntities,
         CancellationToken cancellationToken = default)
     {
-        foreach (var e in edgeEntities)
+        foreach (var edgeEntity in edgeEntities)
         {
             cancellationToken.ThrowIfCancellationRequested();
-            Visit(e, cancellationToken);
+            Visit(edgeEntity, cancellationToken);
         }
 
         // Union also drops duplicates by equality, on top of the Id checks made when adding.
@@ -137,14 +137,14 @@ internal class VirtualMapEntityProvider : IVirtualMapEntityProvider
     /// </summary>
     private ConnectionPoint CreateOrUpdateConnectionPoint(IEdgeEntity edgeEntity, CancellationToken cancellationToken)
     {
-        var nextArrows = edgeEntity.NextEntities.OfType<IEdgeEntity>().ToArray();
-        var nextArrowsIds = nextArrows.Select(o => o.Id).ToArray();
+        var nextEdges = edgeEntity.NextEntities.OfType<IEdgeEntity>().ToArray();
+        var nextEdgeIds = nextEdges.Select(o => o.Id).ToArray();
         foreach (var connectionPoint in connectionPoints)
         {
             cancellationToken.ThrowIfCancellationRequested();
             
             var isPreviousEdge = connectionPoint.PreviousEdgeEntities.Any(o => o.Id.Equals(edgeEntity.Id));
-            if (isPreviousEdge || connectionPoint.NextEdgeEntities.Select(o => o.Id).Intersect(nextArrowsIds).Any())
+            if (isPreviousEdge || connectionPoint.NextEdgeEntities.Select(o => o.Id).Intersect(nextEdgeIds).Any())
             {
                 if (!isPreviousEdge) connectionPoint.PreviousEdgeEntities.Add(edgeEntity);
                 return connectionPoint;
@@ -153,7 +153,7 @@ internal class VirtualMapEntityProvider : IVirtualMapEntityProvider
 
         var newConnectionPoint = new ConnectionPoint();
 
-        newConnectionPoint.NextEdgeEntities.AddRange(nextArrows);
+        newConnectionPoint.NextEdgeEntities.AddRange(nextEdges);
         newConnectionPoint.PreviousEdgeEntities.Add(edgeEntity);
 
         newConnectionPoint.Location = GetEndPointLocation(edgeEntity);
