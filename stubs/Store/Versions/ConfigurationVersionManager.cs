@@ -217,7 +217,7 @@ internal sealed class ConfigurationVersionManager : IConfigurationVersionManager
 
     private ConfigurationVersionValidationResults Validate(StoredVersion stored, IProgress<decimal>? progress, bool force)
     {
-        var (versionId, entities, changeCount, validated) = this.store.Read(_ => (
+        var (versionId, entities, changeCount, entityCount) = this.store.Read(_ => (
             stored.Version.Id,
             force || stored.Version.LastValidationTime is null ? stored.Entities.Values.Select(EntitySnapshots.Copy).ToArray() : null,
             stored.Modifications.Count,
@@ -226,7 +226,7 @@ internal sealed class ConfigurationVersionManager : IConfigurationVersionManager
         if (entities is null)
         {
             progress?.Report(1m);
-            return new ConfigurationVersionValidationResults(versionId, validated, Array.Empty<ObjectValidationResults>());
+            return new ConfigurationVersionValidationResults(versionId, entityCount, Array.Empty<ObjectValidationResults>());
         }
 
         var withErrors = new List<ObjectValidationResults>();
