@@ -10,7 +10,7 @@ using Microsoft.AspNetCore.Mvc;
 namespace Lordetro.Em2s.Configuration.Tests;
 
 /// <summary>
-/// Asset connector jobs (asset-connector/ routes): synchronize (with or without an uploaded file), confirm, cancel.
+/// Asset connector endpoints (asset-connector/ routes): synchronize (with or without an uploaded file), confirm, cancel.
 /// </summary>
 public class AssetConnectorTests
 {

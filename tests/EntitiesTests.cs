@@ -16,7 +16,7 @@ using Newtonsoft.Json.Linq;
 namespace Lordetro.Em2s.Configuration.Tests;
 
 /// <summary>
-/// Entities jobs (entities/ and mass-edit-entities/) through the controllers as the host joins them, on a tree
+/// Entities endpoints (entities/ and mass-edit-entities/) through the controllers as the host joins them, on a tree
 /// R (site) { A (station) { A1 (station) }, P (pipe from A) } and O (top-level pipe from A1).
 /// </summary>
 public class EntitiesTests

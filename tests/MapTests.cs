@@ -11,7 +11,7 @@ using Microsoft.Extensions.Options;
 namespace Lordetro.Em2s.Configuration.Tests;
 
 /// <summary>
-/// The map jobs (map-entities/ routes and the map view content) on a small network: stations A and B, pipe P1 from
+/// The map endpoints (map-entities/ routes and the map view content) on a small network: stations A and B, pipe P1 from
 /// A to B, pipe P2 from B with no next entity.
 /// </summary>
 public sealed class MapTests : IDisposable

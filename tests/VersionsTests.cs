@@ -13,7 +13,7 @@ using Microsoft.Extensions.Logging;
 namespace Lordetro.Em2s.Configuration.Tests;
 
 /// <summary>
-/// Versions and instance jobs (versions/ and instance/) through the controllers as the host joins them.
+/// Versions and instance endpoints (versions/ and instance/) through the controllers as the host joins them.
 /// </summary>
 public class VersionsTests
 {
